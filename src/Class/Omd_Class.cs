@@ -543,7 +543,7 @@ namespace Omd_Class
                     itemcde = dsDrug.Tables[0].Rows[0]["PRC_CDE"].ToString();
                 }
 
-                string med_cde = GetMedCde(itemcde);
+                string med_cde = GetSpecDrug(itemcde);
                 if (med_cde == PrintCF.smz_drug || med_cde == PrintCF.sfir_durg)
                 {
                     pvscf_pcstr = "麻醉\r\n精一";

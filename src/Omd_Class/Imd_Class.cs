@@ -159,8 +159,8 @@ namespace Omd_Class
 
                 string prt_bar = "*" + l_Audt_Dt + "*";
                 string prt_bar_1 = l_Audt_Dt;
-                pp.DrawString(prt_bar, m_fonBarcode, Brushes.Black, c_up - 565, 10);
-                pp.DrawString(prt_bar, m_fonBarcode, Brushes.Black, c_up - 565, 10 + c_up);
+                pp.DrawString(prt_bar, PrintCF.m_fonBarcode, Brushes.Black, c_up - 565, 10);
+                pp.DrawString(prt_bar, PrintCF.m_fonBarcode, Brushes.Black, c_up - 565, 10 + c_up);
 
 
                 pp.DrawString(quick, new Font("黑体", 25), Brushes.Black, c_up - 465, 150);

@@ -210,11 +210,6 @@ namespace Omd_Class
             }
         }
 
-        private static string EscapeSqlLiteral(string value)
-        {
-            return value == null ? "" : value.Replace("'", "''");
-        }
-
         public static string Lab_Format = Global.GetSysParm("Lab_Format");
         public static string Green_Days = Global.GetSysParm("GREEN_DAYS");
         public static string sMed_Acc_Class = Global.GetSysParm("MED_ACC_CLASS");

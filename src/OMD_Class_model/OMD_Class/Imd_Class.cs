@@ -600,13 +600,5 @@ namespace Omd_Class
                 return false;
             }
         }
-
-        /// <summary>
-        /// 转义SQL字符串中的单引号
-        /// </summary>
-        private static string EscapeSqlLiteral(string sValue)
-        {
-            return sValue == null ? null : sValue.Replace("'", "''");
-        }
     }
 }

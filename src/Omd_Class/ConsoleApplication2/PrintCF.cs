@@ -606,7 +606,7 @@ order by GM_SEQ, ORD_SEQ";
                         }
 
                         string sCfFlg = "1";
-                        string sDrugCde = Omd_Class.GetMedCde(ds2.Tables[0].Rows[0]["PRC_CDE"].ToString());
+                        string sDrugCde = Omd_Class.GetSpecDrug(ds2.Tables[0].Rows[0]["PRC_CDE"].ToString());
                         if (sDrugCde == smz_drug || sDrugCde == sfir_durg)
                         {
                             sClinicTit = "麻醉\r\n精一";
@@ -645,7 +645,7 @@ order by GM_SEQ, ORD_SEQ";
 
                         string sCfFlg = "1";
 
-                        string sDrugCde = Omd_Class.GetMedCde(ds2.Tables[0].Rows[0]["PRC_CDE"].ToString());
+                        string sDrugCde = Omd_Class.GetSpecDrug(ds2.Tables[0].Rows[0]["PRC_CDE"].ToString());
                         if (sDrugCde == smz_drug || sDrugCde == sfir_durg)
                         {
                             sClinicTit = "麻醉\r\n精一";

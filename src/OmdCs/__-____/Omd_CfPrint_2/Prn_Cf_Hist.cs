@@ -615,7 +615,7 @@ namespace Omd_Class
 
                         //处方调用通用dll  处方类型：1-普通，2-麻醉，3-精二，4-注射
                         string sCfType = "1";
-                        string sMedDrgCde = Omd_Class.GetMedCde(dsPdPs.Tables[0].Rows[0]["PRC_CDE"].ToString());
+                        string sMedDrgCde = Omd_Class.GetSpecDrug(dsPdPs.Tables[0].Rows[0]["PRC_CDE"].ToString());
                         if (sMedDrgCde == smz_drug || sMedDrgCde == sfir_durg)
                         {
                             sCfName2 = "麻醉\r\n精一";

@@ -78,7 +78,7 @@ namespace Omd_Class
         private static Pen m_penBody = new Pen(Brushes.Black, 1f);
         private static Font m_fonBody_Zl = new Font("宋体", 10, FontStyle.Regular);
         private static Font m_fonBody_St = new Font("宋体", 12, FontStyle.Bold);
-        private static Font m_fonBarcode = new Font("3 of 9 barcode", 20, FontStyle.Regular);
+        internal static Font m_fonBarcode = new Font("3 of 9 barcode", 20, FontStyle.Regular);
         private static Font m_fonMthd = new Font("宋体", 8, FontStyle.Bold);
         #endregion
         #region 底

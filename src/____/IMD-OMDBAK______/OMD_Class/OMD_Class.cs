@@ -8,13 +8,6 @@ namespace Omd_Class
 {
     public partial class Omd_Class
     {
-        /// <summary>
-        /// 转义SQL字符串常量中的单引号
-        /// </summary>
-        private static string EscapeSqlLiteral(string sValue)
-        {
-            return sValue == null ? null : sValue.Replace("'", "''");
-        }
         //获取通用名
         /// <summary>
         /// 根据通用编码获取通用名

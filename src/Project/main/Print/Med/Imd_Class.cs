@@ -218,7 +218,7 @@ namespace Omd_Class
                 DataSet dsPrn = new DataSet();
                 dsPrn.Tables.Add(dt);
 
-                MDI_UDOM_LIST.MDI_UDOM_LIST rptDoc = new MDI_UDOM_LIST.MDI_UDOM_LIST();
+                Med_Rep.MDI_UDOM_LIST.MDI_UDOM_LIST rptDoc = new Med_Rep.MDI_UDOM_LIST.MDI_UDOM_LIST();
                 try
                 {
                     rptDoc.SetDataSource(dsPrn);

@@ -1,0 +1,14 @@
+#!/usr/bin/env bash
+# Builds and tests the library: starts MariaDB (db/start.sh) and CUPS with a cups-pdf queue
+# named by Omd.ini [Printer] Omd_Obgsm where they are not running, then runs the xunit tests under Mono.
+set -euo pipefail
+cd "$(dirname "$0")"
+bash db/start.sh
+queue=$(sed -n 's/^Omd_Obgsm=//p' src/Omd.ini | tr -d '\r')
+export OMD_PDF_DIR=${OMD_PDF_DIR:-/var/tmp/omd_pdf}
+mkdir -p "$OMD_PDF_DIR"; chmod 777 "$OMD_PDF_DIR"
+sed -i "s#^\(Out\|AnonDirName\) .*#\1 $OMD_PDF_DIR#; s#^\#\?AnonDirName .*#AnonDirName $OMD_PDF_DIR#" /etc/cups/cups-pdf.conf
+grep -q "^Out $OMD_PDF_DIR" /etc/cups/cups-pdf.conf || echo "Out $OMD_PDF_DIR" >> /etc/cups/cups-pdf.conf
+pgrep -x cupsd >/dev/null || { cupsd; sleep 2; }
+lpstat -p "$queue" >/dev/null 2>&1 || lpadmin -p "$queue" -v cups-pdf:/ -m lsb/usr/cups-pdf/CUPS-PDF_opt.ppd -E
+xvfb-run -a -s "-screen 0 1280x1024x24" dotnet test tests/Omd_Class.Tests.csproj "$@"
