@@ -3,6 +3,7 @@
 # named by Omd.ini [Printer] Omd_Obgsm where they are not running, then runs the xunit tests under Mono.
 set -euo pipefail
 cd "$(dirname "$0")"
+exec 9>/tmp/omd-test.lock; flock 9   # one run at a time on this machine: they share the database and the printer
 bash db/start.sh
 queue=$(sed -n 's/^Omd_Obgsm=//p' src/Omd.ini | tr -d '\r')
 export OMD_PDF_DIR=${OMD_PDF_DIR:-/var/tmp/omd_pdf}
