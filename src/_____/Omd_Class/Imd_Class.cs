@@ -727,7 +727,7 @@ namespace Omd_Class
                         return -1;
                     }
 
-                    dTxn_Qty += dTxn_Qty1;
+                    dTxn_Qty -= dTxn_Qty1;
                     if (dTxn_Qty == 0)
                         break;
 

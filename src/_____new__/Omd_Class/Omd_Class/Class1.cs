@@ -591,7 +591,7 @@ namespace Omd_Class
             if (dPrc_Qty != 0)
             {
                 //根据发药历史帐册，因为卡片已经清除了对应库存明细
-                string sSelSql3 = "Select ORD_DOC_CDE,DIV_CDE,RTL_PRC,MED_SEQ" +
+                string sSelSql3 = "Select ORD_DOC_CDE,DIV_CDE,RTL_PRC,MED_SEQ,DLVY_SEQ" +
                          "   From " + sTable_Nm + "_HIST" +
                          " Where DLVY_FLG='Y'" +
                          "    And ORD_SEQ=" + Convert.ToInt32(sOrd_Seq) +
@@ -607,7 +607,7 @@ namespace Omd_Class
                     //根据发药记录进行退药处理
                     //根据发药表返回的批号和数量更新库存明细表增加库存
                     //调用发药明细表
-                    string sDlvy_Seq = ds2.Tables[0].Rows[0]["DLVY_SEQ"].ToString();
+                    string sDlvy_Seq = ds3.Tables[0].Rows[i]["DLVY_SEQ"].ToString();
                     DataSet dsTxn = GetTxnDtl(sMed_Seq, sDlvy_Seq, "12");
                     for (int j = 0; j < dsTxn.Tables[0].Rows.Count; j++)
                     {
