@@ -36,19 +36,6 @@ namespace Omd_Class.Tests
             Sql("insert into MED_PD_CNTR(STK_NO,PD_CNTR_NO,PD_CNTR_NM,USE_FLG,QUE_PREP_QTY,QUE_PD_QTY,LOC) values('S1','1','1号窗口','0',0,0,'L1')");
         }
 
-        //消息框的正文（Mono的MessageBoxForm把正文画出来，不在控件里）
-        internal static string MessageText(System.Action act)
-        {
-            string sText = "";
-            WhileModal(act, f =>
-            {
-                if (f.GetType().Name == "MessageBoxForm")
-                    sText += f.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(f);
-                return false;
-            });
-            return sText;
-        }
-
         private static string Qty(string sTable, string sPrc, string sBatch = null)
         {
             return Value("select ON_HAND_QTY from " + sTable + " where STK_NO='S1' and PRC_CDE='" + sPrc + "'" + (sBatch == null ? "" : " and BATCH_NO='" + sBatch + "'"));
@@ -166,7 +153,7 @@ namespace Omd_Class.Tests
             Assert.Equal("1号窗口", Omd_Class.GetCntr_Nm("S1", "1"));
             Assert.Equal("L1", Omd_Class.GetLoc("S1", "1"));
             Assert.Equal("", Omd_Class.GetLoc("S1", "9"));
-            Assert.Equal("该病人在：  1号窗口\r\n还有药品未发！", MessageText(() => Omd_Class.Dlvy_Remind("S1", "P1")));
+            Assert.Equal("该病人在：  1号窗口\r\n还有药品未发！", CloseMessages(() => Omd_Class.Dlvy_Remind("S1", "P1")));
         }
 
         [Fact]

@@ -3,6 +3,7 @@ using System.Data;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
@@ -58,7 +59,8 @@ namespace Omd_Class.Tests
                         continue;
                     if (f.GetType().Name == "MessageBoxForm")
                     {
-                        sText += f.Controls.Cast<Control>().Aggregate("", (s, c) => s + c.Text) + f.Text + "\n";
+                        //Mono的MessageBoxForm把正文放在私有字段msgbox_text里
+                        sText += (sText == "" ? "" : "\n") + f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f);
                         f.Close();
                     }
                 }
