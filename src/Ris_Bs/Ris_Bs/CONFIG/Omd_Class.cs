@@ -121,17 +121,17 @@ namespace Omd_Class
 
                         mlPrinter.ImageGraphics.DrawString(str_good + str_gen
                                                         , new Font("黑体", 19, FontStyle.Bold)
-                                                        , Brushes.Black, 15, (53));
+                                                        , Brushes.Black, 15, (53 + 56 * i));
 
 
 
                         mlPrinter.ImageGraphics.DrawString(bSubstring(str_jian, 26)
                                                     , new Font("宋体", 16, FontStyle.Bold)
-                                                    , Brushes.Black, 15, (84));
+                                                    , Brushes.Black, 15, (84 + 56 * i));
 
                         mlPrinter.ImageGraphics.DrawString(str_jiancha
                                                     , new Font("黑体", 18, FontStyle.Bold)
-                                                    , Brushes.Black, 300, 84);
+                                                    , Brushes.Black, 300, 84 + 56 * i);
                     }
                     //药物名称
                     int iterator = 1;
