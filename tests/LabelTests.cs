@@ -22,7 +22,7 @@ namespace Omd_Class.Tests
         public LabelTests()
         {
             File.Delete(Lpt);
-            Clear("REG_CHT_PAT", "IPM_DEPT", "MST_STAF", "MST_MOTHOD", "INV_DRUG_DICT", "INV_STK_QTY", "MDI_PIVA_DLVY", "MDI_IBOM_AUDT", "MDI_PRN_REC", "OPD_PRESC");
+            Clear("REG_CHT_PAT", "IPM_DEPT", "MST_STAF", "MST_MOTHOD", "INV_DRUG_DICT", "INV_STK_QTY", "MDI_PIVA_DLVY", "MDI_IBOM_AUDT", "MDI_PRN_REC");
             Sql("insert into REG_CHT_PAT(CHT_ID,PAT_NM,BIRT_DT,SEX,PAT_ADDR) values('C1','张三',date '1980-01-01','1','幸福路1号')");
             Sql("insert into IPM_DEPT(DEPT_CDE,DEPT_NM) values('W1','内科病区')");
             Sql("insert into MST_STAF(USR_ID,STAFF_NAME) values('U1','李医生')");
