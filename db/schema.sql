@@ -66,7 +66,7 @@ CREATE OR REPLACE TABLE INV_DRUG_DICT (
   MED_CLAS_CDE    VARCHAR2(20),
   PRO_CODE        VARCHAR2(20),
   STOR_COND       VARCHAR2(100),
-  SPEC_DRUG       VARCHAR2(2),
+  SPEC_DRUG       VARCHAR2(4),   -- holds the system parameters mz_drug, fir_durg, sec_drug (JS1, JS2)
   OUTP_PACK_EXEC  VARCHAR2(1),
   OUTP_DOSE_EXEC  VARCHAR2(1),
   INP_PACK_EXEC   VARCHAR2(1),

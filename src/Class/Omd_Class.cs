@@ -84,6 +84,7 @@ namespace Omd_Class
                 MedPayPDDt.Columns.Add(new DataColumn("JMSY", Type.GetType("System.String")));
                 MedPayPDDt.Columns.Add(new DataColumn("PISHI", Type.GetType("System.String")));
                 MedPayPDDt.Columns.Add(new DataColumn("JMDZ_TS", Type.GetType("System.String")));
+                MedPayPDDt.Columns.Add(new DataColumn("DIG_NAME", Type.GetType("System.String")));  //诊断，治疗单读DIG_NAME
 
                 DataTable MedOPDDtlDt = new DataTable("MDO_OPD_DTL");
                 DataTable MedPayDtlDt = new DataTable("MED_OPD_DTL");
@@ -138,6 +139,7 @@ namespace Omd_Class
                 rMedPayDt["CLN_DT"] = sCln_Dt;   //时间
                 rMedPayDt["ORD_DIV_NM"] = sOrd_Div_Nm; //科室  
                 rMedPayDt["ORD_DOC_NM"] = sOrd_Doc_Nm; //医生 
+                rMedPayDt["DIG_NAME"] = rMedOPDPDDt["DIG_NM"];   //诊断
 
                 MedOPDDtlDt.Columns.Clear();
                 MedOPDDtlDt.Columns.Add(new DataColumn("SEQ", Type.GetType("System.String")));

@@ -126,7 +126,7 @@ namespace Omd_Class
 
                         dr1["AGE"] = dr["AGE"].ToString();
                         dr1["BED_CDE"] = dr["BED_CDE"].ToString();
-                        dr1["BACK_FLG"] = dr["BACK_FLG"].ToString();
+                        dr1["BACK_FLG"] = dr1["BACK_FLG"].ToString() == "Y" ? "Y" : dr["BACK_FLG"].ToString();  //按时间算出的还药标志不被覆盖
                         dr1["CHT_ID"] = dr["CHT_ID"].ToString();
                         dr1["PAT_NM"] = dr["PAT_NM"].ToString();
                         sLine = Convert.ToString(Convert.ToInt32(sLine) + 1);
@@ -162,7 +162,7 @@ namespace Omd_Class
 
                             dr1["AGE"] = dr["AGE"].ToString();
                             dr1["BED_CDE"] = dr["BED_CDE"].ToString();
-                            dr1["BACK_FLG"] = dr["BACK_FLG"].ToString();
+                            dr1["BACK_FLG"] = dr1["BACK_FLG"].ToString() == "Y" ? "Y" : dr["BACK_FLG"].ToString();  //按时间算出的还药标志不被覆盖
                             dr1["CHT_ID"] = dr["CHT_ID"].ToString();
                             dr1["PAT_NM"] = dr["PAT_NM"].ToString();
                             sLine = Convert.ToString(Convert.ToInt32(sLine) + 1);

@@ -67,9 +67,12 @@ namespace Omd_Class
 
                 string sqlcmd1 = @"Select PS_SEQ From MDO_OPD_DTL Where Med_No='" + SqlText(sMed_No) + "' And Stk_No='" + SqlText(sStk_No) + "' Group By PS_SEQ";
                 DataSet ds1 = Share.dbAccess.ExecuteDataset(CommandType.Text, sqlcmd1, "MDO_OPD_DTL");
+                string sClinicTit0 = sClinicTit;
 
                 for (int i = 0; i < ds1.Tables[0].Rows.Count; i++)
                 {
+                    sClinicTit = sClinicTit0;  //类别框和皮试人员不带到下一张处方
+                    sPiShi = "";
                     DataTable tabl = new DataTable("MDO_OPD_PD");
                     tabl.Columns.Clear();
                     tabl.Columns.Add(new DataColumn("MED_NO", Type.GetType("System.String")));

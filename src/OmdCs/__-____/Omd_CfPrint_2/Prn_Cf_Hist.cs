@@ -72,9 +72,12 @@ namespace Omd_Class
 
                 sSql = "Select PS_SEQ From MDO_OPD_DTL_HIST Where Med_No='" + sMedNoSql + "' And Stk_No='" + sStkNoSql + "' Group By PS_SEQ";
                 DataSet dsPs_Dtl = Share.dbAccess.ExecuteDataset(System.Data.CommandType.Text,sSql, "MDO_OPD_DTL_HIST");
+                string sCfName20 = sCfName2;
 
                 for (int si = 0; si < dsPs_Dtl.Tables[0].Rows.Count; si++)
                 {
+                    sCfName2 = sCfName20;  //类别框和皮试人员不带到下一张处方
+                    sSkinStafNm = "";
                     DataTable dtPdMain = new DataTable("MDO_OPD_PD");
                     dtPdMain.Columns.Clear();
                     dtPdMain.Columns.Add(new DataColumn("MED_NO", Type.GetType("System.String")));      //门诊号
