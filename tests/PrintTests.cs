@@ -172,12 +172,14 @@ namespace Omd_Class.Tests
         {
             Base();
             Cf("_HIST", "202405010001", 1, "C1,KF,2", "D1,JD,1");
+            Cf("_HIST", "202405010001", 2, "A1,KF,1");
             ClearPdf();
             Assert.Equal(0, PrintCF.PrnCf_Hist_2("S1", "202405010001", "N", "P"));
-            string sPdf = Pdfs(2);
+            string sPdf = Pdfs(3);
             Assert.Contains("二类精神药品处方笺", sPdf);
             Assert.Contains("门诊注射单", sPdf);
             Assert.Equal("0001", ((DataTable)Last("m_dtHead")).Rows[0]["MED_NO"]);
+            Assert.Equal("普通\r\n处方", Last("m_strLeibie"));   //第2张不带上一张的“精二”
             Assert.Equal("Y", Value("select PRN_FLG from MDO_OPD_PD_HIST where MED_NO='202405010001'"));
             Assert.Equal("无此领药号！\n", Msgs(() => Assert.Equal(-1, PrintCF.PrnCf_Hist_2("S1", "NONE", "N", ""))));
         }
