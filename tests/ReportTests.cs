@@ -188,6 +188,7 @@ namespace Omd_Class.Tests
             Assert.Contains("黄芪 王医生 | 10g", sPdf);
             Assert.Contains("| 3 |", sPdf);
             Assert.Contains("张三", sPdf);
+            CloseMessages(() => Assert.Equal(-1, Omd_Class.PrnCf_Green_Zy("S1", "G1", "9", "%")));   //无此处方号
             PrintCF.HerbalPrintFlag = "N";
             try
             {
