@@ -11,17 +11,12 @@ using Xunit;
 
 namespace Omd_Class.Tests
 {
-    //标签打印机：PosPrinter写到LPT1的指令落在OMD_LPT_DIR（默认/var/tmp/omd_lpt）下的LPT1文件里
+    //标签打印机：PosPrinter写到LPT1的指令落在TestBase.Lpt文件里
     public class LabelTests : TestBase
     {
-        private static string Lpt
-        {
-            get { return Path.Combine(Environment.GetEnvironmentVariable("OMD_LPT_DIR") ?? "/var/tmp/omd_lpt", "LPT1"); }
-        }
-
         public LabelTests()
         {
-            File.Delete(Lpt);
+            if (File.Exists(Lpt)) File.Delete(Lpt);
             Clear("REG_CHT_PAT", "IPM_DEPT", "MST_STAF", "MST_MOTHOD", "INV_DRUG_DICT", "INV_STK_QTY", "MDI_PIVA_DLVY", "MDI_IBOM_AUDT", "MDI_PRN_REC");
             Sql("insert into REG_CHT_PAT(CHT_ID,PAT_NM,BIRT_DT,SEX,PAT_ADDR) values('C1','张三',date '1980-01-01','1','幸福路1号')");
             Sql("insert into IPM_DEPT(DEPT_CDE,DEPT_NM) values('W1','内科病区')");
@@ -134,7 +129,7 @@ namespace Omd_Class.Tests
                 WithIni(sModel, "true", () => Assert.True(Omd_Class.PrnLbl(Lbl("D1"), out sMess) == 0, sMess));
                 Assert.Single(Labels(sModel, 50, 25));
             }
-            File.Delete(Lpt);
+            if (File.Exists(Lpt)) File.Delete(Lpt);
             WithIni("", "true", () => Assert.Equal(-1, Omd_Class.PrnLbl(Lbl("D1"), out sMess)));
             Assert.Equal("没有指定打印机型号", sMess);
             WithIni("EZ1100P", "false", () => Assert.Equal(0, Omd_Class.PrnLbl(Lbl("D1"), out sMess)));
@@ -163,7 +158,7 @@ namespace Omd_Class.Tests
             Assert.Equal("3", Value("select count(*) from MDI_IBOM_AUDT"));
             Assert.Equal("3", Value("select PRN_TIME from MDI_PIVA_DLVY"));
 
-            File.Delete(Lpt);
+            if (File.Exists(Lpt)) File.Delete(Lpt);
             Sql("update MDI_PIVA_DLVY set MTHD_CDE='CHEM'");
             Assert.True(Imd_Class.PrintInfusionLabel(Dtl(), "10:00", out sMess) == 0, sMess);
             Assert.Single(Labels("EZ1100P", 80, 160));

@@ -45,15 +45,6 @@ namespace Omd_Class.Tests
             }
         }
 
-        //关闭消息框并返回其正文（Mono的消息框正文不在控件里）
-        static string Msgs(Action act)
-        {
-            string sText = "";
-            FieldInfo fi = typeof(MessageBox).Assembly.GetType("System.Windows.Forms.MessageBox+MessageBoxForm").GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
-            WhileModal(act, f => { if (f.GetType().Name == "MessageBoxForm") sText += fi.GetValue(f) + "\n"; return false; });
-            return sText;
-        }
-
         //最近一次PrintPrescription交给打印事件的值
         static object Last(string sField)
         {
@@ -88,14 +79,14 @@ namespace Omd_Class.Tests
             Cf("", "M1", 1, "A1,KF,2", "D1,JD,3");
             ClearPdf();
             int iRet = 0;
-            string sMsg = Msgs(() => iRet = PrintCF.PrintDispenseSlip("S1", "M1", "N", ""));
+            string sMsg = CloseMessages(() => iRet = PrintCF.PrintDispenseSlip("S1", "M1", "N", ""));
             Assert.Equal(0, iRet);
             string sPdf = Pdfs(2);
             Assert.Contains("示例人民医院", sPdf);
             Assert.Contains("普通处方笺", sPdf);
             Assert.Contains("门诊注射单", sPdf);
-            Assert.Contains("领药号：M1", sMsg);   //口服药走PrnLbl；LPT1在Mono下不可用，按代码报标签失败
-            Assert.Contains("打印标签失败", sMsg);
+            Assert.Equal("", sMsg);
+            Assert.True(File.Exists(Lpt));   //口服药的标签走PrnLbl
             Assert.Equal("Y", Value("select PRN_FLG from MDO_OPD_PD where MED_NO='M1'"));
             DataTable dtHead = (DataTable)Last("m_dtHead"), dtBody = (DataTable)Last("m_dtBody");
             Assert.Equal("张三", dtHead.Rows[0]["PAI_NM"]);
@@ -104,7 +95,7 @@ namespace Omd_Class.Tests
             Assert.Equal("3盒", dtBody.Rows[0]["DLVY_QTY"]);
             Assert.Equal(13.5, dtBody.Rows[0]["JINE"]);
 
-            Assert.Equal("无此领药号！\n", Msgs(() => iRet = PrintCF.PrintDispenseSlip("S1", "NONE", "N", "")));
+            Assert.Equal("无此领药号！", CloseMessages(() => iRet = PrintCF.PrintDispenseSlip("S1", "NONE", "N", "")));
             Assert.Equal(-1, iRet);
         }
 
@@ -140,10 +131,12 @@ namespace Omd_Class.Tests
             Base();
             Cf("", "M3", 1, "A1,KF,1", "D1,JD,1");
             ClearPdf();
-            string sMsg = Msgs(() => Assert.Equal(0, PrintCF.PrintDispenseSlip("S1", "M3", "N", "L")));   //只打标签
-            Assert.Contains("打印标签失败", sMsg);
-            sMsg = Msgs(() => Assert.Equal(0, PrintCF.PrintDispenseSlip("S1", "M3", "Y", "")));   //作废：不打标签、不打注射单
+            string sMsg = CloseMessages(() => Assert.Equal(0, PrintCF.PrintDispenseSlip("S1", "M3", "N", "L")));   //只打标签
+            Assert.True(File.Exists(Lpt));
+            if (File.Exists(Lpt)) File.Delete(Lpt);
+            sMsg = CloseMessages(() => Assert.Equal(0, PrintCF.PrintDispenseSlip("S1", "M3", "Y", "")));   //作废：不打标签、不打注射单
             Assert.Equal("", sMsg);
+            Assert.False(File.Exists(Lpt));
             Assert.Contains("普通处方笺", Pdfs(1));
             Assert.Equal("此处方已作废，请药剂人员处置", Last("m_strFootDeputyRigth"));
             Assert.Equal("R", Value("select PRN_FLG from MDO_OPD_PD where MED_NO='M3'"));
@@ -181,7 +174,7 @@ namespace Omd_Class.Tests
             Assert.Equal("0001", ((DataTable)Last("m_dtHead")).Rows[0]["MED_NO"]);
             Assert.Equal("普通\r\n处方", Last("m_strLeibie"));   //第2张不带上一张的“精二”
             Assert.Equal("Y", Value("select PRN_FLG from MDO_OPD_PD_HIST where MED_NO='202405010001'"));
-            Assert.Equal("无此领药号！\n", Msgs(() => Assert.Equal(-1, PrintCF.PrnCf_Hist_2("S1", "NONE", "N", ""))));
+            Assert.Equal("无此领药号！", CloseMessages(() => Assert.Equal(-1, PrintCF.PrnCf_Hist_2("S1", "NONE", "N", ""))));
         }
 
         [Fact]
@@ -212,9 +205,9 @@ namespace Omd_Class.Tests
                 + " values('G1',1,1,'C1','A1',1,'粒','KF',2,'盒',12.5,25,'TID',3,'N','N','1','S1'),('G1',1,2,'C1','D1',1,'瓶','JD',1,'瓶',4.5,4.5,'TID',1,'N','N','1','S1')");
             ClearPdf();
             int iRet = -1;
-            string sMsg = Msgs(() => iRet = Omd_Class.PrnCf_Green("S1", "G1", "1", "%"));
+            string sMsg = CloseMessages(() => iRet = Omd_Class.PrnCf_Green("S1", "G1", "1", "%"));
             Assert.Equal(0, iRet);
-            Assert.Contains("打印标签失败", sMsg);
+            Assert.True(File.Exists(Lpt));
             string sPdf = Pdfs(2);
             Assert.Contains("普通处方笺", sPdf);
             Assert.Contains("治疗单", sPdf);

@@ -76,6 +76,12 @@ namespace Omd_Class.Tests
             return WhileModal(act, f => false);
         }
 
+        //标签打印机的端口：PosPrinter写到LPT1的指令落在OMD_LPT_DIR（默认/var/tmp/omd_lpt）下的LPT1文件里
+        protected static string Lpt
+        {
+            get { return Path.Combine(Environment.GetEnvironmentVariable("OMD_LPT_DIR") ?? "/var/tmp/omd_lpt", "LPT1"); }
+        }
+
         protected static string PdfDir
         {
             get { return Environment.GetEnvironmentVariable("OMD_PDF_DIR") ?? "/var/tmp/omd_pdf"; }
@@ -83,6 +89,7 @@ namespace Omd_Class.Tests
 
         protected static void ClearPdf()
         {
+            if (File.Exists(Lpt)) File.Delete(Lpt);
             foreach (string f in Directory.GetFiles(PdfDir, "*.pdf"))
                 File.Delete(f);
         }
