@@ -363,7 +363,7 @@ namespace Omd_Class
                 frmFind ffind = new frmFind();
                 sfind.SqlStr = "select a.CHT_ID, b.PAT_NM,       a.BED_CDE,a.DATESEQ,IN_DEPT IN_DEPT,IN_DATE,       SPEL_CDE,       FV_CDE  From ipm_bed a, reg_cht_pat b where a.CHT_ID=b.CHT_ID and Status in('2','0') And IN_DEPT Like '" + EscapeSqlValue(sDept) + "'";
                 sfind.TableName = "IPM_BED";
-                sfind.Fields = "CHT_ID,病历号码,70,;PAT_NM,姓名,70,;BED_CDE,床位号,50,;IPD_SEQ,医院流水号,80,;IN_DEPT,病区,50,;IN_DATE,入院日期,80,;SPEL_CDE,拼音码,50,;FV_CDE,五笔码,50,;";
+                sfind.Fields = "CHT_ID,病历号码,70,;PAT_NM,姓名,70,;BED_CDE,床位号,50,;DATESEQ,医院流水号,80,;IN_DEPT,病区,50,;IN_DATE,入院日期,80,;SPEL_CDE,拼音码,50,;FV_CDE,五笔码,50,;";
                 sfind.FindString = "a.CHT_ID,病历号码,70,;BED_CDE,床位号,50,;SPEL_CDE,拼音码,50,;FV_CDE,五笔码,50,;";
                 sfind.FieldName = "a.CHT_ID;BED_CDE;SPEL_CDE;FV_CDE;";
                 sfind.FormText = "查找病人信息";
@@ -393,7 +393,7 @@ namespace Omd_Class
                 frmFind ffind = new frmFind();
                 sfind.SqlStr = "select a.CHT_ID, a.PAT_NM,       a.BED_CDE,a.DATESEQ,IN_DEPT,IN_DATE,       SPEL_CDE,       FV_CDE  From IPD_FIRST a, reg_cht_pat b where " + sEndStatus + " a.CHT_ID=b.CHT_ID and IN_DEPT Like '" + EscapeSqlValue(sDept) + "'";
                 sfind.TableName = "IPD_FIRST";
-                sfind.Fields = "CHT_ID,病历号码,70,;PAT_NM,姓名,70,;BED_CDE,床位号,50,;IPD_SEQ,医院流水号,80,;IN_DEPT,病区,50,;IN_DATE,入院日期,80,;SPEL_CDE,拼音码,50,;FV_CDE,五笔码,50,;";
+                sfind.Fields = "CHT_ID,病历号码,70,;PAT_NM,姓名,70,;BED_CDE,床位号,50,;DATESEQ,医院流水号,80,;IN_DEPT,病区,50,;IN_DATE,入院日期,80,;SPEL_CDE,拼音码,50,;FV_CDE,五笔码,50,;";
                 sfind.FindString = "a.CHT_ID,病历号码,70,;BED_CDE,床位号,50,;SPEL_CDE,拼音码,50,;FV_CDE,五笔码,50,;";
                 sfind.FieldName = "a.CHT_ID;BED_CDE;SPEL_CDE;FV_CDE;";
                 sfind.FormText = "查找病人信息";

@@ -27,7 +27,7 @@ namespace Omd_Class
 
         private void btnSure_Click(object sender, EventArgs e)
         {
-            if (tbNewPrc_Nm.Text.Trim() == "")
+            if (tbNewPrc_Nm.Text.Trim() == "" || NewPrc_Cde == "")
             { }
             else if (OldPrc_Cde == NewPrc_Cde)
             {

@@ -608,7 +608,7 @@ namespace Omd_Class
 
             string sWhere;
             sWhere = " where to_char(" + sDT + ",'yyyymmdd') between '" + sStrt + "' and '" + sEnd + "' ";
-            if (sStk_Type != "")
+            if (sStk_Type != "" && sExtra != "")
                 sWhere = sWhere + " and "
                     + sExtra + " in (select STK_NO from INV_STOCK where STK_TYPE = '" + sStk_Type
                     + @"'  
