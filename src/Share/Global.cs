@@ -52,8 +52,13 @@ namespace Share
             return Convert.ToDateTime(dbAccess.ExecuteScalar(CommandType.Text, "select sysdate from dual", null));
         }
 
+        //文字单号（如'ST'+yyyyMMdd+4位序号）取最大单号的末4位序号加1
         public static long GetMaxId(string sTable, string sColumn)
         {
+            object obj = dbAccess.ExecuteScalar(CommandType.Text, "select max(" + sColumn + ") from " + sTable, null);
+            string sMax = obj == null ? "" : obj.ToString();
+            if (obj is string && sMax.Length > 4 && !char.IsDigit(sMax[0]))
+                return Convert.ToInt64(sMax.Substring(sMax.Length - 4)) + 1;
             return Convert.ToInt64(dbAccess.ExecuteScalar(CommandType.Text, "select nvl(max(" + sColumn + "),0)+1 from " + sTable, null));
         }
 

@@ -204,18 +204,18 @@ namespace Omd_Class
 	 	
 		public void Delete(int pos)
 		{
-			_BindDataTable.Rows.RemoveAt(pos);
+			_BindDataTable.Rows[pos].Delete();
 		}
         
 
 		public void Delete()
 		{
-			_BindDataTable.Rows.RemoveAt(_CurrentRow);
+			_BindDataTable.Rows[_CurrentRow].Delete();
 		}
 
 		public void Delete(DataRow Row)
 		{
-			_BindDataTable.Rows.Remove (Row);
+			Row.Delete();
 		}
 
 	
