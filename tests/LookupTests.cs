@@ -398,5 +398,27 @@ namespace Omd_Class.Tests
             Assert.Equal("N|N|0", Omd.GetMthdPrnFlg("PO") + "|" + Omd.GetCureFlg("PO") + "|" + Imd_Class.GetFreq_Times("QD"));
             Assert.Equal("", Omd.GetPatNm("C9") + Imd_Class.GetSex("C9") + Omd.GetUsr_Info("U9", "STAFF_NAME"));
         }
+            [Fact]
+        public void DispensingDocumentGetters_ReturnTheDispensingNumbersRows()
+        {
+            Drugs();
+            Clear("MDO_OPD_PD", "MDO_OPD_PD_HIST", "MDO_OPD_DTL", "MDO_OPD_DTL_BACH", "SYS_DICT");
+            Sql("insert into SYS_DICT(DICT_ID,DICT_CDE) values(1,'INSU_TYPE')");
+            Sql("insert into SYS_DICT(DICT_ID,PARENT_ID,DICT_CDE,DICT_VALUE) values(2,1,'01','自费')");
+            Sql("insert into MDO_OPD_PD(MED_NO,STK_NO,DT_SEQ,PAT_NM,SEX,FEE_TYPE,PRN_FLG,PREP_DT) values('M1','S1','R1','王五','2','01','Y',to_date('20260301 083005','yyyymmdd hh24miss'))");
+            Sql("insert into MDO_OPD_PD_HIST(MED_NO,STK_NO,DT_SEQ,PAT_NM,SEX) values('M1','S1','R1','王六','1')");
+            Sql("insert into MDO_OPD_DTL(MED_NO,STK_NO,DT_SEQ,PS_SEQ,ORD_SEQ,PRC_CDE,DLVY_QTY) values('M1','S1','R1',2,1,'D2',3)");
+            Sql("insert into MDO_OPD_DTL(MED_NO,STK_NO,DT_SEQ,PS_SEQ,ORD_SEQ,PRC_CDE,DLVY_QTY) values('M1','S1','R1',1,1,'D1',2)");
+            Sql("insert into MDO_OPD_DTL_BACH(MED_NO,STK_NO,PS_SEQ,PRC_CDE,BATCH_NO) values('M1','S1',1,'D1','B1')");
+            DataRow r = Omd.GetOpd_Pd("S1", "R1", "M1", "0").Tables[0].Rows.Cast<DataRow>().Single();
+            Assert.Equal("王五|女|自费|已打印|2026\\03\\01 08:30:05", r["PAT_NM"] + "|" + r["SEX"] + "|" + r["FEE_TYPE"] + "|" + r["PRN_FLG"] + "|" + r["PREP_DT"]);
+            Assert.Equal("王六", Omd.GetOpd_Pd("S1", "R1", "M1", "1").Tables[0].Rows[0]["PAT_NM"]);
+            DataTable dt = Omd.GetOpd_Dtl("S1", "R1", "M1", "", "0").Tables[0];
+            Assert.Equal("D1:AD1,B,,;D2:AD2,B,,", string.Join(";", dt.Rows.Cast<DataRow>().Select(d => d["PRC_CDE"] + ":" + d["LOC_NO"])));
+            Assert.Equal("D2", Omd.GetOpd_Dtl("S1", "R1", "M1", "2", "0").Tables[0].Rows.Cast<DataRow>().Single()["PRC_CDE"]);
+            Assert.Equal(0, Omd.GetOpd_Dtl("S1", "R1", "M1", "", "1").Tables[0].Rows.Count);
+            Assert.Equal("B1", Omd.GetOpd_Dtl_Bach("S1", "M1", "1").Tables[0].Rows.Cast<DataRow>().Single()["BATCH_NO"]);
+            Assert.Equal(0, Omd.GetOpd_Dtl_Bach("S1", "M1", "2").Tables[0].Rows.Count);
+        }
     }
 }
