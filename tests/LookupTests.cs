@@ -218,6 +218,12 @@ namespace Omd_Class.Tests
             Assert.Equal("2026-03-02", r["TXN_DT"]);
         }
 
+        //下拉框各项：值=显示文字
+        private static string Items(ComboBox cbb)
+        {
+            return string.Join(";", cbb.Items.Cast<DataRowView>().Select(d => d[0] + "=" + cbb.GetItemText(d)));
+        }
+
         [Fact]
         public void StockCombos_HoldTheUsersStocks()
         {
@@ -235,7 +241,7 @@ namespace Omd_Class.Tests
                 ComboBox cbb = new ComboBox();
                 new Form().Controls.Add(cbb);
                 Assert.Equal(0, set(cbb));
-                return string.Join(";", cbb.Items.Cast<DataRowView>().Select(d => d[0] + "=" + cbb.GetItemText(d)));
+                return Items(cbb);
             };
             Assert.Equal("S1=西药房 S1", Fill(c => Omd.SetComboBox(c, "U1", "1")));
             Assert.Equal("S2=西药库 S2;S1=西药房 S1", Fill(c => Omd.SetComboBox(c, "U1", "1", "%")));
@@ -262,19 +268,18 @@ namespace Omd_Class.Tests
             Sql("insert into SYS_DICT(DICT_ID,PARENT_ID,DICT_CDE,DICT_VALUE,ACTI_FLG,ORD_SEQ) values(4,1,'TID','每日三次','N',3)");
             ComboBox cbb = new ComboBox();
             new Form().Controls.Add(cbb);
-            Func<string> Items = () => string.Join(";", cbb.Items.Cast<DataRowView>().Select(d => d[0] + "=" + cbb.GetItemText(d)));
             Assert.Equal(0, Imd_Class.SetComboBox_Acc(cbb, "MIPD_FLG"));
-            Assert.Equal("02=中药费", Items());
+            Assert.Equal("02=中药费", Items(cbb));
             Assert.Equal(0, Imd_Class.SetComboBox_Acc_All(cbb, "MIPD_FLG"));
-            Assert.Equal("%=全部;02=中药费", Items());
+            Assert.Equal("%=全部;02=中药费", Items(cbb));
             Assert.Equal(0, Imd_Class.SetComboBox_Dept(cbb, "1", "A1", "2"));
-            Assert.Equal("%=全部;@=其他;W1=一病区(W1)   内科", Items());
+            Assert.Equal("%=全部;@=其他;W1=一病区(W1)   内科", Items(cbb));
             Assert.Equal(0, Imd_Class.SetComboBox_Dict(cbb, "FREQ_CDE"));
-            Assert.Equal("BID=每日两次;QD=每日一次", Items());
+            Assert.Equal("BID=每日两次;QD=每日一次", Items(cbb));
             Assert.Equal(1, Omd.LocateCombo(cbb, "QD"));
             Assert.Equal("QD", cbb.SelectedValue);
             Assert.Equal(0, Imd_Class.SetComboBox_Dict_All(cbb, "FREQ_CDE"));
-            Assert.Equal("%=全部;BID=每日两次;QD=每日一次", Items());
+            Assert.Equal("%=全部;BID=每日两次;QD=每日一次", Items(cbb));
         }
 
         [Fact]
