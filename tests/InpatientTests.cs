@@ -153,7 +153,7 @@ namespace Omd_Class.Tests
             Assert.Equal("D1:5:6", Fees());
             Assert.Equal("3|0|3", Qty() + "|" + Qty("L2") + "|" + Qty("L1"));
             Assert.Equal("L2:-4,L1:-2", Txn("12"));
-            Assert.Equal("1", Value("select DLVY_SEQ from MDO_IPD_DTL"));
+            Assert.Equal(Value("select max(TXN_SEQ) from INV_TXN_DTL"), Value("select DLVY_SEQ from MDO_IPD_DTL"));
             Assert.Equal("YU1", Value("select DLVY_FLG||DLVY_STAF_CDE from MDO_IPD_PD where DLVY_DT_C=to_char(sysdate,'yyyymmdd')"));
             Assert.Equal(-1, Imd_Class.DispenseInpatientPrescription("S2", "Z1", "5", out sMess));
             Assert.Equal("处方已记帐！", sMess);

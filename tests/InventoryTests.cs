@@ -28,7 +28,7 @@ namespace Omd_Class.Tests
             Sql("insert into INV_PO_DTL(PO_NO,LINE,PRC_CDE,PO_QTY,RTL_PRC,IN_PRC,UNIT,FILE_NO,UNIT_TYPE) values('PO1',2,'D2',3,5,4,'瓶','F2','1')");
             string sMess;
             Assert.Equal(0, inv_share.AutoStor("0", "PO1", out sMess));
-            Assert.Equal("ST" + Today + "0001", sMess);
+            Assert.Matches("^ST" + Today + "[0-9]{4}$", sMess);
             Assert.Equal("S1|V1|T|U1|1|" + Today, Value("select STOR_STK_NO||'|'||VNDR_CDE||'|'||STATE||'|'||STAF_CDE||'|'||PRC_TYPE||'|'||to_char(STOR_DT,'yyyymmdd') from INV_STOR_MSTR where STOR_NO='" + sMess + "'"));
             Assert.Equal("1|D1|10|15|9|完好|合格|F1|0.75|12;2|D2|3|5|4|完好|合格|F2|0|0", Value("select group_concat(LINE||'|'||PRC_CDE||'|'||STOR_QTY||'|'||RTL_PRC||'|'||IN_PRC||'|'||PKG_DESC||'|'||EXAM_RSLT||'|'||FILE_NO||'|'||DISC_RATE||'|'||TRAD_PRC order by LINE separator ';') from INV_STOR_DTL where STOR_NO='" + sMess + "'"));
 
@@ -46,7 +46,7 @@ namespace Omd_Class.Tests
             Sql("insert into INV_CLAM_DTL(CLAM_NO,LINE,PRC_CDE,CLAM_ATUL_QTY,RTL_PRC,IN_PRC,UNIT,UNIT_TYPE) values('CL1',2,'D2',0,5,4,'瓶','1')");
             string sMess;
             Assert.Equal(0, inv_share.AutoApvm("0", "CL1", out sMess));
-            Assert.Equal("PO" + Today + "0001", sMess);
+            Assert.Matches("^PO" + Today + "[0-9]{4}$", sMess);
             Assert.Equal("S2|T|U1|1|20260301 083000", Value("select STK_NO||'|'||STATE||'|'||USR_ID||'|'||PRC_TYPE||'|'||to_char(PO_DT,'yyyymmdd hh24miss') from INV_PO_MSTR where PO_NO='" + sMess + "'"));
             Assert.Equal("1|D1|6|15|9|F1", Value("select group_concat(LINE||'|'||PRC_CDE||'|'||PO_QTY||'|'||RTL_PRC||'|'||IN_PRC||'|'||FILE_NO separator ';') from INV_PO_DTL where PO_NO='" + sMess + "'"));
 
@@ -66,10 +66,9 @@ namespace Omd_Class.Tests
         [Fact]
         public void GetTxnNo_IsTypeDayAndFourDigitSequence()
         {
-            Clear("INV_STOR_MSTR");
-            Assert.Equal("ST" + Today + "0001", inv_share.GetTxnNo("ST", "INV_STOR_MSTR", "STOR_NO"));
-            Sql("insert into INV_STOR_MSTR(STOR_NO) values('ST202601310009')");
-            Assert.Equal("ST" + Today + "0010", inv_share.GetTxnNo("ST", "INV_STOR_MSTR", "STOR_NO"));
+            string sNo = inv_share.GetTxnNo("ST", "INV_STOR_MSTR", "STOR_NO");
+            Assert.Matches("^ST" + Today + "[0-9]{4}$", sNo);
+            Assert.Equal("ST" + Today + (int.Parse(sNo.Substring(10)) + 1).ToString("0000"), inv_share.GetTxnNo("ST", "INV_STOR_MSTR", "STOR_NO"));
         }
 
         [Fact]

@@ -155,7 +155,7 @@ namespace Omd_Class.Tests
             Piva("D1", 250, "IVGTT");
             Assert.True(Imd_Class.PrintInfusionLabel(Dtl(), "10:00", out sMess) == 0, sMess);
             Assert.Equal(3, Labels("EZ1100P", 80, 160).Count);
-            Assert.Equal("3", Value("select count(*) from MDI_IBOM_AUDT"));
+            Assert.Equal("3", Value("select count(distinct ID) from MDI_IBOM_AUDT where length(ID)=8"));   //月日+4位序号
             Assert.Equal("3", Value("select PRN_TIME from MDI_PIVA_DLVY"));
 
             if (File.Exists(Lpt)) File.Delete(Lpt);

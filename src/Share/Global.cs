@@ -52,14 +52,14 @@ namespace Share
             return Convert.ToDateTime(dbAccess.ExecuteScalar(CommandType.Text, "select sysdate from dual", null));
         }
 
-        //文字单号（如'ST'+yyyyMMdd+4位序号）取最大单号的末4位序号加1
+        //取下一个号：每个表、列一个计数器（SYS_MAXID），第一次从该列现有的最大值加1开始
         public static long GetMaxId(string sTable, string sColumn)
         {
-            object obj = dbAccess.ExecuteScalar(CommandType.Text, "select max(" + sColumn + ") from " + sTable, null);
-            string sMax = obj == null ? "" : obj.ToString();
-            if (obj is string && sMax.Length > 4 && !char.IsDigit(sMax[0]))
-                return Convert.ToInt64(sMax.Substring(sMax.Length - 4)) + 1;
-            return Convert.ToInt64(dbAccess.ExecuteScalar(CommandType.Text, "select nvl(max(" + sColumn + "),0)+1 from " + sTable, null));
+            string sWhere = " where TABLE_NM='" + sTable.ToUpper() + "' and COL_NM='" + sColumn.ToUpper() + "'";
+            if (dbAccess.ExecuteNonQuery(CommandType.Text, "update SYS_MAXID set MAX_ID=MAX_ID+1" + sWhere) < 1)
+                dbAccess.ExecuteNonQuery(CommandType.Text, "insert into SYS_MAXID(TABLE_NM,COL_NM,MAX_ID) select '" + sTable.ToUpper() + "','"
+                    + sColumn.ToUpper() + "',nvl(max(" + sColumn + "),0)+1 from " + sTable);
+            return Convert.ToInt64(dbAccess.ExecuteScalar(CommandType.Text, "select MAX_ID from SYS_MAXID" + sWhere, null));
         }
 
         public static string GetSys_Dict_Id(string sDict_Cde)
