@@ -2,7 +2,7 @@ using Xunit;
 
 namespace Omd_Class.Tests
 {
-    //住院发药、退药、医嘱、记帐（jobs.md E 25-30）
+    //住院发药、取消发药、整张处方发药、退药、停嘱、记帐
     public class InpatientTests : TestBase
     {
         //药房S2；D1两个批号（L1效期晚、L2效期早）；FT静脉输液费；住院号Z1，医嘱1、2同组观摩（GM_SEQ 7），医嘱3
@@ -11,7 +11,7 @@ namespace Omd_Class.Tests
             Share.Global.g_UserId = "U1";
             Share.Global.g_DivCde = "DV1";
             Clear("INV_STOCK", "INV_DRUG_DICT", "INV_STK_QTY", "INV_STK_QTY_DTL", "INV_TXN_DTL", "MED_RACNT", "OPD_PRESC_PRICE", "IPM_BED", "MDI_ORDER", "OPD_DRUG",
-                "MDI_DLVY", "MDI_DLVY_HIST", "MDI_PIVA_DLVY", "MDI_PIVA_DLVY_HIST", "MDO_UD_SEND", "MST_MOTHOD", "MDO_IPD_PD", "MDO_IPD_DTL", "IPN_MED_RTN", "MDI_DLVY_REC", "OPD_PRESC");
+                "MDI_DLVY", "MDI_DLVY_HIST", "MDI_PIVA_DLVY", "MDI_PIVA_DLVY_HIST", "MST_MOTHOD", "MDO_IPD_PD", "MDO_IPD_DTL", "IPN_MED_RTN", "MDI_DLVY_REC", "OPD_PRESC");
             Sql("insert into INV_STOCK(STK_NO,STK_NM,PRC_TYPE,N_STK_FLAG) values('S2','住院药房','1','N')");
             Sql("insert into INV_DRUG_DICT(PRC_CDE,ITEM_CDE,PRC_TYPE,PRC_NM,GEN_NM,SPEC,PROD_AREA,PRICE,PKG_PRC,PRC_UNIT,PKG_QTY,DLVY_PKG_QTY) values"
                 + "('D1','I1','1','氯化钠','氯化钠','100ml','四川',2,2,'袋',1,1),('FT','FT','9','静脉输液费','静脉输液费','','',10,10,'次',1,1)");
@@ -25,12 +25,12 @@ namespace Omd_Class.Tests
             Sql("insert into MST_MOTHOD(MTHD_CDE,MTHD_NM,UP_MTHD_CDE,ITEM_CDE,NON_PRC_DIV) values('IVGTT','静滴','HL','FT','W9'),('PO','口服',null,null,null)");
         }
 
-        //发药表的一行；MDO_UD_SEND的行指向MDI_PIVA_DLVY
+        //发药表的一行
         private static void Line(string sTable, string sMed_Seq, int iOrd, double dQty, string sMthd = "IVGTT", string sDept = "W1", string sGm = "N", string sSelf = "N")
         {
             Sql("insert into " + sTable + "(MED_SEQ,DT_SEQ,ORD_SEQ,CHT_ID,PRC_CDE,PRC_UNIT,PRC_QTY,SELF_FLG,DC_FLG,DLVY_FLG,STK_NO,PRE_STK_NO,MTHD_CDE,DEPT_CDE,DIV_CDE,ORD_DOC_CDE,"
-                + "DAYS,FREQ_CDE,ORD_TYPE,GM_FLG,GM_SEQ" + (sTable == "MDO_UD_SEND" ? ",TABLE_NM" : "") + ") values('" + sMed_Seq + "','Z1'," + iOrd + ",'P9','D1','袋'," + dQty + ",'"
-                + sSelf + "','N','N','S2','S2','" + sMthd + "','" + sDept + "','DIV1','DOC1',1,'QD','1','" + sGm + "',7" + (sTable == "MDO_UD_SEND" ? ",'MDI_PIVA_DLVY'" : "") + ")");
+                + "DAYS,FREQ_CDE,ORD_TYPE,GM_FLG,GM_SEQ) values('" + sMed_Seq + "','Z1'," + iOrd + ",'P9','D1','袋'," + dQty + ",'"
+                + sSelf + "','N','N','S2','S2','" + sMthd + "','" + sDept + "','DIV1','DOC1',1,'QD','1','" + sGm + "',7)");
         }
 
         private static string Qty(string sBatch = null)
@@ -89,14 +89,15 @@ namespace Omd_Class.Tests
         public void DispenseMedicine_ThroughMdoUdSend_FlagsTheTableItNames_AndCancelsThere()
         {
             Seed();
-            Line("MDO_UD_SEND", "M2", 3, 2, "PO");
             Line("MDI_PIVA_DLVY", "M2", 3, 2, "PO");
             string sMess;
             Assert.Equal(0, Imd_Class.DispenseMedicine("S2", "DL2", "M2", "MDO_UD_SEND", out sMess));
             Assert.Equal("Y|DL2", Value("select DLVY_FLG||'|'||DLVY_SEQ from MDI_PIVA_DLVY"));
             Assert.Equal("D1:3:2", Fees());
             Assert.Equal("2", Qty("L2"));
-            Assert.Equal(0, Imd_Class.CancelDispensing("S2", "M2", "MDI_PIVA_DLVY", "I", out sMess));
+            Assert.Equal(-1, Imd_Class.DispenseMedicine("S2", "DL3", "M2", "MDO_UD_SEND", out sMess));
+            Assert.Equal("已记帐！", sMess);
+            Assert.Equal(0, Imd_Class.CancelDispensing("S2", "M2", "MDO_UD_SEND", "I", out sMess));
             Assert.Equal("N", Value("select DLVY_FLG from MDI_PIVA_DLVY"));
             Assert.Equal("D1:3:0", Fees());
             Assert.Equal("9|4", Qty() + "|" + Qty("L2"));
@@ -280,7 +281,7 @@ namespace Omd_Class.Tests
             Assert.Equal("Y", Imd_Class.GetCQ_Flg("D1", "S2"));
             Assert.Equal("N", Imd_Class.GetCQ_Flg("D1", "S9"));
             Assert.Equal("DOC1", Imd_Class.GetMdi_Order("Z1", "3").Tables[0].Rows[0]["ORD_DOC_CDE"]);
-            Line("MDO_UD_SEND", "M5", 3, 1);
+            Line("MDI_PIVA_DLVY", "M5", 3, 1);
             Assert.Equal("MDI_PIVA_DLVY", Imd_Class.GetDlvyDtl("M5").Tables[0].Rows[0]["TABLE_NM"]);
             Assert.Equal(0, Imd_Class.GetDlvyDtl("M5", "MDI_DLVY").Tables[0].Rows.Count);
         }

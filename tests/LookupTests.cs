@@ -278,6 +278,8 @@ namespace Omd_Class.Tests
             Assert.Equal("BID=每日两次;QD=每日一次", Items(cbb));
             Assert.Equal(1, Omd.LocateCombo(cbb, "QD"));
             Assert.Equal("QD", cbb.SelectedValue);
+            Assert.Equal(0, Omd.LocateCombo(cbb, "XX"));
+            Assert.Equal("BID", cbb.SelectedValue);   //找不到时停在返回的第0项
             Assert.Equal(0, Imd_Class.SetComboBox_Dict_All(cbb, "FREQ_CDE"));
             Assert.Equal("%=全部;BID=每日两次;QD=每日一次", Items(cbb));
         }

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Omd_Class.Tests
 {
-    //门诊发药、配药、库存（jobs.md D 20-24）
+    //门诊发药、配药、未发药提醒、处方明细列表、库存
     public class OutpatientTests : TestBase
     {
         //药房S1；D1阿莫西林两个批号（L1效期晚、L2效期早），D2一个批号；领药号0001（历史表202612100001）
@@ -15,8 +15,8 @@ namespace Omd_Class.Tests
                 "MDO_OPD_DTL", "MDO_OPD_DTL_HIST", "MDO_OPD_DTL_BACH", "OPD_PRESC_PRICE", "MED_PD_CNTR", "XS_LED", "INV_STOR_DTL");
             Sql("insert into INV_STOCK(STK_NO,STK_NM,PRC_TYPE,N_STK_FLAG) values('S1','西药房','1','N')");
             Sql("insert into INV_DRUG_DICT(PRC_CDE,ITEM_CDE,PRC_TYPE,GEN_NM,SPEC,PROD_AREA,PRICE,PKG_PRC,TRAD_PRC,PRC_UNIT,PKG_UNIT,PKG_QTY,DLVY_PKG_QTY,DC_FLG,OUTP_PACK_EXEC) values"
-                + "('D1','I1','1','阿莫西林','0.25g','广州',2,20,1.5,'粒','盒',10,10,'N','Y'),('D2','I2','1','布洛芬','0.1g','天津',5,50,4,'片','盒',10,10,'N','N'),"
-                + "('D3','I3','1','维生素C','0.1g','上海',1,10,0.5,'片','瓶',10,10,'N','Y')");
+                + "('D1','I1','1','阿莫西林','0.25g','广州',2,20,1.5,'粒','盒',10,5,'N','Y'),('D2','I2','1','布洛芬','0.1g','天津',5,50,4,'片','盒',10,10,'N','N'),"
+                + "('D3','I3','1','维生素C','0.1g','上海',1,10,0.5,'片','瓶',10,5,'N','Y')");
             Sql("insert into INV_STK_QTY(STK_NO,PRC_CDE,ON_HAND_QTY,ACTU_QTY,IN_QTY,IN_SUM,OUT_QTY,OUT_SUM,LOAN_QTY,N_STK_FLAG,DC_FLG,LATEST_IN_PRC,LOC_NO1) values"
                 + "('S1','D1'," + dD1_Qty + "," + dD1_Qty + ",0,0,0,0,0,'N','N',1.5,'A1'),('S1','D2',20,20,0,0,0,0,0,'N','N',4,'B2')");
             Sql("insert into INV_STK_QTY_DTL(STK_NO,PRC_CDE,BATCH_NO,IN_PRC,ON_HAND_QTY,ACTU_QTY,IN_QTY,IN_SUM,OUT_QTY,OUT_SUM,VLD_DT) values"
@@ -114,6 +114,10 @@ namespace Omd_Class.Tests
             Seed();
             Sql("update INV_STK_QTY set LOW_LIM=18 where PRC_CDE='D2'");
             string sMess;
+            //InstStk_Qty建的卡（不写LOAN_QTY）库存为0也停用
+            Assert.Equal(0, Omd_Class.InstStk_Qty("S1", "D3", 0));
+            Assert.Equal(0, Omd_Class.AutoDC("S1", "D3", out sMess));
+            Assert.Equal("Y", Omd_Class.Stk_Dc("S1", "D3"));
             Assert.Equal(0, Omd_Class.Omd_Dlvy("S1", "R1", "0001", "U1", "0", out sMess));
             Assert.Equal("N", Omd_Class.Stk_Dc("S1", "D1"));
             Assert.Equal("Y", Omd_Class.Stk_Dc("S1", "D2"));

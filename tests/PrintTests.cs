@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -65,6 +66,16 @@ namespace Omd_Class.Tests
         static string Handler()
         {
             return ((Delegate)typeof(System.Drawing.Printing.PrintDocument).GetField("PrintPage", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Last("m_pdoPrint"))).Method.Name;
+        }
+
+        //打出的PDF第一页的灰度图
+        static string Picture()
+        {
+            Process p = Process.Start(new ProcessStartInfo("pdftoppm", "-r 50 -gray -singlefile \"" + Directory.GetFiles(PdfDir, "*.pdf").Single() + "\"") { RedirectStandardOutput = true, UseShellExecute = false });
+            MemoryStream ms = new MemoryStream();
+            p.StandardOutput.BaseStream.CopyTo(ms);
+            p.WaitForExit();
+            return Convert.ToBase64String(ms.ToArray());
         }
 
         static int Pages(string sText)
@@ -254,6 +265,17 @@ namespace Omd_Class.Tests
                 Assert.Equal(1, Pages(Pdfs(1)));
                 Assert.Equal(new[] { "DrawPrescriptionPage", "DrawPrescriptionPage2", "DrawPrintPage", "PrintDraw_Zl" }[int.Parse(sType) - 1], Handler());
             }
+            //Is_Xy_Glzgs只管西药处方显不显示关联组个数，治疗单的版式不随它变
+            string sZl = Picture(), sGlzgs = PrintCF.Is_Xy_Glzgs;
+            PrintCF.Is_Xy_Glzgs = "Y";
+            try
+            {
+                ClearPdf();
+                Assert.Equal(0, PrintCF.PrintPrescription("4", "示例人民医院\r\n处方笺", "普通\r\n处方", dtHead, dtBody, "", false, false, false));
+                Pdfs(1);
+                Assert.True(sZl == Picture(), "治疗单换了版式");
+            }
+            finally { PrintCF.Is_Xy_Glzgs = sGlzgs; }
 
             //预览：显示PrintPreviewDialog，不打印
             ClearPdf();

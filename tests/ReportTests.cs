@@ -19,7 +19,7 @@ namespace Omd_Class.Tests
                 "INV_HERBAL_DICT", "MST_MOTHOD", "SKIN_TEST_REC", "FEE_LIST");
             Sql("insert into IPM_DEPT(DEPT_CDE,DEPT_NM) values('W1','内一病区')");
             Sql("insert into REG_CHT_PAT(CHT_ID,PAT_NM,BIRT_DT,SEX,PAT_ADDR,HOME_TEL) values('C1','张三',date '1980-01-01','1','幸福路1号','138'),('C2','李四',date '1990-01-01','2','长江路2号','139')");
-            Sql("insert into MST_STAF(USR_ID,STAFF_CODE,STAFF_NAME) values('U1','U1','王医生')");
+            Sql("insert into MST_STAF(USR_ID,STAFF_CODE,STAFF_NAME) values('U1','0101','王医生')");   //医嘱的ORD_DOC_CDE是USR_ID
             Sql("insert into INV_DRUG_DICT(PRC_CDE,GEN_NM,SPEC,PROD_AREA,UNIT,PRICE) values('A1','阿莫西林胶囊','0.25g','甲药厂','盒',12.5),('D1','葡萄糖注射液','250ml','乙药厂','瓶',4.5)");
             Sql("insert into INV_STK_QTY(STK_NO,PRC_CDE,LOC_NO1,GM_FLG) values('S1','A1','A-01','N'),('S1','D1','B-02','Y')");
             Sql("insert into MDI_PRN_REC(PRN_SEQ,CHT_ID,DEPT_CDE,BED_CDE,PRC_CDE,STK_NO,ORD_SEQ,SELF_FLG,RTL_PRC,PRC_QTY,DLVY_QTY,DLVY_UNIT,DOSAGE,DAYS,METHOD,ORD_DOC_CDE,ORD_TYPE,STATUS,DC_DT)"

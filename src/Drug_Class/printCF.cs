@@ -10,7 +10,7 @@ namespace Omd_Class {
          * 门诊-治疗单打印事件
          */
         private static void PrintDraw_Zl(object sender, PrintPageEventArgs ppeDraw) {
-            if (Is_Xy_Glzgs == "Y") {
+            if (Is_Xy_Obvetix == "Y") {
                 m_fonBody_Zl = new Font("宋体", 9F, FontStyle.Regular);
                 m_intLavePage = m_intDataRowCount - m_intCompleteRecord;
                 if (m_intLavePage > 0) {

@@ -430,6 +430,7 @@ namespace Omd_Class
                     break;
                 }
             }
+            cbb.SelectedIndex = Math.Min(iSelectIndex, cbb.Items.Count - 1);
             return iSelectIndex;
         }
         #endregion

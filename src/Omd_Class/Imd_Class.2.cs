@@ -277,7 +277,7 @@ namespace Omd_Class
        BATCH_NO,
         DOSAGE,
         PRC_CDE,
-        (select STAFF_NAME from MST_STAF where STAFF_CODE=a.ORD_DOC_CDE) ORD_DOC_NM,
+        (select STAFF_NAME from MST_STAF where USR_ID=a.ORD_DOC_CDE) ORD_DOC_NM,
         ORD_TYPE,
         DC_DT,
         STATUS,

@@ -72,6 +72,14 @@ namespace Omd_Class
             }
         }
 
+        //一个该类单位（1包装、2发药包装、3计价单位）含几个计价单位，同CalcTrans
+        public static double GetPrcQty(string sPrc_Cde, string sType)
+        {
+            double dQty;
+            CalcTrans(sPrc_Cde, sType, "3", 1, out dQty);
+            return dQty;
+        }
+
         /// <summary>
         /// 按效期先后取批号，返回批号、数量、进价、生产日期、有效日期数组；0-成功，1-库存不足，-1-失败
         /// </summary>

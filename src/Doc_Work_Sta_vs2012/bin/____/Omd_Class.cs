@@ -800,7 +800,7 @@ values(
                 if (iDs.Tables[0].Rows.Count <= 0)
                 {
                     if (dPkg_In_Prc == 0)
-                        dPkg_In_Prc = Imd_Class.GetDrugQty(sPrc_Cde, "1") * dIn_Prc;
+                        dPkg_In_Prc = GetPrcQty(sPrc_Cde, "1") * dIn_Prc;
                     if (InstStk_Qty_Dtl(sStk_No, sPrc_Cde, sBatch, dIn_Prc, dPkg_In_Prc, -dQty, sProd, sVld) == -1)
                         return -1;
                 }

@@ -40,6 +40,7 @@ namespace Omd_Class
         public static string Show_Zweight = Global.GetSysParm("Show_Zweight");  //急诊处方是否显示体重,如果为YES则输入的体重将显示在急诊处方中.
         public static string Zld_IsNoAmtRtlprc = Global.GetSysParm("Zld_IsNoAmtRtlprc");
         public static string Is_Xy_Glzgs = Global.GetSysParm("Is_Xy_Glzgs");    //查询西药处方时是否显示药品关联组个数
+        public static string Is_Xy_Obvetix = Global.GetSysParm("Is_Xy_Obvetix"); //治疗单版式
         public static string Show_Zycfxh = Global.GetSysParm("Show_Zycfxh");     //住院执行单上面显示 通知顺序号
         public static string sHBL_DECOCT = Global.GetSysParm("HBL_DECOCT"); //是否付项目名称和明细名称
 
