@@ -179,14 +179,14 @@ namespace Omd_Class.Tests
             Sql("insert into OPD_PRESC(REG_SEQ,PS_SEQ,ORD_SEQ,CHT_ID,DAYS,HBL_DECOCT_NUM,ORD_MTHD_CDE,DIG_NM,CLN_DT,ORD_DOC_CDE,ORD_DIV_CDE) values('G1',1,1,'C1',7,7,'JF','气虚',sysdate,'U1','NK')");
             Sql("insert into MST_MOTHOD(MTHD_CDE,MTHD_NM) values('JF','水煎服')");
             Sql("insert into INV_HERBAL_DICT(PRC_CDE,UNIT_WEIGHT) values('H1',1)");
-            Sql("insert into OPD_PRESC_5(REG_SEQ,PS_SEQ,ORD_SEQ,ITEM_NM,ITEM_CDE,QUANTITY,DOSG_UNT,ORD_TOT_PRC,TOXIC_DOC) values('G1',1,1,'黄芪','H1',10,'g',0.3,'U1')");
+            Sql("insert into OPD_PRESC_5(REG_SEQ,PS_SEQ,ORD_SEQ,ITEM_NM,ITEM_CDE,QUANTITY,DOSG_UNT,ORD_TOT_PRC,TOXIC_DOC) values('G1',1,1,'黄芪','H1',0.5,'g',0.3,'U1')");
             PrintCF.Ps_Qty = "2";
             PrintCF.HerbalPrintFlag = "Y";
             string sPdf = Run(false, () => Omd_Class.PrnCf_Green_Zy("S1", "G1", "1", "%"), 2);
             Assert.Contains("Report: MED_OPD_PD_ZY", sPdf);
             Assert.Contains("IsGreen = 绿色通道处方", sPdf);
-            Assert.Contains("黄芪 王医生 | 10g", sPdf);
-            Assert.Contains("| 3 |", sPdf);
+            Assert.Contains("黄芪 王医生 | 0.5g", sPdf);   //Oracle把0.5写成.5，SQL自己补0
+            Assert.Contains("| 0.15 |", sPdf);
             Assert.Contains("张三", sPdf);
             CloseMessages(() => Assert.Equal(-1, Omd_Class.PrnCf_Green_Zy("S1", "G1", "9", "%")));   //无此处方号
             PrintCF.HerbalPrintFlag = "N";

@@ -17,6 +17,8 @@ namespace Oracle.DataAccess.Client
         static readonly Regex OrderBy = new Regex(@"\bORDER\s+BY\b", RegexOptions.IgnoreCase);
         static readonly Regex Direction = new Regex(@"^(\s*)(.*?)(\s+(?:ASC|DESC))?\s*$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
         static readonly Regex Usage = new Regex(@"\bUSAGE\b", RegexOptions.IgnoreCase);
+        // The X after || in decode(sign(X-1),-1,'0','')||X, as the masked text shows it ('0' is ' ').
+        static readonly Regex LeadingZero = new Regex(@"(?<=\bdecode\s*\(\s*sign\s*\(\s*([\w.]+)\s*-\s*1\s*\)\s*,\s*-1\s*,\s*' '\s*,\s*''\s*\)\s*\|\|\s*)\1(?![\w.])", RegexOptions.IgnoreCase);
 
         // Rewrites sql for MariaDB. The i-th ":name" placeholder becomes "@p<i>";
         // names receives the placeholder names (without the colon) in order of occurrence.
@@ -26,6 +28,8 @@ namespace Oracle.DataAccess.Client
             sql = ToCharOneArg(sql);
             sql = NullsLast(sql);
             sql = Replace(sql, Usage, m => "\"" + m.Value + "\"");
+            // Oracle writes a number between -1 and 1 without its 0 (.5), MariaDB with it (0.5): decode(...)||X adds the 0 itself.
+            sql = Replace(sql, LeadingZero, m => "CASE WHEN ABS(" + m.Value + ")<1 THEN REPLACE(" + m.Value + ",'0.','.') ELSE " + m.Value + " END");
             return sql;
         }
 
