@@ -12,4 +12,6 @@ sed -i "s#^\(Out\|AnonDirName\) .*#\1 $OMD_PDF_DIR#; s#^\#\?AnonDirName .*#AnonD
 grep -q "^Out $OMD_PDF_DIR" /etc/cups/cups-pdf.conf || echo "Out $OMD_PDF_DIR" >> /etc/cups/cups-pdf.conf
 pgrep -x cupsd >/dev/null || { cupsd 9>&-; sleep 2; }
 lpstat -p "$queue" >/dev/null 2>&1 || lpadmin -p "$queue" -v cups-pdf:/ -m lsb/usr/cups-pdf/CUPS-PDF_opt.ppd -E
+locale -a | grep -qx zh_CN.utf8 || localedef -i zh_CN -f UTF-8 zh_CN.UTF-8
+export LANG=zh_CN.UTF-8   # the hospital's culture: Mono takes it from LANG, its text encoding from the C library's locale
 xvfb-run -a -s "-screen 0 1280x1024x24" dotnet test tests/Omd_Class.Tests.csproj "$@"
