@@ -1,5 +1,4 @@
-// Report MED_OPD_PD_ZY, the project's own Crystal report class (the .rpt layout is not in the repository;
-// the stand-in ReportClass prints and shows it as a plain listing).
+//报表MED_OPD_PD_ZY：本项目自己的Crystal报表类（.rpt版式不在库里，替身ReportClass把它当清单打印、显示）
 namespace Inv_Rep.MED_OPD_PD_ZY
 {
     public class MED_OPD_PD_ZY : CrystalDecisions.CrystalReports.Engine.ReportClass

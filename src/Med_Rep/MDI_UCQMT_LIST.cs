@@ -1,5 +1,4 @@
-// Report MDI_UCQMT_LIST, the project's own Crystal report class (the .rpt layout is not in the repository;
-// the stand-in ReportClass prints and shows it as a plain listing).
+//报表MDI_UCQMT_LIST：本项目自己的Crystal报表类（.rpt版式不在库里，替身ReportClass把它当清单打印、显示）
 namespace Med_Rep.MDI_UCQMT_LIST
 {
     public class MDI_UCQMT_LIST : CrystalDecisions.CrystalReports.Engine.ReportClass

@@ -1,5 +1,4 @@
-// Report ZMED_OPD_PD, the project's own Crystal report class (the .rpt layout is not in the repository;
-// the stand-in ReportClass prints and shows it as a plain listing).
+//报表ZMED_OPD_PD：本项目自己的Crystal报表类（.rpt版式不在库里，替身ReportClass把它当清单打印、显示）
 namespace Med_Rep.ZMED_OPD_PD
 {
     public class ZMED_OPD_PD : CrystalDecisions.CrystalReports.Engine.ReportClass

@@ -3,7 +3,7 @@ using System.Windows.Forms;
 namespace Med_Rep
 {
     /// <summary>
-    /// 报表预览：the caller sets repView.ReportSource and calls ShowDialog().
+    /// 报表预览：调用者设好repView.ReportSource后ShowDialog()
     /// </summary>
     public partial class frmMed_Rep : Form
     {
