@@ -1,6 +1,8 @@
 using System;
 using System.Data;
+using System.IO;
 using System.Linq;
+using System.Threading;
 using Xunit;
 
 namespace Omd_Class.Tests
@@ -69,6 +71,54 @@ namespace Omd_Class.Tests
             string sNo = inv_share.GetTxnNo("ST", "INV_STOR_MSTR", "STOR_NO");
             Assert.Matches("^ST" + Today + "[0-9]{4}$", sNo);
             Assert.Equal("ST" + Today + (int.Parse(sNo.Substring(10)) + 1).ToString("0000"), inv_share.GetTxnNo("ST", "INV_STOR_MSTR", "STOR_NO"));
+        }
+
+        //另一台工作站：另一个应用程序域，有它自己的Global.conn
+        public class Workstation : MarshalByRefObject
+        {
+            public long[] TakeIds(int iCount)
+            {
+                return Enumerable.Range(0, iCount).Select(i => Share.Global.GetMaxId("INV_TXN_DTL", "TXN_ID")).ToArray();
+            }
+
+            public string Connect()
+            {
+                try { return Share.Global.conn.State.ToString(); }
+                catch (Exception ex) { return ex.GetType().Name; }
+            }
+
+            public static Workstation Start()
+            {
+                AppDomain domain = AppDomain.CreateDomain("ws" + Guid.NewGuid(), null, AppDomain.CurrentDomain.SetupInformation);
+                return (Workstation)domain.CreateInstanceAndUnwrap(typeof(Workstation).Assembly.FullName, typeof(Workstation).FullName);
+            }
+        }
+
+        [Fact]
+        public void GetMaxId_TwoWorkstationsAtOnce_NeverGetTheSameId()
+        {
+            Share.Global.GetMaxId("INV_TXN_DTL", "TXN_ID");
+            Workstation ws1 = Workstation.Start(), ws2 = Workstation.Start();
+            long[] a2 = null;
+            Thread t = new Thread(() => a2 = ws2.TakeIds(200));
+            t.Start();
+            long[] a1 = ws1.TakeIds(200);
+            t.Join();
+            Assert.Equal(400, a1.Concat(a2).Distinct().Count());
+        }
+
+        [Fact]
+        public void Conn_DatabaseUnreachableAtFirst_ConnectsOnceItIsBack()
+        {
+            string sIni = Omd_Class.iniFilePath.Replace('\\', Path.DirectorySeparatorChar), sOld = File.ReadAllText(sIni);
+            Workstation ws = Workstation.Start();
+            try
+            {
+                File.WriteAllText(sIni, sOld.Replace("DataSource=127.0.0.1:3306", "DataSource=127.0.0.1:1"));
+                Assert.NotEqual("Open", ws.Connect());
+            }
+            finally { File.WriteAllText(sIni, sOld); }
+            Assert.Equal("Open", ws.Connect());
         }
 
         [Fact]

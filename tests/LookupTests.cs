@@ -24,14 +24,16 @@ namespace Omd_Class.Tests
             Sql("insert into INV_MED_CLASS(MED_CLAS_CDE,MED_CLAS_NM,PRC_TYPE,CLAS_SEQ) values('A','抗感染药','1',1)");
         }
 
-        //在查找窗口出现时选第iRow行确定；返回所选行在窗口中显示的各列（未出现查找窗口时为null）
-        private static string Pick(Action act, int iRow)
+        //在查找窗口出现时选第iRow行确定（bSort时先点最后一列按降序排）；返回所选行在窗口中显示的各列（未出现查找窗口时为null）
+        private static string Pick(Action act, int iRow, bool bSort = false)
         {
             string sShown = null;
             WhileModal(act, f =>
             {
                 Share.frmFind g = f as Share.frmFind;
                 if (g == null || sShown != null) return g != null;
+                if (bSort)
+                    g.dataGV.Sort(g.dataGV.Columns[g.dataGV.Columns.Count - 1], System.ComponentModel.ListSortDirection.Descending);
                 sShown = string.Join("|", g.dataGV.Rows[iRow].Cells.Cast<DataGridViewCell>().Select(c => c.FormattedValue));
                 g.dataGV.CurrentCell = g.dataGV.Rows[iRow].Cells[0];
                 g.DialogResult = DialogResult.OK;
@@ -50,6 +52,8 @@ namespace Omd_Class.Tests
             Assert.Equal("AD4,B,,", v.m_value[3]);
 
             Assert.NotNull(Pick(() => v = Omd.FindDrug("S1", "AMX", "1"), 1));
+            Assert.Equal("D2", v.Row["PRC_CDE"]);
+            Assert.EndsWith("|D2", Pick(() => v = Omd.FindDrug("S1", "AMX", "1"), 0, true));
             Assert.Equal("D2", v.Row["PRC_CDE"]);
 
             v = Omd.FindDrug("S1", "AMXW", "1");

@@ -27,7 +27,8 @@ namespace Share
                     _conn = new OracleConnection("Data Source=" + ReadIniData("Database", "DataSource", "", sIni)
                         + ";User Id=" + ReadIniData("Database", "UserId", "", sIni)
                         + ";Password=" + ReadIniData("Database", "Password", "", sIni));
-                    _conn.Open();
+                    try { _conn.Open(); }
+                    catch { _conn = null; throw; } //连不上时不留下未打开的连接，下次重连
                 }
                 return _conn;
             }
@@ -53,13 +54,19 @@ namespace Share
         }
 
         //取下一个号：每个表、列一个计数器（SYS_MAXID），第一次从该列现有的最大值加1开始
+        //加1和读出在一个事务里：加1锁住该行直到提交，别的工作站不会读到同一个号
         public static long GetMaxId(string sTable, string sColumn)
         {
             string sWhere = " where TABLE_NM='" + sTable.ToUpper() + "' and COL_NM='" + sColumn.ToUpper() + "'";
-            if (dbAccess.ExecuteNonQuery(CommandType.Text, "update SYS_MAXID set MAX_ID=MAX_ID+1" + sWhere) < 1)
-                dbAccess.ExecuteNonQuery(CommandType.Text, "insert into SYS_MAXID(TABLE_NM,COL_NM,MAX_ID) select '" + sTable.ToUpper() + "','"
-                    + sColumn.ToUpper() + "',nvl(max(" + sColumn + "),0)+1 from " + sTable);
-            return Convert.ToInt64(dbAccess.ExecuteScalar(CommandType.Text, "select MAX_ID from SYS_MAXID" + sWhere, null));
+            using (OracleTransaction trans = conn.BeginTransaction())
+            {
+                if (dbAccess.ExecuteNonQuery(CommandType.Text, "update SYS_MAXID set MAX_ID=MAX_ID+1" + sWhere) < 1)
+                    dbAccess.ExecuteNonQuery(CommandType.Text, "insert into SYS_MAXID(TABLE_NM,COL_NM,MAX_ID) select '" + sTable.ToUpper() + "','"
+                        + sColumn.ToUpper() + "',nvl(max(" + sColumn + "),0)+1 from " + sTable);
+                long lId = Convert.ToInt64(dbAccess.ExecuteScalar(CommandType.Text, "select MAX_ID from SYS_MAXID" + sWhere, null));
+                trans.Commit();
+                return lId;
+            }
         }
 
         public static string GetSys_Dict_Id(string sDict_Cde)

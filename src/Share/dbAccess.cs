@@ -21,7 +21,8 @@ namespace Share
         public static DataSet ExecuteDataset(CommandType cmdType, string sSql, string sTableName)
         {
             DataSet ds = new DataSet();
-            using (OracleDataAdapter da = new OracleDataAdapter(NewCommand(cmdType, sSql, null)))
+            using (OracleCommand cmd = NewCommand(cmdType, sSql, null))
+            using (OracleDataAdapter da = new OracleDataAdapter(cmd))
                 da.Fill(ds, sTableName);
             return ds;
         }

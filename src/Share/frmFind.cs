@@ -104,7 +104,7 @@ namespace Share
                     code.RowCount = 0;
                     return false;
                 }
-                iRow = dataGV.CurrentRow.Index;
+                iRow = dt.Rows.IndexOf(((DataRowView)dataGV.CurrentRow.DataBoundItem).Row); //按列排序后表格的行序不是表的行序
             }
             code.Row = dt.Rows[iRow];
             code.m_value = code.Row.ItemArray;

@@ -34,6 +34,7 @@ namespace Oracle.DataAccess.Client
                 AllowUserVariables = true,     // for the @__o OUT variables of procedure calls
                 GuidFormat = MySqlGuidFormat.None, // CHAR(36) columns stay strings, as in Oracle
                 NoBackslashEscapes = true,         // the server runs with NO_BACKSLASH_ESCAPES
+                IgnoreCommandTransaction = true,   // as in ODP.NET, every command on the connection runs in its open transaction
             };
             Inner = new MySqlConnection(my.ConnectionString);
         }
@@ -43,6 +44,16 @@ namespace Oracle.DataAccess.Client
         public void Open() { Inner.Open(); }
         public void Close() { Inner.Close(); }
         public void Dispose() { Inner.Dispose(); }
+        public OracleTransaction BeginTransaction() { return new OracleTransaction(Inner.BeginTransaction()); }
+    }
+
+    public class OracleTransaction : IDisposable
+    {
+        readonly MySqlTransaction inner;
+        internal OracleTransaction(MySqlTransaction inner) { this.inner = inner; }
+        public void Commit() { inner.Commit(); }
+        public void Rollback() { inner.Rollback(); }
+        public void Dispose() { inner.Dispose(); } // rolls back what was not committed
     }
 
     public class OracleParameter
@@ -220,7 +231,7 @@ namespace Oracle.DataAccess.Client
         }
     }
 
-    public class OracleCommandBuilder
+    public class OracleCommandBuilder : IDisposable
     {
         readonly MySqlCommandBuilder inner;
 
@@ -229,5 +240,7 @@ namespace Oracle.DataAccess.Client
         {
             inner = new MySqlCommandBuilder(adapter.Inner);
         }
+
+        public void Dispose() { inner.Dispose(); }
     }
 }

@@ -201,13 +201,17 @@ namespace Omd_Class
                 throw new ObjectDisposedException(pDataTable.GetType().FullName);
             }
 
-            OracleCommand cmd = new OracleCommand(pSql, pConn);
-            if (pTimeOut > 0) cmd.CommandTimeout = pTimeOut;
+            using (OracleCommand cmd = new OracleCommand(pSql, pConn))
+            {
+                if (pTimeOut > 0) cmd.CommandTimeout = pTimeOut;
 
-            OracleDataAdapter da = new OracleDataAdapter(cmd);
-            OracleCommandBuilder bld = new OracleCommandBuilder(da);
-            pDataTable.CaseSensitive = pCase;
-            return da.Update(pDataTable);
+                using (OracleDataAdapter da = new OracleDataAdapter(cmd))
+                using (OracleCommandBuilder bld = new OracleCommandBuilder(da))
+                {
+                    pDataTable.CaseSensitive = pCase;
+                    return da.Update(pDataTable);
+                }
+            }
         }
     }
 }
