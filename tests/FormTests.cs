@@ -48,6 +48,16 @@ namespace Omd_Class.Tests
             Replace frm = Show(new Replace { OldPrc_Cde = "D1", sPiva_Flg = "N" }, "阿莫", false);
             Assert.Equal(0, frm.success);
             Assert.Equal("D1,D1", Value(sAll + "MDI_DLVY"));
+            //选了药品后又改了名称、未重新查找：不按原先选的替换
+            frm = Show(new Replace { OldPrc_Cde = "D1", sPiva_Flg = "N" }, "amxp", true, "阿司匹林");
+            Assert.Equal(0, frm.success);
+            Assert.Equal("D1,D1", Value(sAll + "MDI_ORDER"));
+            //最后一个表更新失败：前两个表也不改
+            Sql("create trigger MDI_DLVY_FAIL before update on MDI_DLVY for each row begin signal sqlstate '45000'; end");
+            try { frm = Show(new Replace { OldPrc_Cde = "D1", sPiva_Flg = "N" }, "amxp", true); }
+            finally { Sql("drop trigger MDI_DLVY_FAIL"); }
+            Assert.Equal("D1,D1", Value(sAll + "MDI_ORDER"));
+            Assert.Equal("D1,D1", Value("select group_concat(PRC_CDE order by PS_SEQ) from OPD_PRESC_PRICE"));
 
             frm = Show(new Replace { OldPrc_Cde = "D1", sPiva_Flg = "N" }, "amxp", true);
             Assert.Equal(1, frm.success);
@@ -60,8 +70,8 @@ namespace Omd_Class.Tests
             Assert.Equal("D1", Value("select PRC_CDE from OPD_PRESC_PRICE where PS_SEQ=2"));
         }
 
-        //宿主显示替换窗口：输入药品（bEnter时回车查找），按确定并在确认框中选"是"，未关闭时按离开
-        private static Replace Show(Replace frm, string sInput, bool bEnter)
+        //宿主显示替换窗口：输入药品（bEnter时回车查找，sEdit为查找后又改成的名称），按确定并在确认框中选"是"，未关闭时按离开
+        private static Replace Show(Replace frm, string sInput, bool bEnter, string sEdit = null)
         {
             bool bDone = false;
             WhileModal(() => frm.ShowDialog(), f =>
@@ -73,6 +83,8 @@ namespace Omd_Class.Tests
                     tb.Text = sInput;
                     if (bEnter)
                         typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(tb, new object[] { new KeyEventArgs(Keys.Return) });
+                    if (sEdit != null)
+                        tb.Text = sEdit;
                     f.BeginInvoke((Action)delegate
                     {
                         ((Button)f.Controls.Find("btnSure", true).Single()).PerformClick();

@@ -220,9 +220,12 @@ namespace Omd_Class.Tests
             Returned(2);
             string sMess;
             Assert.Equal(0, Imd_Class.Med_Return("S2", "RT1", "RS1", out sMess));
+            //退药的第一条出入库记录数量为0：记帐和消耗照样冲回
+            Sql("insert into INV_TXN_DTL(TXN_ID,STK_NO,TXN_TYPE,TXN_NO,TXN_SEQ,PRC_CDE,BATCH_NO,TXN_QTY,OLD_PRC,IN_PRC) values(0,'S2','04','RT1','RS1','D1','L1',0,2,1.5)");
             Assert.Equal(0, Imd_Class.Cnl_Med_Return("S2", "RT1", out sMess));
             Assert.Equal("3|0", Qty() + "|" + Qty("L2"));
             Assert.Equal("D1:1:6", Fees());
+            Assert.Equal("2", Value("select QTY from MED_RACNT where TXN_TYPE='13'"));
             Assert.Equal("L2:-2", Txn("13"));
             Assert.Equal("N|", Value("select RTN_FLG||'|'||RTN_SEQ from IPN_MED_RTN"));
             Assert.Equal(-1, Imd_Class.Cnl_Med_Return("S2", "RT1", out sMess));
@@ -238,11 +241,14 @@ namespace Omd_Class.Tests
             Sql("insert into MDI_DLVY_HIST(MED_SEQ,DT_SEQ,ORD_SEQ,DLVY_FLG,DLVY_DT,RTL_PRC,DIV_CDE,ORD_DOC_CDE,DLVY_SEQ) values('MH','Z1',1,'Y',sysdate-3,2,'DIV1','DOC1','DH')");
             Sql("insert into INV_TXN_DTL(TXN_ID,STK_NO,TXN_TYPE,TXN_NO,TXN_SEQ,PRC_CDE,BATCH_NO,TXN_QTY,OLD_PRC,IN_PRC) values(100,'S2','12','MH','DH','D1','L0',-4,2,1.2)");
             Sql("insert into INV_STK_QTY_DTL(STK_NO,PRC_CDE,BATCH_NO,IN_PRC,ON_HAND_QTY,ACTU_QTY,IN_QTY,IN_SUM,OUT_QTY,OUT_SUM) values('S2','D1','L0',1.2,0,0,0,0,0,0)");
+            //再早一次发药MH2：数量已在MH退够，不再动它
+            Sql("insert into MDI_DLVY_HIST(MED_SEQ,DT_SEQ,ORD_SEQ,DLVY_FLG,DLVY_DT,RTL_PRC,DIV_CDE,ORD_DOC_CDE,DLVY_SEQ) values('MH2','Z1',1,'Y',sysdate-5,2,'DIV1','DOC1','DH2')");
+            Sql("insert into INV_TXN_DTL(TXN_ID,STK_NO,TXN_TYPE,TXN_NO,TXN_SEQ,PRC_CDE,BATCH_NO,TXN_QTY,OLD_PRC,IN_PRC) values(101,'S2','12','MH2','DH2','D1','L0',-3,2,1.2)");
             string sMess;
             Assert.Equal(0, Imd_Class.Med_Return("S2", "RT1", "RS1", out sMess));
             Assert.Equal("11|4|5|2", Qty() + "|" + Qty("L2") + "|" + Qty("L1") + "|" + Qty("L0"));
             Assert.Equal("L2:4,L1:2,L0:2", Txn("04"));
-            Assert.Equal("RS1|RS1", Value("select a.RTN_SEQ||'|'||b.RTN_SEQ from MDI_DLVY a,MDI_DLVY_HIST b"));
+            Assert.Equal("RS1|MH:RS1,MH2:", Value("select a.RTN_SEQ||'|'||group_concat(b.MED_SEQ||':'||b.RTN_SEQ order by b.MED_SEQ) from MDI_DLVY a,MDI_DLVY_HIST b group by a.RTN_SEQ"));
         }
 
         [Fact]

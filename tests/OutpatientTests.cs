@@ -80,6 +80,24 @@ namespace Omd_Class.Tests
         }
 
         [Fact]
+        public void Omd_Cnl_Dlvy_OneFeeLineKeepsTheOtherLinesLots_SelfSuppliedResetsTheHistoryFlag()
+        {
+            Seed();
+            Sql("update MDO_OPD_DTL set PS_SEQ=2 where PRC_CDE='D2'");
+            string sMess;
+            Assert.Equal(0, Omd_Class.Omd_Dlvy("S1", "R1", "0001", "U1", "0", out sMess));
+            Assert.Equal(0, Omd_Class.Omd_Cnl_Dlvy("S1", "R1", "0001", "1", "U1", out sMess));
+            Assert.Equal("9|17", Qty("INV_STK_QTY", "D1") + "|" + Qty("INV_STK_QTY", "D2"));
+            Assert.Equal("M1", Value("select group_concat(BATCH_NO) from MDO_OPD_DTL_BACH"));
+            //领药号下都是自备药（不计价）：历史表的发药标志也要改回
+            Sql("update MDO_OPD_DTL set SELF_FLG='Y'");
+            Sql("update MDO_OPD_PD set DLVY_FLG='Y'");
+            Sql("update MDO_OPD_PD_HIST set DLVY_FLG='Y'");
+            Assert.Equal(0, Omd_Class.Omd_Cnl_Dlvy("S1", "R1", "0001", "", "U1", out sMess));
+            Assert.Equal("NN", Value("select a.DLVY_FLG||b.DLVY_FLG from MDO_OPD_PD a,MDO_OPD_PD_HIST b"));
+        }
+
+        [Fact]
         public void Omd_Dlvy_TooLittleStock_GivesTheMessage_AndLeavesTheStock()
         {
             Seed(5);
@@ -143,6 +161,7 @@ namespace Omd_Class.Tests
             Assert.Equal(0, Omd_Class.Prep("S1", "R1", "0001", "U2", "0", out sMess));
             Assert.Equal("YU2", Value("select PREP_FLG||PREP_STAF_CDE from MDO_OPD_PD where MED_NO='0001' and PREP_DT is not null"));
             Assert.Equal("YU2", Value("select PREP_FLG||PREP_STAF_CDE from MDO_OPD_PD_HIST where MED_NO='202612100001'"));
+            Assert.Equal(0, Omd_Class.Prep("S1", "R9", "202612109999", "U2", "1", out sMess));   //历史表里没有的领药号
             Assert.Equal("1:请到1号窗口取药|2:" + "0001 张三".PadRight(16) + "0002 李四", Value("select group_concat(SEQ||':'||INFO order by SEQ separator '|') from XS_LED where LOC='L1'"));
         }
 

@@ -41,10 +41,16 @@ namespace Omd_Class
                 return -1;
             }
             DataSet dsMdi_Order = GetMdi_Order(sDt_Seq, sPs_Seq);
+            if (dsMdi_Order == null)
+            {
+                sMess = " 查询医嘱失败！";
+                return -1;
+            }
             string sOrd_Doc = dsMdi_Order.Tables[0].Rows[0]["ORD_DOC_CDE"].ToString();
             string sDivCde = dsMdi_Order.Tables[0].Rows[0]["DIV_CDE"].ToString();
             dsMdi_Order.Dispose();
             DataSet dsBatch = GetTxnDtl(sRtn_Code, sRtn_Seq, "04");
+            bool bFee = false;//记帐和消耗只在第一个有数量的批号上做一次
             for (int i = 0; i < dsBatch.Tables[0].Rows.Count; i++)
             {
                 DataRow dr = dsBatch.Tables[0].Rows[i];
@@ -59,8 +65,9 @@ namespace Omd_Class
                     sMess = " 减少库存明细表库存失败！";
                     return -1;
                 }
-                if (i == 0)
+                if (!bFee)
                 {
+                    bFee = true;
                     string sWrackNo = ds.Tables[0].Rows[0]["DEPT_CDE"].ToString();
                     string sOrd_Stf = ds.Tables[0].Rows[0]["ORD_DOC_CDE"].ToString();
                     string sFreqCde = ds.Tables[0].Rows[0]["FREQ_CDE"].ToString();
@@ -375,9 +382,9 @@ namespace Omd_Class
         public static int InFeeList(string sType, string sDt_Seq, int sPs_Seq, string sDiv_Cde, string sStaf_Cde, string sBed_Cde, double dQty, out string sOutput)
         {
             sOutput = "";
+            OracleCommand oraCom = new OracleCommand();
             try
             {
-                OracleCommand oraCom = new OracleCommand();
                 oraCom.Connection = Global.conn;
                 oraCom.CommandText = "sprf.InFeeList";//存储过程的名称
                 oraCom.CommandType = CommandType.StoredProcedure;//类型是存储过程
@@ -432,14 +439,18 @@ namespace Omd_Class
                 sOutput += ex.Message;
                 return -1;
             }
+            finally
+            {
+                oraCom.Dispose();
+            }
         }
 
         public static int SaveFeeByMed(string Flg, string iSource, string iReg_Seq, string iPs_Seq, string iItem_Cde, double iQty, string iDiv_Cde, string iStaf_Cde, out string OutPut)
         {
             OutPut = "";
+            OracleCommand oraCom = new OracleCommand();
             try
             {
-                OracleCommand oraCom = new OracleCommand();
                 oraCom.Connection = Global.conn;
                 oraCom.CommandText = "SaveFeeByMed";//存储过程的名称
                 oraCom.CommandType = CommandType.StoredProcedure;//类型是存储过程
@@ -499,14 +510,18 @@ namespace Omd_Class
                 OutPut = OutPut + ex.Message;
                 return -1;
             }
+            finally
+            {
+                oraCom.Dispose();
+            }
         }
 
         public static int CnlFeeList(string sType, string sDt_Seq, int sPs_Seq, string sDiv_Cde, string sStaf_Cde, string sBed_Cde, string dQty, out string sOutput)
         {
             sOutput = "";
+            OracleCommand oraCom = new OracleCommand();
             try
             {
-                OracleCommand oraCom = new OracleCommand();
                 oraCom.Connection = Global.conn;
                 oraCom.CommandText = "sprf.cnlfeelist";//存储过程的名称
                 oraCom.CommandType = CommandType.StoredProcedure;//类型是存储过程
@@ -560,6 +575,10 @@ namespace Omd_Class
             {
                 sOutput += ex.Message;
                 return -1;
+            }
+            finally
+            {
+                oraCom.Dispose();
             }
         }
         #endregion

@@ -691,6 +691,7 @@ namespace Omd_Class
                 }
                 double dTxn_Qty = dSelf_Tqty;
                 DataSet dsTxn = GetTxnDtl(sMed_Seq, sDlvy_Seq, "12");
+                bool bRacnt = false;//药房消耗只在第一个有数量的批号上冲减一次
                 for (int j = 0; j < dsTxn.Tables[0].Rows.Count; j++)
                 {
 
@@ -708,8 +709,9 @@ namespace Omd_Class
                         return -1;
                     }
 
-                    if (j == 0)
+                    if (!bRacnt)
                     {
+                        bRacnt = true;
                         if (Omd_Class.InstMedRacnt(sDt_Seq, sCht_Id, "I", sPrc_Cde, "2", sDiv_Cde, sDept, sOrd_Doc_Cde, sStk_No,
                                     sDays, dSelf_Tqty, "", sMthd_Cde, "03", Global.GetSysdate().ToString("yyyyMMdd HHmmss"), Global.GetSysdate().ToString("yyyyMMdd"),
                                         sMed_Seq, dOld_Prc, "", sPs_Seq, "", "", "") == -1)

@@ -118,6 +118,11 @@ namespace Omd_Class
         {
             sMess = "";
             DataSet dsOpd = GetOpd_Pd(sStk_No, sDt_Seq, sMed_No, sType);
+            if (dsOpd.Tables[0].Rows.Count == 0)
+            {
+                sMess = "该领药号不存在！";
+                return -1;
+            }
             if (dsOpd.Tables[0].Rows[0]["CNL_FLG"].ToString() == "Y")
             {
                 if (sType == "1")
@@ -535,6 +540,10 @@ namespace Omd_Class
                 dSelf_Tqty = -double.Parse(dr_Opd["SELF_TQTY"].ToString());
                 dTot_Prc = -double.Parse(dr_Opd["TOT_PRC"].ToString());
                 string sPs_Seq_New = dr_Opd["PS_SEQ"].ToString();
+                if (sMed_No.Length < 9)//摆药号小于9位表示处方是历史处方
+                {
+                    sMed_No_Hist = sFee_Dt_Hist + sMed_No;
+                }
                 if (sSelf_Flg == "N")//计价的药
                 {
                     //增加库存
@@ -550,10 +559,6 @@ namespace Omd_Class
                     string sMthd_Cde = dr_Opd["MTHD_CDE"].ToString();
                     string sGm_Seq = dr_Opd["GM_SEQ"].ToString();
                     double dRtl_Prc_Dtl = double.Parse(dr_Opd["RTL_PRC"].ToString());
-                    if (sMed_No.Length < 9)//摆药号小于9位表示处方是历史处方
-                    {
-                        sMed_No_Hist = sFee_Dt_Hist + sMed_No;
-                    }
                     //插入药房消耗
                     if (InstMedRacnt(sDt_Seq_Hist, sCht_Id_Hist, sOEI_Hist, sPrc_Cde, GetPrcType(sPrc_Cde), sOrd_Div_Cde, "", sOrd_Doc_Cde, sStk_No, sDays, dSelf_Tqty,
                         sFreq_Cde, sMthd_Cde, "01", Share.Global.GetSysdate().ToString("yyyyMMdd HHmmss"), Share.Global.GetSysdate().ToString("yyyyMMdd"),
@@ -614,7 +619,7 @@ namespace Omd_Class
                 sMess = "修改标志，发药人员时间失败！";
                 return -1;
             }
-            sSql = "Delete From MDO_OPD_DTL_BACH Where MED_NO = '" + SqlStr(sMed_No) + "' And STK_NO = '" + SqlStr(sStk_No) + "'";
+            sSql = "Delete From MDO_OPD_DTL_BACH Where " + (sPs_Seq != "" ? "PS_SEQ = '" + SqlStr(sPs_Seq) + "' And " : "") + "MED_NO = '" + SqlStr(sMed_No) + "' And STK_NO = '" + SqlStr(sStk_No) + "'";
             if (Share.dbAccess.ExecuteNonQuery(CommandType.Text, sSql) == -1)
             {
                 sMess = "删除发药明细批号失败！";

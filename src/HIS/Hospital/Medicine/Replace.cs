@@ -27,7 +27,7 @@ namespace Omd_Class
 
         private void btnSure_Click(object sender, EventArgs e)
         {
-            if (tbNewPrc_Nm.Text.Trim() == "" || NewPrc_Cde == "")
+            if (tbNewPrc_Nm.Text.Trim() == "" || NewPrc_Cde == "" || tbNewPrc_Nm.Text.Trim() != Omd_Class.GetPrc_Nm(NewPrc_Cde).Trim())//改了名称未重新查找
             { }
             else if (OldPrc_Cde == NewPrc_Cde)
             {
@@ -58,23 +58,28 @@ namespace Omd_Class
                     new OracleParameter("Tot_Prc", Imd_Class.GetPrc(NewPrc_Cde, "0")),
                     new OracleParameter("OldPrc_Cde1", OldPrc_Cde),
                     new OracleParameter("OldPrc_Cde2", OldPrc_Cde) };
+                OracleTransaction trans = Share.Global.conn.BeginTransaction();//三个表一起替换，有一个失败都不改
                 if (Share.dbAccess.ExecuteNonQuery(CommandType.Text, sql4, params4) == -1)
                 {
+                    trans.Rollback();
                     success = -1;
                     MessageBox.Show("替换失败！");
                 }
                 else if (Share.dbAccess.ExecuteNonQuery(CommandType.Text, sql2, params2) == -1)
                 {
+                    trans.Rollback();
                     success = -1;
                     MessageBox.Show("替换失败！");
                 }
                 else if (Share.dbAccess.ExecuteNonQuery(CommandType.Text, sql1, params1) == -1)
                 {
+                    trans.Rollback();
                     success = -1;
                     MessageBox.Show("替换失败！");
                 }
                 else
                 {
+                    trans.Commit();
                     success = 1;
                     this.Close();
                 }

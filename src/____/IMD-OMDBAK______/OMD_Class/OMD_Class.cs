@@ -726,7 +726,7 @@ namespace Omd_Class
         {
             sMess = "";
             DataSet dsPd = GetOpd_Pd(sStk_No, sDt_Seq, sMed_No, sType);
-            if (sType == "0" && dsPd.Tables[0].Rows.Count == 0)
+            if (dsPd.Tables[0].Rows.Count == 0)
                 return 0;
             if (dsPd.Tables[0].Rows[0]["CNL_FLG"].ToString() == "Y")
             {

@@ -600,6 +600,10 @@ namespace Omd_Class
                 DataSet ds3 = Share.dbAccess.ExecuteDataset(CommandType.Text, sSelSql3, sTable_Nm);
                 for (int i = 0; i < ds3.Tables[0].Rows.Count; i++)
                 {
+                    if (dPrc_Qty == 0)
+                    {
+                        break;
+                    }
                     string sDoc_Cde = ds3.Tables[0].Rows[i]["ORD_DOC_CDE"].ToString();
                     string sMed_Seq = ds3.Tables[0].Rows[i]["MED_SEQ"].ToString();
                     string sDiv_Cde = ds3.Tables[0].Rows[i]["DIV_CDE"].ToString();
