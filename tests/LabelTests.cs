@@ -181,6 +181,46 @@ namespace Omd_Class.Tests
             Assert.Equal(Band(d, 80, 0, 640), Band(d, 80, 640, 1280));
         }
 
+        //新医嘱（BATCH_NO=-1）今天启动、启动时刻早于还药时刻，标签印"还药"（画在x 112至151、y 150至229），同BACK_FLG=Y
+        [Fact]
+        public void PrintInfusionLabel_MarksANewOrderStartedTodayBeforeTheBackTime()
+        {
+            Piva("D2", 250, "IVGTT");
+            Sql("update MDI_PIVA_DLVY set BATCH_NO=-1,STRT_DT=curdate()");
+            DataTable dt = Dtl();
+            string sMess;
+            foreach (string sBack_Tm in new[] { "00:00", "10:00" })
+                Assert.True(Imd_Class.PrintInfusionLabel(dt, sBack_Tm, out sMess) == 0, sMess);
+            dt.Rows[0]["BACK_FLG"] = "Y";
+            Assert.True(Imd_Class.PrintInfusionLabel(dt, "00:00", out sMess) == 0, sMess);
+            string[] a = Labels("EZ1100P", 80, 160).Select(img => string.Concat(Enumerable.Range(150, 80).Select(y => Convert.ToBase64String(img, y * 80 + 14, 5)))).ToArray();
+            Assert.NotEqual(a[0], a[2]);
+            Assert.Equal(a[2], a[1]);
+        }
+
+        //写端口失败（打印机的替身指向/dev/full，写满即错）：报错，并关上端口
+        [Fact]
+        public void PosPrinter_WriteFails_ReportsItAndClosesThePort()
+        {
+            LabFormat("0");
+            Directory.CreateDirectory(Path.GetDirectoryName(Lpt));
+            Process.Start("ln", "-sf /dev/full " + Lpt).WaitForExit();
+            string sMess = "", sOpen = "";
+            try
+            {
+                foreach (string sModel in new[] { "EZ1100P", "IntermecPC4", "ArgoxR400" })
+                {
+                    WithIni(sModel, "true", () => Assert.Equal(-1, Omd_Class.PrnLbl_Ucam(Lbl("D1"), "7", out sMess)));
+                    Assert.StartsWith("写入指令错误！", sMess);
+                    Process p = Process.Start(new ProcessStartInfo("find", "/proc/" + Process.GetCurrentProcess().Id + "/fd -lname /dev/full") { RedirectStandardOutput = true, UseShellExecute = false });
+                    sOpen += sModel + ":" + p.StandardOutput.ReadToEnd().Split('\n').Count(l => l != "") + " ";
+                    p.WaitForExit();
+                }
+            }
+            finally { File.Delete(Lpt); }
+            Assert.Equal("EZ1100P:0 IntermecPC4:0 ArgoxR400:0 ", sOpen);
+        }
+
         //固定用EZ1100P，不看Omd.ini的型号
         [Fact]
         public void PrintLabel_PrintsAnEZ1100PLabel()

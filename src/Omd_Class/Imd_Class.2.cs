@@ -100,6 +100,7 @@ namespace Omd_Class
                         frmMed_Rep frm = new frmMed_Rep();
                         frm.repView.ReportSource = cr;
                         frm.ShowDialog();
+                        frm.Dispose();
                         cr.Close();
                         cr.Dispose();
                         ds1.Dispose();
@@ -213,6 +214,7 @@ namespace Omd_Class
                         frmMed_Rep viewer = new frmMed_Rep();
                         viewer.repView.ReportSource = report;
                         viewer.ShowDialog();
+                        viewer.Dispose();
                     }
                     else
                     {
@@ -363,6 +365,7 @@ namespace Omd_Class
                         frmMed_Rep frm = new frmMed_Rep();
                         frm.repView.ReportSource = cr;
                         frm.ShowDialog();
+                        frm.Dispose();
                         cr.Close();
                         cr.Dispose();
                         ds1.Dispose();
@@ -492,6 +495,7 @@ namespace Omd_Class
                         frmMed_Rep frm = new frmMed_Rep();
                         frm.repView.ReportSource = cr;
                         frm.ShowDialog();
+                        frm.Dispose();
                         cr.Close();
                         cr.Dispose();
                         ds1.Dispose();
@@ -553,6 +557,7 @@ namespace Omd_Class
                         frmMed_Rep frm = new frmMed_Rep();
                         frm.repView.ReportSource = cr;
                         frm.ShowDialog();
+                        frm.Dispose();
                         cr.Close();
                         cr.Dispose();
                         ds.Dispose();

@@ -38,8 +38,8 @@ namespace Omd_Class
             string run_tm = DateTime.Parse(dtDtl.Rows[0]["STRT_DT"].ToString()).ToString();
             string back_flg = "";
             if (dtDtl.Rows[0]["BACK_FLG"].ToString() == "Y" ||
-                (dtDtl.Rows[0]["BATCH_NO"].ToString() == "-1" && run_tm.Substring(0, 10) == Global.GetSysdate().ToString("yyyy-MM-dd") &&
-                run_tm.Substring(11, 5).CompareTo(sBack_Tm) < 0))
+                (dtDtl.Rows[0]["BATCH_NO"].ToString() == "-1" && DateTime.Parse(run_tm).ToString("yyyy-MM-dd") == Global.GetSysdate().ToString("yyyy-MM-dd") &&
+                DateTime.Parse(run_tm).ToString("HH:mm").CompareTo(sBack_Tm) < 0))
                 back_flg = "还药";
             string quick = "";
             if (dtDtl.Rows[0]["QICK_IF"].ToString() == "Y" && l_ssyy == "")

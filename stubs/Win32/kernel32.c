@@ -1,5 +1,6 @@
 /* Stand-in for kernel32.dll as PosPrinter (src/omd/omd_class/frmDrugInfo.cs) calls it: CreateFile,
-   WriteFile, CloseHandle, GetLastError. A port name such as LPT1 opens, for appending, the file of that
+   WriteFile, CloseHandle; a failure leaves its code in errno, which Mono hands to Marshal.GetLastWin32Error
+   (SetLastError). A port name such as LPT1 opens, for appending, the file of that
    name in the folder named by OMD_LPT_DIR (default /var/tmp/omd_lpt): the label printer's stand-in. */
 #include <errno.h>
 #include <fcntl.h>
@@ -9,8 +10,6 @@
 #include <string.h>
 #include <sys/stat.h>
 #include <unistd.h>
-
-static int last_error;
 
 /* the name comes as UTF-8 (CharSet.Auto under Mono); returns the descriptor, -1 on failure, as an IntPtr */
 intptr_t CreateFile(const char *name, int access, int share, int security, int disposition, int flags, int template_file)
@@ -23,8 +22,6 @@ intptr_t CreateFile(const char *name, int access, int share, int security, int d
     mkdir(dir, 0777);
     snprintf(path, sizeof path, "%s/%s", dir, name);
     fd = open(path, O_WRONLY | O_CREAT | O_APPEND, 0666);
-    if (fd < 0)
-        last_error = errno;
     return fd;
 }
 
@@ -33,7 +30,8 @@ int WriteFile(int file, const void *buffer, int length, int *written, void *over
     ssize_t n = write(file, buffer, length);
     *written = n < 0 ? 0 : (int)n;
     if (n != length) {
-        last_error = n < 0 ? errno : EIO;
+        if (n >= 0)
+            errno = EIO;
         return 0;
     }
     return 1;
@@ -41,14 +39,5 @@ int WriteFile(int file, const void *buffer, int length, int *written, void *over
 
 int CloseHandle(int file)
 {
-    if (close(file) != 0) {
-        last_error = errno;
-        return 0;
-    }
-    return 1;
-}
-
-int GetLastError(void)
-{
-    return last_error;
+    return close(file) == 0;
 }

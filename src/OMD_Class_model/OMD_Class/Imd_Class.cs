@@ -191,6 +191,7 @@ namespace Omd_Class
                         Med_Rep.frmMed_Rep frmReport1 = new Med_Rep.frmMed_Rep();
                         frmReport1.repView.ReportSource = cr;
                         frmReport1.ShowDialog();
+                        frmReport1.Dispose();
                     }
                     else
                     {
@@ -284,6 +285,7 @@ namespace Omd_Class
                         Med_Rep.frmMed_Rep frmReport1 = new Med_Rep.frmMed_Rep();
                         frmReport1.repView.ReportSource = cr;
                         frmReport1.ShowDialog();
+                        frmReport1.Dispose();
                     }
                     else
                     {

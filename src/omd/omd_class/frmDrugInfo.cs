@@ -513,7 +513,7 @@ namespace Omd_Class
         [System.Runtime.InteropServices.DllImport("kernel32.dll", EntryPoint = "CreateFile", CharSet = System.Runtime.InteropServices.CharSet.Auto)]
         private static extern IntPtr CreateFile(string lpFileName, int dwDesiredAccess, int dwShareMode,int lpSecurityAttributes, int dwCreationDisposition, int dwFlagsAndAttributes, int hTemplateFile);
 
-        [System.Runtime.InteropServices.DllImport("kernel32.dll", EntryPoint = "WriteFile")]
+        [System.Runtime.InteropServices.DllImport("kernel32.dll", EntryPoint = "WriteFile", SetLastError = true)]
         private static extern bool WriteFile(int hFile, Byte[] lpBuffer, int nNumberOfBytesToWriter, out int lpNumberOfBytesWriten, out OVERLAPPED lpOverLapped);
 
         [System.Runtime.InteropServices.DllImport("kernel32.dll", EntryPoint = "CloseHandle")]
@@ -584,7 +584,7 @@ namespace Omd_Class
 
             if (!bSuccess)
             {
-                throw new Exception("写入指令错误！" + GetLastError().ToString());
+                throw new Exception("写入指令错误！" + Marshal.GetLastWin32Error().ToString());
             }
 
 
@@ -652,10 +652,13 @@ namespace Omd_Class
         }
         public void DrawBound(int iPos)
         {
-            _imageGraphics.DrawLine(new Pen(Color.Black), new Point(iPos, iPos), new Point(_imageWidth - 2 * iPos, iPos));
-            _imageGraphics.DrawLine(new Pen(Color.Black), new Point(iPos, _imageHeight - 2 * iPos), new Point(_imageWidth - 2 * iPos, _imageHeight - 2 * iPos));
-            _imageGraphics.DrawLine(new Pen(Color.Black), new Point(iPos, iPos), new Point(iPos, _imageHeight - 2 * iPos));
-            _imageGraphics.DrawLine(new Pen(Color.Black), new Point(_imageWidth - 2 * iPos, iPos), new Point(_imageWidth - 2 * iPos, _imageHeight - 2 * iPos));
+            using (Pen pen = new Pen(Color.Black))
+            {
+                _imageGraphics.DrawLine(pen, new Point(iPos, iPos), new Point(_imageWidth - 2 * iPos, iPos));
+                _imageGraphics.DrawLine(pen, new Point(iPos, _imageHeight - 2 * iPos), new Point(_imageWidth - 2 * iPos, _imageHeight - 2 * iPos));
+                _imageGraphics.DrawLine(pen, new Point(iPos, iPos), new Point(iPos, _imageHeight - 2 * iPos));
+                _imageGraphics.DrawLine(pen, new Point(_imageWidth - 2 * iPos, iPos), new Point(_imageWidth - 2 * iPos, _imageHeight - 2 * iPos));
+            }
         }
         private unsafe byte[] ImageData(int px)//将Image转化为byte数组命令
         {
@@ -723,6 +726,7 @@ namespace Omd_Class
             catch (System.Exception e)
             {
                 sMess = e.Message;
+                Close();
                 return -1;
             }
         }
@@ -744,6 +748,7 @@ namespace Omd_Class
             catch (System.Exception e)
             {
                 sMess = e.Message;
+                Close();
                 return -1;
             }
         }
@@ -769,6 +774,7 @@ namespace Omd_Class
             catch (System.Exception e)
             {
                 sMess = e.Message;
+                Close();
                 return -1;
             }
         }

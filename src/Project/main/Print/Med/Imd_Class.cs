@@ -228,6 +228,7 @@ namespace Omd_Class
                         frmMed_Rep framer = new frmMed_Rep();
                         framer.repView.ReportSource = rptDoc;
                         framer.ShowDialog();
+                        framer.Dispose();
                     }
                     else
                     {
@@ -269,6 +270,7 @@ namespace Omd_Class
 
         public static int Imd_Udom_Cure(string sPrn_Seq, string sBed_Cde, out string sMess)
         {
+            Med_Rep.ZMED_OPD_PD.ZMED_OPD_PD rptDoc = null;
             try
             {
                 sMess = "";
@@ -420,7 +422,7 @@ namespace Omd_Class
                     sNewGm_Seq = ds1.Tables[0].Rows[i]["GM_SEQ"].ToString();
                 }
 
-                Med_Rep.ZMED_OPD_PD.ZMED_OPD_PD rptDoc = new Med_Rep.ZMED_OPD_PD.ZMED_OPD_PD();
+                rptDoc = new Med_Rep.ZMED_OPD_PD.ZMED_OPD_PD();
                 DataSet dsPrn = new DataSet();
                 dsPrn.Tables.Add(dtPrn_1);
                 dsPrn.Tables.Add(dtPrn_2);
@@ -446,6 +448,11 @@ namespace Omd_Class
             catch (System.Exception exp)
             {
                 sMess = exp.Message;
+                if (rptDoc != null)
+                {
+                    rptDoc.Close();
+                    rptDoc.Dispose();
+                }
                 return -1;
             }
         }
