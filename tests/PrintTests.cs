@@ -204,6 +204,15 @@ namespace Omd_Class.Tests
             ClearPdf();
             Assert.Equal(0, PrintCF.PrnCf_Hist_Zy_1("S1", "202405010005", "N"));
             Assert.Equal(2, Pages(Pdfs(2)));
+
+            //中药字典里没有的药（重量为空）照样打印
+            Sql("delete from INV_HERBAL_DICT");
+            ClearPdf();
+            Assert.Equal("", CloseMessages(() => Assert.Equal(0, PrintCF.PrintHerbalPrescription("S1", "M5", "N"))));
+            Pdfs(2);
+            ClearPdf();
+            Assert.Equal("", CloseMessages(() => Assert.Equal(0, PrintCF.PrnCf_Hist_Zy_1("S1", "202405010005", "N"))));
+            Pdfs(2);
         }
 
         [Fact]

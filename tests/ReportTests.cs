@@ -198,6 +198,10 @@ namespace Omd_Class.Tests
                 Assert.Empty(Directory.GetFiles(PdfDir, "*.pdf"));
             }
             finally { PrintCF.HerbalPrintFlag = "Y"; }
+
+            //中药字典里没有的药（重量为空）照样打印
+            Sql("insert into OPD_PRESC_5(REG_SEQ,PS_SEQ,ORD_SEQ,ITEM_NM,ITEM_CDE,QUANTITY,DOSG_UNT,ORD_TOT_PRC,TOXIC_DOC) values('G1',1,2,'当归','H2',10,'g',0.5,'U1')");
+            Assert.Contains("当归 王医生 | 10g", Run(false, () => Omd_Class.PrnCf_Green_Zy("S1", "G1", "1", "%"), 2));
         }
 
         static Control[] All(Control c)

@@ -290,8 +290,8 @@ namespace Omd_Class
                                 {
                                     sCure_Use = sDosage + dsDrug.Tables[0].Rows[j]["MTHD_NM"].ToString()
                                         + "," + dsDrug.Tables[0].Rows[j]["FREQ_NM"] + ",共" + iDays.ToString() + "天";
-                                    cf_num += 1;
-                                    sId = System.Convert.ToString(cf_num);
+                                    sId = "1";
+                                    cf_num = 1;
                                 }
                                 else
                                 {

@@ -11,6 +11,7 @@ namespace Omd_Class {
          */
         private static void PrintDraw_Zl(object sender, PrintPageEventArgs ppeDraw) {
             if (Is_Xy_Obvetix == "Y") {
+                m_fonBody_Zl.Dispose();
                 m_fonBody_Zl = new Font("宋体", 9F, FontStyle.Regular);
                 m_intLavePage = m_intDataRowCount - m_intCompleteRecord;
                 if (m_intLavePage > 0) {
@@ -38,6 +39,7 @@ namespace Omd_Class {
                 sfmt.FormatFlags = StringFormatFlags.LineLimit;
                 Rectangle rect = new Rectangle();
 
+                using (sfmt)
                 while (!(m_intCurrentPage > m_intPrintPage)) {
 
                     //记录GroupHeader的Left中间偏离数
@@ -356,6 +358,7 @@ namespace Omd_Class {
                 #region 药品无金额打印
                 if (Zld_IsNoAmtRtlprc == "Y")
                 {
+                    m_fonBody_Zl.Dispose();
                     m_fonBody_Zl = new Font("宋体", 10F, FontStyle.Regular);
                     m_intLavePage = m_intDataRowCount - m_intCompleteRecord;
                     if (m_intLavePage > 0)
@@ -389,6 +392,7 @@ namespace Omd_Class {
                     sfmt.FormatFlags = StringFormatFlags.LineLimit;
                     Rectangle rect = new Rectangle();
 
+                    using (sfmt)
                     while (!(m_intCurrentPage > m_intPrintPage))
                     {
 
@@ -757,6 +761,7 @@ namespace Omd_Class {
                  } 
               #endregion
               else  {
+                    m_fonBody_Zl.Dispose();
                     m_fonBody_Zl = new Font("宋体", 10F, FontStyle.Regular);
                     m_intLavePage = m_intDataRowCount - m_intCompleteRecord;
                     if (m_intLavePage > 0) {
@@ -784,6 +789,7 @@ namespace Omd_Class {
                     sfmt.FormatFlags = StringFormatFlags.LineLimit;
                     Rectangle rect = new Rectangle();
 
+                    using (sfmt)
                     while (!(m_intCurrentPage > m_intPrintPage)) {
 
                         //记录GroupHeader的Left中间偏离数
@@ -977,7 +983,7 @@ namespace Omd_Class {
 
 
                         /*-------------------------------------*/
-                        strRowData = "序号          药品名称\\规格\\厂家          数量            用量及用法                     备注";
+                        strRowData = "序号          药品名称\\规格\\厂家          数量 单价  金额  用量及用法                    备注";
                         intRowWidth = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(strRowData, m_fonBody_Zl).Width);
                         sfmt.Alignment = StringAlignment.Near;
                         rect.Width = intRowWidth;

@@ -190,7 +190,7 @@ namespace Omd_Class
                 string[] sSplt = new string[1] { "|" };
                 string[] sPrc;
                 sPrc = PrintCF.sJmsy.Split(sSplt, StringSplitOptions.None);
-                string SQL = @"select sum(QTY) count from FEE_LIST 
+                string SQL = @"select Nvl(sum(QTY),0) count from FEE_LIST 
                                where (PRC_CDE='{2}' or PRC_CDE='{3}')
                                and REG_SEQ='{0}' and PS_SEQ='{1}'";
                 SQL = string.Format(SQL, EscSql(sDt_Seq), EscSql(sPs_Seq), EscSql(sPrc[0]), EscSql(sPrc[1]));

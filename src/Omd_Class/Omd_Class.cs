@@ -106,7 +106,7 @@ namespace Omd_Class
                             and PARENT_ID=(select DICT_ID from SYS_DICT where DICT_CDE='FREQ_CDE')) FREQ_NM,
         TOXIC_DOC,
         EXC_MED_DOC,
-        (select UNIT_WEIGHT from INV_HERBAL_DICT where PRC_CDE=a.ITEM_CDE)*QUANTITY WEIGHT,NOTE
+        Nvl((select UNIT_WEIGHT from INV_HERBAL_DICT where PRC_CDE=a.ITEM_CDE),0)*QUANTITY WEIGHT,NOTE
    from OPD_PRESC_5 a
   where PS_SEQ='{0}'
     and REG_SEQ='{1}'

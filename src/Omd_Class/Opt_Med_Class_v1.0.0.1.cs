@@ -18,6 +18,8 @@ namespace Omd_Class
             int PhysicalWidth = GetDeviceCaps(hdc, 8);
 
             g.ReleaseHdc(hdc);
+            g.Dispose();
+            pl.Dispose();
 
             return (double)PhysicalWidth / (double)HorzSize * (double)length;
         }
@@ -139,8 +141,8 @@ namespace Omd_Class
        DAYS, 
        (Select TOXIC_DOC From OPD_PRESC_5 where ORD_SEQ=a.ORD_SEQ and PS_SEQ=a.PS_SEQ and REG_SEQ=a.DT_SEQ) TOXIC_DOC,
        (Select EXC_MED_DOC From OPD_PRESC_5 where ORD_SEQ=a.ORD_SEQ and PS_SEQ=a.PS_SEQ and REG_SEQ=a.DT_SEQ) EXC_MED_DOC,
-       (select UNIT_WEIGHT from INV_HERBAL_DICT where PRC_CDE=a.PRC_CDE)*DOSAGE WEIGHT, 
-       (select UNIT_WEIGHT from INV_HERBAL_DICT where PRC_CDE=a.PRC_CDE)*DOSAGE*DAYS WEIGHT1
+       Nvl((select UNIT_WEIGHT from INV_HERBAL_DICT where PRC_CDE=a.PRC_CDE),0)*DOSAGE WEIGHT, 
+       Nvl((select UNIT_WEIGHT from INV_HERBAL_DICT where PRC_CDE=a.PRC_CDE),0)*DOSAGE*DAYS WEIGHT1
   from MDO_OPD_DTL_HIST a
  where PS_SEQ={0}
    and MED_NO='{1}'
@@ -337,8 +339,8 @@ namespace Omd_Class
        DAYS, 
        (Select TOXIC_DOC From OPD_PRESC_5 where ORD_SEQ=a.ORD_SEQ and PS_SEQ=a.PS_SEQ and REG_SEQ=a.DT_SEQ) TOXIC_DOC,
        (Select EXC_MED_DOC From OPD_PRESC_5 where ORD_SEQ=a.ORD_SEQ and PS_SEQ=a.PS_SEQ and REG_SEQ=a.DT_SEQ) EXC_MED_DOC,
-      (select UNIT_WEIGHT from INV_HERBAL_DICT where PRC_CDE=a.PRC_CDE)*DOSAGE WEIGHT,
-       (select UNIT_WEIGHT from INV_HERBAL_DICT where PRC_CDE=a.PRC_CDE)*DOSAGE*DAYS WEIGHT1
+      Nvl((select UNIT_WEIGHT from INV_HERBAL_DICT where PRC_CDE=a.PRC_CDE),0)*DOSAGE WEIGHT,
+       Nvl((select UNIT_WEIGHT from INV_HERBAL_DICT where PRC_CDE=a.PRC_CDE),0)*DOSAGE*DAYS WEIGHT1
   from MDO_OPD_DTL a
  where PS_SEQ={0}
    and MED_NO='{1}'
@@ -425,8 +427,9 @@ namespace Omd_Class
                 if (Omd_Class.Print(sStk_No, sMed_No, sOP, "0") == -1)
                     return -1;
             }
-            catch
+            catch (Exception exp)
             {
+                MessageBox.Show(exp.Message);
                 return -1;
             }
             return 0;

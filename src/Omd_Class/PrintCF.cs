@@ -48,6 +48,7 @@ namespace Omd_Class
 			Rectangle rectPrintArea  =new Rectangle() ;
             
 			//打印数据
+			using (sfStrFormat)
 			while (m_intCurrentPage <= m_intPrintPage)
 			{					
 				// 打印参数初始值

@@ -48,6 +48,7 @@ namespace Omd_Class
             Rectangle rect = new Rectangle();
             
 
+            using (sfFmtDraw)
             while (m_intCurrentPage <= m_intPrintPage)
             {
                

@@ -39,6 +39,7 @@ namespace Omd_Class
             drawFormat.LineAlignment = StringAlignment.Center;
             drawFormat.FormatFlags = StringFormatFlags.LineLimit;
             Rectangle drawBounds = new Rectangle();
+            using (drawFormat)
             for (; m_intCurrentPage <= m_intPrintPage; )
             {
                 int intPatternW = 15;
@@ -77,11 +78,13 @@ namespace Omd_Class
                 //绘制病历号
                 drawFormat.Alignment = StringAlignment.Near;
                 m_douTitleWidth = ppeDraw.Graphics.MeasureString(m_strTitleName, m_fonTitle).Width;
-                drawBounds.Width = (int)Math.Ceiling(m_douTitleWidth);
+                drawBounds.Width = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(m_dtHead.Rows[0]["MED_NO"].ToString(), m_fonTitle).Width);
                 m_douTitleHeight = m_fonTitle.GetHeight(ppeDraw.Graphics);
                 drawBounds.Height = (int)Math.Ceiling(m_douTitleHeight);
                 drawBounds.X = (int)m_douPrintLeft;
                 drawBounds.Y = (int)Math.Ceiling(m_douPrintTop);
+                if (gGreen == true)
+                    drawBounds.Y = drawBounds.Y + m_intHeadHeight;   //画在绿色通道字样下面
                 ppeDraw.Graphics.DrawString(m_dtHead.Rows[0]["MED_NO"].ToString(), m_fonTitle, m_sbrDraw, drawBounds, drawFormat);
                 strShowDrawStr = "姓名";
                 intShowDrawStrLength = (int)Math.Ceiling((double)(ppeDraw.Graphics.MeasureString(strShowDrawStr, m_fonHead).Width));

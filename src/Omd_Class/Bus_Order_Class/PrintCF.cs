@@ -58,6 +58,7 @@ namespace Omd_Class
             int intX;
             double dblRowOffset;
 
+            using (sfmLeftFormat)
             while (m_intCurrentPage <= m_intPrintPage)
             {
                 ppeDraw.Graphics.PageUnit = GraphicsUnit.Millimeter;

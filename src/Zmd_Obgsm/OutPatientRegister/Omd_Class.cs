@@ -140,12 +140,14 @@ namespace Omd_Class
                 {
                     if (psdDialog.ShowDialog() == DialogResult.Cancel)
                     {
+                        psdDialog.Dispose();
                         return -1;
                     }
                 }
+                psdDialog.Dispose();
 
                 #region 坐标计算
-                //以cm为单位
+                //以mm为单位
                 //纸张的宽度
                 m_douWidth = m_pdoPrint.DefaultPageSettings.Bounds.Width / 3.94;
                 //纸张的长度
@@ -157,8 +159,8 @@ namespace Omd_Class
                 //下
                 m_douPrintBottom = m_pdoPrint.DefaultPageSettings.Margins.Bottom / 3.94;
                 //打印边界   //打印宽度根据纸张的宽度和左右的宽度算出
-                m_douPrintWidth = m_douWidth - m_douPrintLeft - m_douPrintRight * 0.1;
-                m_douPrintHeight = m_douHeight - m_douPrintTop - m_douPrintBottom * 0.1;
+                m_douPrintWidth = m_douWidth - m_douPrintLeft - m_douPrintRight;
+                m_douPrintHeight = m_douHeight - m_douPrintTop - m_douPrintBottom;
 
 
 
@@ -193,6 +195,7 @@ namespace Omd_Class
                     pvDlg.Document = m_pdoPrint;
                     pvDlg.WindowState = FormWindowState.Maximized;
                     pvDlg.ShowDialog();
+                    pvDlg.Dispose();
 
                 }
                 else

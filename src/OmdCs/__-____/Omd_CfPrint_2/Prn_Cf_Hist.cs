@@ -653,8 +653,9 @@ namespace Omd_Class
                 }
                 return 0;
             }
-            catch
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message);
                 return -1;
             }
 

@@ -30,13 +30,13 @@ namespace Omd_Class
             }           
 
             m_intCurrentPage = 0;
-            if ((m_intDataRowCount - (m_intCurrentPage) * m_intRecordNumber) >= m_intRecordNumber)
+            if ((m_intLavePage - (m_intCurrentPage) * m_intRecordNumber) >= m_intRecordNumber)
             {
                 m_intCurrentPageRecord = m_intRecordNumber;
             }
             else
             {
-                m_intCurrentPageRecord = (m_intDataRowCount - (m_intCurrentPage) * m_intRecordNumber) % m_intRecordNumber;
+                m_intCurrentPageRecord = (m_intLavePage - (m_intCurrentPage) * m_intRecordNumber) % m_intRecordNumber;
             }
 
             StringFormat sfDraw = new StringFormat();
@@ -49,6 +49,7 @@ namespace Omd_Class
             recTitle = new Rectangle();
 
             //循环打印每页的内容
+            using (sfDraw)
             while (m_intCurrentPage <= m_intPrintPage)
             {
                 int iHead = 15;//信息距离表头高度
@@ -90,11 +91,13 @@ namespace Omd_Class
                 //打印处方号
                 sfDraw.Alignment = StringAlignment.Near;
                 m_douTitleWidth = ppeDraw.Graphics.MeasureString(m_strTitleName, m_fonTitle).Width;
-                recTitle.Width = (int)Math.Ceiling(m_douTitleWidth);
+                recTitle.Width = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(m_dtHead.Rows[0]["MED_NO"].ToString(), m_fonTitle).Width);
                 m_douTitleHeight = m_fonTitle.GetHeight(ppeDraw.Graphics);
                 recTitle.Height = (int)Math.Ceiling(m_douTitleHeight);
                 recTitle.X = (int)m_douPrintLeft;
                 recTitle.Y = (int)Math.Ceiling(m_douPrintTop);
+                if (gGreen == true)
+                    recTitle.Y += m_intHeadHeight;//画在绿色通道字样下面
                 ppeDraw.Graphics.DrawString(m_dtHead.Rows[0]["MED_NO"].ToString(), m_fonTitle, m_sbrDraw, recTitle, sfDraw);                
 
                 strDraw = "姓名";
