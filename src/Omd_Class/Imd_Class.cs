@@ -35,11 +35,12 @@ namespace Omd_Class
             string bed_cde = dtDtl.Rows[0]["BED_CDE"].ToString();
             string ord_doctor = Omd_Class.GetUsr_Info(dtDtl.Rows[0]["ORD_DOC_CDE"].ToString(), "STAFF_NAME");
             string sys_dt = Global.GetSysdate().ToString();
-            string run_tm = DateTime.Parse(dtDtl.Rows[0]["STRT_DT"].ToString()).ToString();
+            DateTime dRun_Tm = DateTime.Parse(dtDtl.Rows[0]["STRT_DT"].ToString());
+            string run_tm = dRun_Tm.ToString();
             string back_flg = "";
             if (dtDtl.Rows[0]["BACK_FLG"].ToString() == "Y" ||
-                (dtDtl.Rows[0]["BATCH_NO"].ToString() == "-1" && DateTime.Parse(run_tm).ToString("yyyy-MM-dd") == Global.GetSysdate().ToString("yyyy-MM-dd") &&
-                DateTime.Parse(run_tm).ToString("HH:mm").CompareTo(sBack_Tm) < 0))
+                (dtDtl.Rows[0]["BATCH_NO"].ToString() == "-1" && dRun_Tm.ToString("yyyy-MM-dd") == Global.GetSysdate().ToString("yyyy-MM-dd") &&
+                dRun_Tm.ToString("HH:mm").CompareTo(sBack_Tm) < 0))
                 back_flg = "还药";
             string quick = "";
             if (dtDtl.Rows[0]["QICK_IF"].ToString() == "Y" && l_ssyy == "")

@@ -77,7 +77,6 @@ namespace Omd_Class
                 #region "数据列"
                 //绘制病历号
                 drawFormat.Alignment = StringAlignment.Near;
-                m_douTitleWidth = ppeDraw.Graphics.MeasureString(m_strTitleName, m_fonTitle).Width;
                 drawBounds.Width = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(m_dtHead.Rows[0]["MED_NO"].ToString(), m_fonTitle).Width);
                 m_douTitleHeight = m_fonTitle.GetHeight(ppeDraw.Graphics);
                 drawBounds.Height = (int)Math.Ceiling(m_douTitleHeight);

@@ -90,7 +90,6 @@ namespace Omd_Class
 
                 //打印处方号
                 sfDraw.Alignment = StringAlignment.Near;
-                m_douTitleWidth = ppeDraw.Graphics.MeasureString(m_strTitleName, m_fonTitle).Width;
                 recTitle.Width = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(m_dtHead.Rows[0]["MED_NO"].ToString(), m_fonTitle).Width);
                 m_douTitleHeight = m_fonTitle.GetHeight(ppeDraw.Graphics);
                 recTitle.Height = (int)Math.Ceiling(m_douTitleHeight);
