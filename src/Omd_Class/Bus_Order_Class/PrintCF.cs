@@ -2,7 +2,6 @@ using System;
 using System.Drawing.Printing;
 using System.Drawing;
 using System.Windows.Forms;
-using DataWindow;
 using CrystalDecisions.Shared;
 using CrystalDecisions.CrystalReports.Engine;
 using CrystalDecisions.Windows.Forms;

@@ -8,7 +8,6 @@ using Med_Rep;
 using Inv_Rep;
 using Share;
 using Omd_Class;
-using DataWindow;
 using CrystalDecisions;
 using CrystalDecisions.CrystalReports;
 using CrystalDecisions.CrystalReports.Engine;

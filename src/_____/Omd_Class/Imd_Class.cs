@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using Share;
 using Med_Rep;
 using Inv_Rep;
-using DataWindow;
 
 namespace Omd_Class
 {

@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Data;
-using DataWindow;
 using System.Data.OleDb;
 using System.IO;
 using System.Text;

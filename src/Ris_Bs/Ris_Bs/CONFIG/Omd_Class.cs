@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using System.Windows.Forms;
-using DataWindow;
 
 using CrystalDecisions.Shared;
 using CrystalDecisions.Windows.Forms;
