@@ -1,6 +1,6 @@
-/* Stand-in for gdi32.dll's GetDeviceCaps as PrintCF.GetPixels (src/Omd_Class/Opt_Med_Class_v1.0.0.1.cs)
-   calls it: HORZSIZE (4) and HORZRES (8) are the X display's (DISPLAY) width in millimetres and pixels;
-   the device context is not looked at. Other indexes, or no display, give 0. */
+/* Stand-in for gdi32.dll's GetDeviceCaps as PrintCF.GetPixels calls it: HORZSIZE (4) and HORZRES (8)
+   are the X display's (DISPLAY) width in millimetres and pixels; the device context
+   is not looked at. Other indexes, or no display, give 0. */
 #include <X11/Xlib.h>
 
 #define HORZSIZE 4

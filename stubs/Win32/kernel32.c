@@ -1,4 +1,4 @@
-/* Stand-in for kernel32.dll as PosPrinter (src/omd/omd_class/frmDrugInfo.cs) calls it: CreateFile,
+/* Stand-in for kernel32.dll as PosPrinter (src/frmDrugInfo.cs) calls it: CreateFile,
    WriteFile, CloseHandle; a failure leaves its code in errno, which Mono hands to Marshal.GetLastWin32Error
    (SetLastError). A port name such as LPT1 opens, for appending, the file of that
    name in the folder named by OMD_LPT_DIR (default /var/tmp/omd_lpt): the label printer's stand-in. */
