@@ -107,7 +107,7 @@ namespace Omd_Class
             this.Name = "Replace";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.Text = "替换药品";
-            this.Load += new System.EventHandler(this.Upd_Batch_Load);
+            this.Load += new System.EventHandler(this.Replace_Load);
             this.panel1.ResumeLayout(false);
             this.panel1.PerformLayout();
             this.ResumeLayout(false);

@@ -86,7 +86,7 @@ namespace Omd_Class
             }
         }
 
-        private void Upd_Batch_Load(object sender, EventArgs e)
+        private void Replace_Load(object sender, EventArgs e)
         {
             lbOldPrc_Nm.Text=Omd_Class.GetPrc_Nm(OldPrc_Cde);
         }
