@@ -35,10 +35,10 @@ namespace Omd_Class
                 string sSql = @"select PRC_TYPE from INV_STOCK where STK_NO='{0}'";
                 sSql = string.Format(sSql, EscSql(sStk_No));
 
-                System.Data.DataSet DataAdapter =
+                System.Data.DataSet ds =
                     Share.dbAccess.ExecuteDataset(System.Data.CommandType.Text, sSql, "INV_STOCK");
 
-                return DataAdapter.Tables[0].Rows[0]["PRC_TYPE"].ToString();                              
+                return ds.Tables[0].Rows[0]["PRC_TYPE"].ToString();                              
             }
             catch
             {
@@ -61,10 +61,10 @@ namespace Omd_Class
                 sSql = string.Format(sSql, EscSql(sPrc_Cde), EscSql(sStk_No));
             }
 
-            System.Data.DataSet DataAdapter =
+            System.Data.DataSet ds =
                 Share.dbAccess.ExecuteDataset(System.Data.CommandType.Text, sSql, "INV_STK_QTY");
-            if (DataAdapter.Tables[0].Rows.Count == 0) return -1;
-            else return Convert.ToDouble(DataAdapter.Tables[0].Rows[0]["ON_HAND_QTY"].ToString());
+            if (ds.Tables[0].Rows.Count == 0) return -1;
+            else return Convert.ToDouble(ds.Tables[0].Rows[0]["ON_HAND_QTY"].ToString());
         }
 
        //库存数量_包
@@ -84,12 +84,12 @@ namespace Omd_Class
                 sSql = string.Format(sSql, EscSql(sPrc_Cde), EscSql(sStk_No));
             }
 
-            System.Data.DataSet DataAdapter =
+            System.Data.DataSet ds =
                 Share.dbAccess.ExecuteDataset(System.Data.CommandType.Text, sSql, "INV_STK_QTY");
-            if (DataAdapter.Tables[0].Rows.Count == 0)
+            if (ds.Tables[0].Rows.Count == 0)
                 db = 0;
             else
-                db = Convert.ToDouble(DataAdapter.Tables[0].Rows[0]["ON_HAND_QTY"].ToString());
+                db = Convert.ToDouble(ds.Tables[0].Rows[0]["ON_HAND_QTY"].ToString());
 
             if (Omd_Class.CalcTrans(sPrc_Cde, "3", "1", db, out dbQty) == -1)
                 dbQty = 0;
@@ -104,9 +104,9 @@ namespace Omd_Class
             {
                 string sSql = "select nvl(LATEST_IN_PRC,0) LATEST_IN_PRC From inv_stk_qty " +
                     "Where PRC_CDE='" + EscSql(sPrc_Cde) + "' and STK_NO='" + EscSql(sStk_No) + "'";
-                System.Data.DataSet DataAdapter =
+                System.Data.DataSet ds =
                 Share.dbAccess.ExecuteDataset(System.Data.CommandType.Text, sSql, "DD");
-                return double.Parse(DataAdapter.Tables[0].Rows[0]["LATEST_IN_PRC"].ToString());
+                return double.Parse(ds.Tables[0].Rows[0]["LATEST_IN_PRC"].ToString());
             }
             catch
             {
@@ -133,21 +133,21 @@ namespace Omd_Class
         public static bool IsStkQty(string sPrc_Cde)
         {
             string sSql = "select 1 from inv_stk_qty where prc_cde='" + EscSql(sPrc_Cde) + "'";
-            System.Data.DataSet DataAdapter =
+            System.Data.DataSet dsStk_Qty =
                 Share.dbAccess.ExecuteDataset(System.Data.CommandType.Text, sSql, "inv_stk_qty");
              sSql= "select 1 from inv_stor_dtl where prc_cde='" + EscSql(sPrc_Cde) + "'";
-             System.Data.DataSet Adapter =
+             System.Data.DataSet dsStor_Dtl =
                 Share.dbAccess.ExecuteDataset(System.Data.CommandType.Text, sSql, "inv_stor_dtl");
-            if (DataAdapter.Tables[0].Rows.Count > 0 || Adapter.Tables[0].Rows.Count >0)
+            if (dsStk_Qty.Tables[0].Rows.Count > 0 || dsStor_Dtl.Tables[0].Rows.Count >0)
             {
-                DataAdapter.Dispose();
-                Adapter.Dispose();
+                dsStk_Qty.Dispose();
+                dsStor_Dtl.Dispose();
                 return true;
             }
             else
             {
-                DataAdapter.Dispose();
-                Adapter.Dispose();
+                dsStk_Qty.Dispose();
+                dsStor_Dtl.Dispose();
                 return false;
             }
         }
@@ -158,10 +158,10 @@ namespace Omd_Class
             {
                 string sSql = "select mdi.GET_TWO_UNIT_QTY_C('{0}',{1}) qty from dual";
                 sSql = string.Format(sSql, EscSql(sPrc_Cde), sQty);
-                System.Data.DataSet DataAdapter =
+                System.Data.DataSet ds =
                     Share.dbAccess.ExecuteDataset(System.Data.CommandType.Text, sSql, "dd");
-                string sReturn = DataAdapter.Tables[0].Rows[0]["qty"].ToString();
-                DataAdapter.Dispose();
+                string sReturn = ds.Tables[0].Rows[0]["qty"].ToString();
+                ds.Dispose();
                 return sReturn;
             }
             catch
@@ -176,10 +176,10 @@ namespace Omd_Class
                 " where PRC_CDE='{0}' and a.MED_CLAS_CDE=b.MED_CLAS_CDE ";
             sSql = string.Format(sSql, EscSql(sPrc_Cde));
 
-            System.Data.DataSet DataAdapter =
+            System.Data.DataSet ds =
                 Share.dbAccess.ExecuteDataset(System.Data.CommandType.Text, sSql, "INV_MED_CLASS");
-            if (DataAdapter.Tables[0].Rows.Count > 0)
-                return DataAdapter.Tables[0].Rows[0]["MED_CLAS_NM"].ToString();
+            if (ds.Tables[0].Rows.Count > 0)
+                return ds.Tables[0].Rows[0]["MED_CLAS_NM"].ToString();
             else return "";
         }
 
@@ -189,10 +189,10 @@ namespace Omd_Class
             string sSql = @"select MED_CLAS_NM from INV_MED_CLASS  where MED_CLAS_CDE='{0}' ";
             sSql = string.Format(sSql, EscSql(sMed_Clas_Cde));
 
-            System.Data.DataSet DataAdapter =
+            System.Data.DataSet ds =
                 Share.dbAccess.ExecuteDataset(System.Data.CommandType.Text, sSql, "INV_MED_CLASS");
-            if (DataAdapter.Tables[0].Rows.Count > 0)
-                return DataAdapter.Tables[0].Rows[0]["MED_CLAS_NM"].ToString();
+            if (ds.Tables[0].Rows.Count > 0)
+                return ds.Tables[0].Rows[0]["MED_CLAS_NM"].ToString();
             else return "";
         }
 
@@ -202,10 +202,10 @@ namespace Omd_Class
                 " where parent_id=(select dict_id from sys_dict where dict_cde='{0}') and dict_cde='{1}'";
             sSql = string.Format(sSql, EscSql(sParent_Id), EscSql(sDict_Cde));
 
-            System.Data.DataSet DataAdapter =
+            System.Data.DataSet ds =
                 Share.dbAccess.ExecuteDataset(System.Data.CommandType.Text, sSql, "sys_dict");
-            if (DataAdapter.Tables[0].Rows.Count == 0) return "";
-            else return DataAdapter.Tables[0].Rows[0]["dict_value"].ToString();
+            if (ds.Tables[0].Rows.Count == 0) return "";
+            else return ds.Tables[0].Rows[0]["dict_value"].ToString();
         }
 
         //获取单据号
@@ -220,10 +220,10 @@ namespace Omd_Class
         {
             string sSql = @"select PRC_TYPE, STK_NM, STK_TYPE, STATUS, N_STK_FLAG from INV_STOCK where STK_NO='" +
                 EscSql(sStk_No) + "'";
-            System.Data.DataSet DataAdapter =
+            System.Data.DataSet ds =
                 Share.dbAccess.ExecuteDataset(System.Data.CommandType.Text, sSql, "INV_STOCK");
-            if (DataAdapter.Tables[0].Rows.Count == 0) { dr = null; return -1; }
-            dr = DataAdapter.Tables[0].Rows[0];
+            if (ds.Tables[0].Rows.Count == 0) { dr = null; return -1; }
+            dr = ds.Tables[0].Rows[0];
             return 0;
         }
 
@@ -649,16 +649,16 @@ namespace Omd_Class
             if (sType == "0") //ＡＵＴＯ　验收自动验收入库 
             {
                 string sSql = @"select STK_NO, VNDR_CDE, PRC_TYPE from INV_PO_MSTR where PO_NO='" + EscSql(sNo) + "'";
-                System.Data.DataSet DataAdapter = Share.dbAccess.ExecuteDataset(System.Data.CommandType.Text, sSql, "INV_PO_MSTR");
-                if (DataAdapter.Tables[0].Rows.Count == 0)
+                System.Data.DataSet ds = Share.dbAccess.ExecuteDataset(System.Data.CommandType.Text, sSql, "INV_PO_MSTR");
+                if (ds.Tables[0].Rows.Count == 0)
                 {
                     sMess = "未找到单号信息！";
                     return -1;
                 }
                 string sTxn_No = GetTxnNo("ST", "INV_STOR_MSTR", "STOR_NO");
-                string sStk_No = DataAdapter.Tables[0].Rows[0]["STK_NO"].ToString();
-                string sVndr_Cde = DataAdapter.Tables[0].Rows[0]["VNDR_CDE"].ToString();
-                string sPrc_Type = DataAdapter.Tables[0].Rows[0]["PRC_TYPE"].ToString();
+                string sStk_No = ds.Tables[0].Rows[0]["STK_NO"].ToString();
+                string sVndr_Cde = ds.Tables[0].Rows[0]["VNDR_CDE"].ToString();
+                string sPrc_Type = ds.Tables[0].Rows[0]["PRC_TYPE"].ToString();
                 sSql = @"insert into INV_STOR_MSTR(STOR_NO, STOR_STK_NO, STOR_DT, VNDR_CDE, STATE, STAF_CDE, PRC_TYPE)
                     values('{0}','{1}',sysdate,'{2}','{3}','{4}','{5}') ";
                 sSql = string.Format(sSql, sTxn_No, sStk_No, sVndr_Cde, "T",
@@ -668,7 +668,7 @@ namespace Omd_Class
                     sMess = "新增验收入库主表失败！";
                     return -1;
                 }
-                DataAdapter.Dispose();
+                ds.Dispose();
                 sSql = @"insert into INV_STOR_DTL(STOR_NO,
                           LINE ,
                           PRC_CDE ,
@@ -720,12 +720,12 @@ namespace Omd_Class
         {
             sMess = "";
             string sSql;
-            System.Data.DataSet DataAdapter;
+            System.Data.DataSet ds;
             if (sType == "0")//ＡＵＴＯ　请领单自动转化为请购单
             {
                 sSql = @"select OUT_STK_NO, PRC_TYPE, to_char(CLAM_DT,'yyyymmdd hh24miss') CLAM_DT from INV_CLAM_MSTR where CLAM_NO='" + EscSql(sNo) + "'";
-                DataAdapter = Share.dbAccess.ExecuteDataset(System.Data.CommandType.Text, sSql, "INV_CLAM_MSTR");
-                if (DataAdapter.Tables[0].Rows.Count == 0)
+                ds = Share.dbAccess.ExecuteDataset(System.Data.CommandType.Text, sSql, "INV_CLAM_MSTR");
+                if (ds.Tables[0].Rows.Count == 0)
                 {
                     sMess = "未找到单号信息！";
                     return -1;
@@ -735,9 +735,9 @@ namespace Omd_Class
                 string sPrc_Type;
                 string sDate;
                 sPO_No = GetTxnNo("PO", "INV_PO_MSTR", "PO_NO");
-                sStk_No = DataAdapter.Tables[0].Rows[0]["OUT_STK_NO"].ToString();
-                sPrc_Type = DataAdapter.Tables[0].Rows[0]["PRC_TYPE"].ToString();
-                sDate = DataAdapter.Tables[0].Rows[0]["CLAM_DT"].ToString();
+                sStk_No = ds.Tables[0].Rows[0]["OUT_STK_NO"].ToString();
+                sPrc_Type = ds.Tables[0].Rows[0]["PRC_TYPE"].ToString();
+                sDate = ds.Tables[0].Rows[0]["CLAM_DT"].ToString();
                 sSql = @"insert into INV_PO_MSTR(PO_NO, PO_DT, STK_NO, STATE, USR_ID, PRC_TYPE)
                     values('{0}',to_date('{5}','yyyymmdd hh24miss'),'{1}','{2}','{3}','{4}') ";
                 sSql = string.Format(sSql, sPO_No, sStk_No, "T", Share.Global.g_UserId, sPrc_Type, sDate);
@@ -746,7 +746,7 @@ namespace Omd_Class
                     sMess = "新增请购单主表失败！";
                     return -1;
                 }
-                DataAdapter.Dispose();
+                ds.Dispose();
                 sSql = @"insert into INV_PO_DTL(PO_NO,
                           LINE ,
                           PRC_CDE ,
@@ -779,8 +779,8 @@ namespace Omd_Class
             else if (sType == "1")//ＡＵＴＯ　验收单自动转化为请购单
             {
                 sSql = @"select STOR_STK_NO, VNDR_CDE,PRC_TYPE from INV_STOR_MSTR where STOR_NO='" + EscSql(sNo) + "'";
-                DataAdapter = Share.dbAccess.ExecuteDataset(System.Data.CommandType.Text, sSql, "INV_STOR_MSTR");
-                if (DataAdapter.Tables[0].Rows.Count == 0)
+                ds = Share.dbAccess.ExecuteDataset(System.Data.CommandType.Text, sSql, "INV_STOR_MSTR");
+                if (ds.Tables[0].Rows.Count == 0)
                 {
                     sMess = "未找到单号信息！";
                     return -1;
@@ -790,9 +790,9 @@ namespace Omd_Class
                 string sPrc_Type;
                 string sVNDR;
                 sPO_No = GetTxnNo("PO", "INV_PO_MSTR", "PO_NO");
-                sStk_No = DataAdapter.Tables[0].Rows[0]["STOR_STK_NO"].ToString();
-                sPrc_Type = DataAdapter.Tables[0].Rows[0]["PRC_TYPE"].ToString();
-                sVNDR = DataAdapter.Tables[0].Rows[0]["VNDR_CDE"].ToString();
+                sStk_No = ds.Tables[0].Rows[0]["STOR_STK_NO"].ToString();
+                sPrc_Type = ds.Tables[0].Rows[0]["PRC_TYPE"].ToString();
+                sVNDR = ds.Tables[0].Rows[0]["VNDR_CDE"].ToString();
                 sSql = @"insert into INV_PO_MSTR(PO_NO, PO_DT, STK_NO, STATE, USR_ID, PRC_TYPE,VNDR_CDE)
                     values('{0}',sysdate,'{1}','{2}','{3}','{4}','{5}') ";
                 sSql = string.Format(sSql, sPO_No, sStk_No, "T", Share.Global.g_UserId, sPrc_Type, sVNDR);
@@ -801,7 +801,7 @@ namespace Omd_Class
                     sMess = "新增请购单主表失败！";
                     return -1;
                 }
-                DataAdapter.Dispose();
+                ds.Dispose();
                 sSql = @"insert into INV_PO_DTL(PO_NO,
                           LINE ,
                           PRC_CDE ,
