@@ -71,7 +71,7 @@ namespace Omd_Class
         public static double GetStkPkgQty(string sStk_No, string sPrc_Cde)
         {
             string sSql = "";
-            double db = 0;
+            double dbOn_Hand_Qty = 0;
             double dbQty = 0;
             if (sStk_No == "")
             {
@@ -87,11 +87,11 @@ namespace Omd_Class
             System.Data.DataSet ds =
                 Share.dbAccess.ExecuteDataset(System.Data.CommandType.Text, sSql, "INV_STK_QTY");
             if (ds.Tables[0].Rows.Count == 0)
-                db = 0;
+                dbOn_Hand_Qty = 0;
             else
-                db = Convert.ToDouble(ds.Tables[0].Rows[0]["ON_HAND_QTY"].ToString());
+                dbOn_Hand_Qty = Convert.ToDouble(ds.Tables[0].Rows[0]["ON_HAND_QTY"].ToString());
 
-            if (Omd_Class.CalcTrans(sPrc_Cde, "3", "1", db, out dbQty) == -1)
+            if (Omd_Class.CalcTrans(sPrc_Cde, "3", "1", dbOn_Hand_Qty, out dbQty) == -1)
                 dbQty = 0;
 
             return dbQty;
