@@ -120,8 +120,7 @@ namespace Omd_Class
             try
             {
                 double dbBigQty = Omd_Class.GetPrcQty(sPrc_Cde, "1");
-                double dbInPrc = Math.Round((dbBigQty * GetInPrc(sStk_No, sPrc_Cde)),4);
-                return dbInPrc;
+                return Math.Round(dbBigQty * GetInPrc(sStk_No, sPrc_Cde), 4);
             }
             catch
             {
