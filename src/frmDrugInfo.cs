@@ -562,7 +562,7 @@ namespace Omd_Class
         #region -------Printer's function's-------
         bool Open()
         {
-            iHandle = CreateFile(prnPort, unchecked((int)0x40000000), 0, 0, OPEN_EXISTING, 0, 0); /** GENERIC_WRITE */
+            iHandle = CreateFile(prnPort, 0x40000000, 0, 0, OPEN_EXISTING, 0, 0); /** GENERIC_WRITE */
             if (iHandle.ToInt32() == -1)
             {
                 throw new Exception("端口打开错误！");
