@@ -606,8 +606,7 @@ namespace Omd_Class
         }
         bool Close()
         {
-            bool bSuccess = CloseHandle(iHandle.ToInt32());
-            return bSuccess;
+            return CloseHandle(iHandle.ToInt32());
         }
         #endregion
         public PosPrinter(string prnPort, int w, int h)
