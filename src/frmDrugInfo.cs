@@ -660,7 +660,7 @@ namespace Omd_Class
         }
         private unsafe byte[] ImageData(int px)//将Image转化为byte数组命令
         {
-            int xx = 0;
+            int iData = 0;
             // creation of bitmap data buffer 
             Byte[] data = new Byte[_imageWidth * _imageHeight / 8];
             System.Drawing.Imaging.BitmapData bmData = _image.LockBits(new System.Drawing.Rectangle(0, 0, _imageWidth, _imageHeight), System.Drawing.Imaging.ImageLockMode.ReadWrite, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
@@ -683,8 +683,8 @@ namespace Omd_Class
                     curBit++;
                     if (curBit == 8)
                     {
-                        data[xx] = (byte)curByte;
-                        xx++;
+                        data[iData] = (byte)curByte;
+                        iData++;
                         curByte = 0;
                         curBit = 0;
                     }
