@@ -62,7 +62,7 @@ namespace Omd_Class
             try
             {
                 string sSql = "select mdi.CALCTRANS('{0}','{1}','{2}',{3}) from dual";
-                sSql = string.Format(sSql, EscSql(sPrc_Cde), EscSql(sFrom), EscSql(sTo), dValue);
+                sSql = string.Format(sSql, EscapeSqlLiteral(sPrc_Cde), EscapeSqlLiteral(sFrom), EscapeSqlLiteral(sTo), dValue);
                 dResult = Convert.ToDouble(Share.dbAccess.ExecuteScalar(CommandType.Text, sSql, null));
                 return 0;
             }
@@ -94,7 +94,7 @@ namespace Omd_Class
             {
                 string sSql = "select BATCH_NO,ON_HAND_QTY,IN_PRC,to_char(PROD_DT,'yyyymmdd') PROD_DT,to_char(VLD_DT,'yyyymmdd') VLD_DT from INV_STK_QTY_DTL"
                     + " where STK_NO='{0}' and PRC_CDE='{1}' and ON_HAND_QTY>0 order by VLD_DT,BATCH_NO";
-                sSql = string.Format(sSql, EscSql(sStk_No), EscSql(sPrc_Cde));
+                sSql = string.Format(sSql, EscapeSqlLiteral(sStk_No), EscapeSqlLiteral(sPrc_Cde));
                 DataTable dt = Share.dbAccess.ExecuteDataset(CommandType.Text, sSql, "INV_STK_QTY_DTL").Tables[0];
                 int iCount = 0;
                 double dLeft = dQty;
@@ -147,7 +147,7 @@ namespace Omd_Class
             string sSql = "insert into MED_RACNT(DT_SEQ,CHT_ID,OEI_FLG,PRC_CDE,PRC_TYPE,DIV_CDE,DEPT_CDE,DOC_CDE,STK_NO,DAYS,QTY,FREQ_CDE,MTHD_CDE,TXN_TYPE,TXN_TM,TXN_DT,"
                 + "MED_NO,RTL_PRC,NOTE,PRE_STK_NO,FEE_DT_C,FEE_DT,PS_SEQ,ORD_TYPE,GM_FLG,GM_SEQ) values('";
             for (int i = 0; i < aValue.Length; i++)
-                sSql += EscSql(aValue[i]) + (i < aValue.Length - 1 ? "','" : "')");
+                sSql += EscapeSqlLiteral(aValue[i]) + (i < aValue.Length - 1 ? "','" : "')");
             return Share.dbAccess.ExecuteNonQuery(CommandType.Text, sSql) == -1 ? -1 : 0;
         }
         #endregion
@@ -167,8 +167,8 @@ namespace Omd_Class
                 sTxn_Date = dtNow.ToString("yyyyMMdd");
             string sSql = "insert into INV_TXN_DTL(TXN_ID,STK_NO,TXN_TYPE,TXN_NO,TXN_DATE,TXN_TIME,TXN_STAF_CDE,PRC_CDE,BATCH_NO,TXN_QTY,UNIT,OLD_PRC,IN_PRC,RTL_SUM,IN_SUM,ACC_MN,TXN_SEQ,TXN_LINE,DEPT_CDE)"
                 + " values({0},'{1}','{2}','{3}','{4}','{5}','{6}','{7}','{8}',{9},'{10}',{11},{12},{13},{14},'{15}','{16}','{17}','{18}')";
-            sSql = string.Format(sSql, EscSql(sTxn_Id), EscSql(sStk_No), EscSql(sTxn_Type), EscSql(sTxn_No), EscSql(sTxn_Date), dtNow.ToString("HH:mm:ss"), EscSql(sStaf_Cde), EscSql(sPrc_Cde),
-                EscSql(sBatch_No), dTxn_Qty, EscSql(sUnit), dOld_Prc, dIn_Prc, dRtl_Sum, dIn_Sum, sTxn_Date.Substring(0, 6), EscSql(sTxn_Seq), EscSql(sTxn_Line), EscSql(sDept_Cde));
+            sSql = string.Format(sSql, EscapeSqlLiteral(sTxn_Id), EscapeSqlLiteral(sStk_No), EscapeSqlLiteral(sTxn_Type), EscapeSqlLiteral(sTxn_No), EscapeSqlLiteral(sTxn_Date), dtNow.ToString("HH:mm:ss"), EscapeSqlLiteral(sStaf_Cde), EscapeSqlLiteral(sPrc_Cde),
+                EscapeSqlLiteral(sBatch_No), dTxn_Qty, EscapeSqlLiteral(sUnit), dOld_Prc, dIn_Prc, dRtl_Sum, dIn_Sum, sTxn_Date.Substring(0, 6), EscapeSqlLiteral(sTxn_Seq), EscapeSqlLiteral(sTxn_Line), EscapeSqlLiteral(sDept_Cde));
             return Share.dbAccess.ExecuteNonQuery(CommandType.Text, sSql) == -1 ? -1 : 0;
         }
         #endregion
@@ -177,7 +177,7 @@ namespace Omd_Class
         public static int Print(string sStk_No, string sMed_No, string sFlag, string sType)
         {
             string sSql = "update " + (sType == "1" ? "MDO_OPD_PD_HIST" : "MDO_OPD_PD") + " set PRN_FLG='{0}' where MED_NO='{1}' and STK_NO='{2}'";
-            sSql = string.Format(sSql, EscSql(sFlag), EscSql(sMed_No), EscSql(sStk_No));
+            sSql = string.Format(sSql, EscapeSqlLiteral(sFlag), EscapeSqlLiteral(sMed_No), EscapeSqlLiteral(sStk_No));
             return Share.dbAccess.ExecuteNonQuery(CommandType.Text, sSql) == -1 ? -1 : 0;
         }
 

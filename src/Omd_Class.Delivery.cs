@@ -8,18 +8,6 @@ namespace Omd_Class
     public partial class Omd_Class
     {
         /// <summary>
-        /// SQL字符串值转义
-        /// </summary>
-        /// <param name="sValue">字符串值</param>
-        /// <returns></returns>
-        private static string SqlStr(string sValue)
-        {
-            if (sValue == null)
-                return "";
-            return sValue.Replace("'", "''");
-        }
-
-        /// <summary>
         /// 修改摆药的标志    
         /// </summary>
         /// <param name="sStk_No">库房号</param>
@@ -36,13 +24,13 @@ namespace Omd_Class
                 sSysdate = "Sysdate";
             if (sType == "0")
             {
-                sSql = "Update Mdo_Opd_Pd Set PREP_FLG = '" + SqlStr(sFlg) + "',PREP_STAF_CDE='" + SqlStr(sPrep_Staf) + "',PREP_DT=" + sSysdate + 
-                    " Where Med_No='" + SqlStr(sMed_No) + "' And Stk_No='" + SqlStr(sStk_No) + "'";
+                sSql = "Update Mdo_Opd_Pd Set PREP_FLG = '" + EscapeSqlLiteral(sFlg) + "',PREP_STAF_CDE='" + EscapeSqlLiteral(sPrep_Staf) + "',PREP_DT=" + sSysdate + 
+                    " Where Med_No='" + EscapeSqlLiteral(sMed_No) + "' And Stk_No='" + EscapeSqlLiteral(sStk_No) + "'";
             }
             else
             {
-                sSql = "Update Mdo_Opd_Pd_Hist Set PREP_FLG = '" + SqlStr(sFlg) + "',PREP_STAF_CDE='" + SqlStr(sPrep_Staf) + "',PREP_DT=" + sSysdate + 
-                    " Where Med_No='" + SqlStr(sMed_No) + "' And Stk_No='" + SqlStr(sStk_No) + "'";
+                sSql = "Update Mdo_Opd_Pd_Hist Set PREP_FLG = '" + EscapeSqlLiteral(sFlg) + "',PREP_STAF_CDE='" + EscapeSqlLiteral(sPrep_Staf) + "',PREP_DT=" + sSysdate + 
+                    " Where Med_No='" + EscapeSqlLiteral(sMed_No) + "' And Stk_No='" + EscapeSqlLiteral(sStk_No) + "'";
             }
             if (Share.dbAccess.ExecuteNonQuery(CommandType.Text, sSql) == -1)
             {
@@ -69,13 +57,13 @@ namespace Omd_Class
                 sSysdate = "Sysdate";
             if (sType == "0")
             {
-                sSql = "Update Mdo_Opd_Pd Set Dlvy_Flg = '" + SqlStr(sFlg) + "',Dlvy_Staf_Cde='" + SqlStr(sDlvy_Staf) + "',Dlvy_Dt=" + sSysdate + 
-                    " Where Med_No='" + SqlStr(sMed_No) + "' And Stk_No='" + SqlStr(sStk_No) + "'";
+                sSql = "Update Mdo_Opd_Pd Set Dlvy_Flg = '" + EscapeSqlLiteral(sFlg) + "',Dlvy_Staf_Cde='" + EscapeSqlLiteral(sDlvy_Staf) + "',Dlvy_Dt=" + sSysdate + 
+                    " Where Med_No='" + EscapeSqlLiteral(sMed_No) + "' And Stk_No='" + EscapeSqlLiteral(sStk_No) + "'";
             }
             else
             {
-                sSql = "Update Mdo_Opd_Pd_Hist Set Dlvy_Flg = '" + SqlStr(sFlg) + "',Dlvy_Staf_Cde='" + SqlStr(sDlvy_Staf) + "',Dlvy_Dt=" + sSysdate + 
-                    " Where Med_No='" + SqlStr(sMed_No) + "' And Stk_No='" + SqlStr(sStk_No) + "'";
+                sSql = "Update Mdo_Opd_Pd_Hist Set Dlvy_Flg = '" + EscapeSqlLiteral(sFlg) + "',Dlvy_Staf_Cde='" + EscapeSqlLiteral(sDlvy_Staf) + "',Dlvy_Dt=" + sSysdate + 
+                    " Where Med_No='" + EscapeSqlLiteral(sMed_No) + "' And Stk_No='" + EscapeSqlLiteral(sStk_No) + "'";
             }
             if (Share.dbAccess.ExecuteNonQuery(CommandType.Text, sSql) == -1)
             {
@@ -92,7 +80,7 @@ namespace Omd_Class
         public static void Dlvy_Remind(string sStk_No, string sCht_Id)
         {
             string sSql = "select distinct PD_CNTR_NO from MDO_OPD_PD where DLVY_FLG='N' and CNL_FLG='N' and CHT_ID='{0}' and STK_NO='{1}'";
-            sSql = string.Format(sSql, SqlStr(sCht_Id), SqlStr(sStk_No));
+            sSql = string.Format(sSql, EscapeSqlLiteral(sCht_Id), EscapeSqlLiteral(sStk_No));
             DataSet dsCntr = Share.dbAccess.ExecuteDataset(CommandType.Text, sSql, "MDO_OPD_PD");
             String sCntr_Nm = "";
             for (int i = 0; i < dsCntr.Tables[0].Rows.Count; i++)
@@ -263,9 +251,9 @@ namespace Omd_Class
                             return -1;
                         }
                         //插入发药批号明细表
-                        sSql = "Insert Into MDO_OPD_DTL_BACH(DT_SEQ,MED_NO,STK_NO,FEE_ID,BATCH_NO,CHT_ID,PS_SEQ,PRC_CDE,SELF_TQTY,PRC_UNIT,RTL_PRC,TOT_PRC,IN_PRC) Values('" + SqlStr(sDt_Seq_Opd) + "','" +
-                            SqlStr(sMed_No_New) + "','" + SqlStr(sStk_No) + "','" + SqlStr(sFee_Id) + "','" + SqlStr(aBatch[i]) + "','" + SqlStr(sCht_Id) + "','" + SqlStr(sPs_Seq) + "','" + SqlStr(sPrc_Cde) + "'," + aQty[i] + ",'" +
-                            SqlStr(sPrc_Unit) + "'," + dRtl_Prc + "," + dTot_Prc + "," + aIn_Prc[i] + ")";
+                        sSql = "Insert Into MDO_OPD_DTL_BACH(DT_SEQ,MED_NO,STK_NO,FEE_ID,BATCH_NO,CHT_ID,PS_SEQ,PRC_CDE,SELF_TQTY,PRC_UNIT,RTL_PRC,TOT_PRC,IN_PRC) Values('" + EscapeSqlLiteral(sDt_Seq_Opd) + "','" +
+                            EscapeSqlLiteral(sMed_No_New) + "','" + EscapeSqlLiteral(sStk_No) + "','" + EscapeSqlLiteral(sFee_Id) + "','" + EscapeSqlLiteral(aBatch[i]) + "','" + EscapeSqlLiteral(sCht_Id) + "','" + EscapeSqlLiteral(sPs_Seq) + "','" + EscapeSqlLiteral(sPrc_Cde) + "'," + aQty[i] + ",'" +
+                            EscapeSqlLiteral(sPrc_Unit) + "'," + dRtl_Prc + "," + dTot_Prc + "," + aIn_Prc[i] + ")";
                         if (Share.dbAccess.ExecuteNonQuery(CommandType.Text, sSql) == -1)
                         {
                             sMess = GetPrc_Nm(sPrc_Cde) + "\r\n新增发药明细批号表失败！";
@@ -316,8 +304,8 @@ namespace Omd_Class
             {
                 //更新等于下限
                 string sSql;
-                sSql = "Update INV_STK_QTY Set DC_FLG='Y' " + " Where (ON_HAND_QTY-LOAN_QTY) <= LOW_LIM And LOW_LIM Is Not Null And PRC_CDE='" + SqlStr(sPrc_Cde)
-                      + "' And STK_NO='" + SqlStr(sStk_No) + "'";
+                sSql = "Update INV_STK_QTY Set DC_FLG='Y' " + " Where (ON_HAND_QTY-LOAN_QTY) <= LOW_LIM And LOW_LIM Is Not Null And PRC_CDE='" + EscapeSqlLiteral(sPrc_Cde)
+                      + "' And STK_NO='" + EscapeSqlLiteral(sStk_No) + "'";
                 int iDC = Share.dbAccess.ExecuteNonQuery(CommandType.Text, sSql);
                 if (iDC == -1)
                 {
@@ -329,7 +317,7 @@ namespace Omd_Class
                     sMess = "药品：" + GetPrc_Nm(sPrc_Cde) + "\r\n库存低于下限，已自动禁用！";
                 }
                 //更新等于0
-                sSql = "Update INV_STK_QTY Set DC_FLG='Y' " + " Where (ON_HAND_QTY-LOAN_QTY) <= 0 And PRC_CDE='" + SqlStr(sPrc_Cde) + "' And STK_NO='" + SqlStr(sStk_No) + "'";
+                sSql = "Update INV_STK_QTY Set DC_FLG='Y' " + " Where (ON_HAND_QTY-LOAN_QTY) <= 0 And PRC_CDE='" + EscapeSqlLiteral(sPrc_Cde) + "' And STK_NO='" + EscapeSqlLiteral(sStk_No) + "'";
                 iDC = Share.dbAccess.ExecuteNonQuery(CommandType.Text, sSql);
                 if (iDC == -1)
                 {
@@ -357,7 +345,7 @@ namespace Omd_Class
                             where ORD_TYPE<>'I'
                             and PS_SEQ='{0}'
                             and REG_SEQ='{1}'";
-            sSql = string.Format(sSql, SqlStr(sPs_Seq), SqlStr(sDt_Seq), SqlStr(sExec_Flg));
+            sSql = string.Format(sSql, EscapeSqlLiteral(sPs_Seq), EscapeSqlLiteral(sDt_Seq), EscapeSqlLiteral(sExec_Flg));
             if (Share.dbAccess.ExecuteNonQuery(CommandType.Text, sSql) == -1)
                 return -1;
             return 0;
@@ -377,8 +365,8 @@ namespace Omd_Class
                             and REG_SEQ='{1}'";
             string sAcnt_Val = "null";
             if (sAcnt_Dt != null && !string.Equals(sAcnt_Dt.Trim(), "null", StringComparison.OrdinalIgnoreCase))
-                sAcnt_Val = "'" + SqlStr(sAcnt_Dt) + "'";
-            sSql = string.Format(sSql, SqlStr(sPs_Seq), SqlStr(sDt_Seq), sAcnt_Val);
+                sAcnt_Val = "'" + EscapeSqlLiteral(sAcnt_Dt) + "'";
+            sSql = string.Format(sSql, EscapeSqlLiteral(sPs_Seq), EscapeSqlLiteral(sDt_Seq), sAcnt_Val);
             if (Share.dbAccess.ExecuteNonQuery(CommandType.Text, sSql) == -1)
                 return -1;
             return 0;
@@ -397,7 +385,7 @@ namespace Omd_Class
             DataSet iDs;
             string sSql;
             double dResult;
-            sSql = "Select Nvl(ON_HAND_QTY,0) ON_HAND_QTY From INV_STK_QTY " + " Where PRC_CDE='" + SqlStr(sPrc_Cde) + "' And STK_NO='" + SqlStr(sStk_No) + "'";
+            sSql = "Select Nvl(ON_HAND_QTY,0) ON_HAND_QTY From INV_STK_QTY " + " Where PRC_CDE='" + EscapeSqlLiteral(sPrc_Cde) + "' And STK_NO='" + EscapeSqlLiteral(sStk_No) + "'";
             iDs = Share.dbAccess.ExecuteDataset(CommandType.Text, sSql, "INV_STK_QTY");
             if (iDs.Tables[0].Rows.Count <= 0)
                 return false;
@@ -428,9 +416,9 @@ namespace Omd_Class
             double dResult;
             sSql = "select Nvl(ON_HAND_QTY,0) ON_HAND_QTY " + @"   from INV_STK_QTY_DTL
                                                                          where IN_PRC=" + dIn_Prc.ToString() + @"
-                                                                                and BATCH_NO='" + SqlStr(sBatch_No) + @"'
-                                                                                and PRC_CDE='" + SqlStr(sPrc_Cde) + @"'
-                                                                                and STK_NO='" + SqlStr(sStk_No) + "'";
+                                                                                and BATCH_NO='" + EscapeSqlLiteral(sBatch_No) + @"'
+                                                                                and PRC_CDE='" + EscapeSqlLiteral(sPrc_Cde) + @"'
+                                                                                and STK_NO='" + EscapeSqlLiteral(sStk_No) + "'";
             iDs = Share.dbAccess.ExecuteDataset(CommandType.Text, sSql, "INV_STK_QTY_DTL");
             if (iDs.Tables[0].Rows.Count == 0)
                 return false;
@@ -458,7 +446,7 @@ namespace Omd_Class
                 string sDc_Flg = "N";
                 string sSql;
                 DataSet iDs;
-                sSql = "Select DC_FLG From INV_STK_QTY " + " Where PRC_CDE='" + SqlStr(sPrc_Cde) + "' And STK_NO='" + SqlStr(sStk_No) + "'";
+                sSql = "Select DC_FLG From INV_STK_QTY " + " Where PRC_CDE='" + EscapeSqlLiteral(sPrc_Cde) + "' And STK_NO='" + EscapeSqlLiteral(sStk_No) + "'";
                 iDs = Share.dbAccess.ExecuteDataset(CommandType.Text, sSql, "INV_STK_QTY");
                 if (iDs.Tables[0].Rows.Count == 0)
                     sDc_Flg = "N";
@@ -483,7 +471,7 @@ namespace Omd_Class
             {
                 string sDc_Flg = "N";
                 string sSql;
-                sSql = @"Select DC_FLG From vw_mst_prc2 " + " Where PRC_CDE='" + SqlStr(sPrc_Cde) + "'";
+                sSql = @"Select DC_FLG From vw_mst_prc2 " + " Where PRC_CDE='" + EscapeSqlLiteral(sPrc_Cde) + "'";
                 DataSet iDs = Share.dbAccess.ExecuteDataset(CommandType.Text, sSql, "INV_STK_QTY");
                 if (iDs.Tables[0].Rows.Count == 0)
                     sDc_Flg = "Y";
@@ -619,7 +607,7 @@ namespace Omd_Class
                 sMess = "修改标志，发药人员时间失败！";
                 return -1;
             }
-            sSql = "Delete From MDO_OPD_DTL_BACH Where " + (sPs_Seq != "" ? "PS_SEQ = '" + SqlStr(sPs_Seq) + "' And " : "") + "MED_NO = '" + SqlStr(sMed_No) + "' And STK_NO = '" + SqlStr(sStk_No) + "'";
+            sSql = "Delete From MDO_OPD_DTL_BACH Where " + (sPs_Seq != "" ? "PS_SEQ = '" + EscapeSqlLiteral(sPs_Seq) + "' And " : "") + "MED_NO = '" + EscapeSqlLiteral(sMed_No) + "' And STK_NO = '" + EscapeSqlLiteral(sStk_No) + "'";
             if (Share.dbAccess.ExecuteNonQuery(CommandType.Text, sSql) == -1)
             {
                 sMess = "删除发药明细批号失败！";
@@ -638,7 +626,7 @@ namespace Omd_Class
         public static int InstStk_Qty(string sStk_No, string sPrc_Cde, double dQty)
         {
             string sSql;
-            sSql = "select ITEM_CDE from vw_mst_prc2 where PRC_CDE='" + SqlStr(sPrc_Cde) + "'";
+            sSql = "select ITEM_CDE from vw_mst_prc2 where PRC_CDE='" + EscapeSqlLiteral(sPrc_Cde) + "'";
             DataSet iDs = Share.dbAccess.ExecuteDataset(CommandType.Text, sSql, "vw_mst_prc2");
             if (iDs.Tables[0].Rows.Count == 0)
             {
@@ -670,7 +658,7 @@ values(
           0, 
           0, 
           0)";
-            sSql = string.Format(sSql, SqlStr(sStk_No), SqlStr(sPrc_Cde), SqlStr(sItem_Cde), dQty);
+            sSql = string.Format(sSql, EscapeSqlLiteral(sStk_No), EscapeSqlLiteral(sPrc_Cde), EscapeSqlLiteral(sItem_Cde), dQty);
             if (Share.dbAccess.ExecuteNonQuery(CommandType.Text, sSql) == -1)
             {
                 return -1;
@@ -725,7 +713,7 @@ values(
         to_date('{5}','yyyymmdd'), 
         to_date('{6}','yyyymmdd'), 
          {7})";
-            sSql = string.Format(sSql, SqlStr(sStk_No), SqlStr(sPrc_Cde), SqlStr(sBatch_No), dIn_Prc.ToString(), dQty, SqlStr(sProd_Dt.Trim()),SqlStr(sVld_Dt.Trim()),dPkg_In_Prc);
+            sSql = string.Format(sSql, EscapeSqlLiteral(sStk_No), EscapeSqlLiteral(sPrc_Cde), EscapeSqlLiteral(sBatch_No), dIn_Prc.ToString(), dQty, EscapeSqlLiteral(sProd_Dt.Trim()),EscapeSqlLiteral(sVld_Dt.Trim()),dPkg_In_Prc);
             if (Share.dbAccess.ExecuteNonQuery(CommandType.Text, sSql) == -1)
             {
                 return -1;
@@ -768,7 +756,7 @@ values(
             if (sBatch == "")//判断批号是否为空
             {
                 //出入库药品没有批号和进价
-                sCount = "Select 1 Count From INV_STK_QTY Where Prc_Cde='" + SqlStr(sPrc_Cde) + "' And Stk_No='" + SqlStr(sStk_No) + "'";
+                sCount = "Select 1 Count From INV_STK_QTY Where Prc_Cde='" + EscapeSqlLiteral(sPrc_Cde) + "' And Stk_No='" + EscapeSqlLiteral(sStk_No) + "'";
                 DataSet iDs = Share.dbAccess.ExecuteDataset(CommandType.Text, sCount, "INV_STK_QTY");
                 if (iDs.Tables[0].Rows.Count <= 0)
                 {
@@ -780,7 +768,7 @@ values(
                     sSql = "Update INV_STK_QTY Set ON_HAND_QTY = ON_HAND_QTY - (" + System.Convert.ToString(dQty) + "), " +
                                                 "ACTU_QTY = ACTU_QTY - (" + System.Convert.ToString(dQty) + ")," + sQty + " = " + sQty + " - (" + System.Convert.ToString(dQty) + ")," +
                                                 sSum + " = " + sSum + " - (" + System.Convert.ToString(dPkg_Sum) + ") " +
-                                                "Where PRC_CDE = '" + SqlStr(sPrc_Cde) + "' And STK_NO = '" + SqlStr(sStk_No) + "'";
+                                                "Where PRC_CDE = '" + EscapeSqlLiteral(sPrc_Cde) + "' And STK_NO = '" + EscapeSqlLiteral(sStk_No) + "'";
                     if (Share.dbAccess.ExecuteNonQuery(CommandType.Text, sSql) == -1)
                         return -1;
                 }
@@ -799,8 +787,8 @@ values(
             else
             {
                 //出入库药品有批号和进价，修改同时更新库存总表和明细表
-                sCount = "Select 1 From INV_STK_QTY_DTL " + " Where In_Prc=" + dIn_Prc.ToString() + " And Batch_No='" + SqlStr(sBatch) + "'" +
-                    " And Prc_Cde='" + SqlStr(sPrc_Cde) + "' And Stk_No='" + SqlStr(sStk_No) + "'";
+                sCount = "Select 1 From INV_STK_QTY_DTL " + " Where In_Prc=" + dIn_Prc.ToString() + " And Batch_No='" + EscapeSqlLiteral(sBatch) + "'" +
+                    " And Prc_Cde='" + EscapeSqlLiteral(sPrc_Cde) + "' And Stk_No='" + EscapeSqlLiteral(sStk_No) + "'";
                 DataSet iDs = Share.dbAccess.ExecuteDataset(CommandType.Text, sCount, "INV_STK_QTY_DTL");
                 if (iDs.Tables[0].Rows.Count <= 0)
                 {
@@ -814,7 +802,7 @@ values(
                     sSql = "Update INV_STK_QTY_DTL Set ON_HAND_QTY = ON_HAND_QTY - (" + System.Convert.ToString(dQty) + "), " +
                                                 "ACTU_QTY = ACTU_QTY - (" + System.Convert.ToString(dQty) + ")," + sQty + " = " + sQty + " - (" + System.Convert.ToString(dQty) + ")," +
                                                 sSum + " = " + sSum + " - (" + System.Convert.ToString(dPkg_Sum) + ") Where IN_PRC = " + System.Convert.ToString(dIn_Prc)
-                                             + " And BATCH_NO = '" + SqlStr(sBatch) + "' And PRC_CDE = '" + SqlStr(sPrc_Cde) + "' And STK_NO = '" + SqlStr(sStk_No) + "'";
+                                             + " And BATCH_NO = '" + EscapeSqlLiteral(sBatch) + "' And PRC_CDE = '" + EscapeSqlLiteral(sPrc_Cde) + "' And STK_NO = '" + EscapeSqlLiteral(sStk_No) + "'";
                     if (Share.dbAccess.ExecuteNonQuery(CommandType.Text, sSql) == -1)
                         return -1;
                 }

@@ -579,11 +579,6 @@ namespace Omd_Class
                 return -1;
             }
         }
-
-        private static string EscapeSqlLiteral(string sValue)
-        {
-            return sValue == null ? "" : sValue.Replace("'", "''");
-        }
         #endregion
     }
 

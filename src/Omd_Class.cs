@@ -23,7 +23,7 @@ namespace Omd_Class
         }
 
         #region SQL字符串转义
-        private static string EscSql(string sValue)
+        private static string EscapeSqlLiteral(string sValue)
         {
             if (sValue == null)
                 return "";
@@ -39,7 +39,7 @@ namespace Omd_Class
             try
             {
                 string strSQL = "update INV_STK_QTY set LATEST_IN_PRC={0} where PRC_CDE='{1}' and STK_NO='{2}'";
-                strSQL = string.Format(strSQL, dIn_Prc, EscSql(sPrc_Cde), EscSql(sStk_No));
+                strSQL = string.Format(strSQL, dIn_Prc, EscapeSqlLiteral(sPrc_Cde), EscapeSqlLiteral(sStk_No));
                 if (Share.dbAccess.ExecuteNonQuery(CommandType.Text, strSQL) == -1)
                     return -1;
                 return 0;
@@ -56,7 +56,7 @@ namespace Omd_Class
             try
             {
                 string strSQL = "SELECT ROUND (mdi.get_in_prc ('{0}', '{1}'), 4) FROM DUAL";
-                strSQL = string.Format(strSQL, EscSql(sPrc_Cde), EscSql(sStk_No));
+                strSQL = string.Format(strSQL, EscapeSqlLiteral(sPrc_Cde), EscapeSqlLiteral(sStk_No));
                 Object obj = Share.dbAccess.ExecuteScalar(CommandType.Text, strSQL, null);
                 if (obj == null)
                     return 0;
@@ -94,7 +94,7 @@ namespace Omd_Class
         public static string GetDictValue(string Parent_Cde, string Dict_Cde)
         {
             string SQL = " select DICT_VALUE from SYS_DICT where PARENT_ID=(select DICT_ID from SYS_DICT where DICT_CDE='{0}') and DICT_CDE='{1}'";
-            SQL = string.Format(SQL, EscSql(Parent_Cde), EscSql(Dict_Cde));
+            SQL = string.Format(SQL, EscapeSqlLiteral(Parent_Cde), EscapeSqlLiteral(Dict_Cde));
             DataSet ds = Share.dbAccess.ExecuteDataset(CommandType.Text, SQL, "SYS_DICT");
             if (ds.Tables[0].Rows.Count == 0)
                 return "";
@@ -104,7 +104,7 @@ namespace Omd_Class
         #region 获取药品保存条件
         public static string GetStorCond(string sPrc_Cde)
         {
-            string SQL = "select STOR_COND from INV_DRUG_DICT where PRC_CDE='" + EscSql(sPrc_Cde) + "'";
+            string SQL = "select STOR_COND from INV_DRUG_DICT where PRC_CDE='" + EscapeSqlLiteral(sPrc_Cde) + "'";
             DataSet ds = Share.dbAccess.ExecuteDataset(CommandType.Text, SQL, "INV_DRUG_DICT");
             if (ds.Tables[0].Rows.Count == 0)
                 return "";
@@ -114,7 +114,7 @@ namespace Omd_Class
         #region 获取特殊药品类别
         public static string GetSpecDrug(string sPrc_Cde)
         {
-            string SQL = "select SPEC_DRUG from INV_DRUG_DICT where PRC_CDE='" + EscSql(sPrc_Cde) + "'";
+            string SQL = "select SPEC_DRUG from INV_DRUG_DICT where PRC_CDE='" + EscapeSqlLiteral(sPrc_Cde) + "'";
             DataSet ds = Share.dbAccess.ExecuteDataset(CommandType.Text, SQL, "INV_DRUG_DICT");
             if (ds.Tables[0].Rows.Count == 0)
                 return "";
@@ -127,7 +127,7 @@ namespace Omd_Class
             string SQL = @"select DICT_VALUE from SYS_DICT 
                            where DICT_CDE='{0}'
                            and PARENT_ID=(select DICT_ID from SYS_DICT where DICT_CDE='SPEC_DRUG')";
-            SQL = string.Format(SQL, EscSql(sCde));
+            SQL = string.Format(SQL, EscapeSqlLiteral(sCde));
             DataSet ds = Share.dbAccess.ExecuteDataset(CommandType.Text, SQL, "SYS_DICT");
             if (ds.Tables[0].Rows.Count == 0)
                 return "";
@@ -142,14 +142,14 @@ namespace Omd_Class
             if (sOei_Flg == "I")
             {
                 SQL = "select IN_NO from IPM_BED where DATESEQ='{0}' and rownum=1";
-                SQL = string.Format(SQL, EscSql(sDt_Seq));
+                SQL = string.Format(SQL, EscapeSqlLiteral(sDt_Seq));
             }
             else
             {
                 SQL = @"select IN_NO from MDO_OPD_PD_HIST 
                         where MED_NO='{0}'
                         and STK_NO='{1}'";
-                SQL = string.Format(SQL, EscSql(sMed_No), EscSql(sStk_No));
+                SQL = string.Format(SQL, EscapeSqlLiteral(sMed_No), EscapeSqlLiteral(sStk_No));
             }
             DataSet ds = Share.dbAccess.ExecuteDataset(CommandType.Text, SQL, "IPM_BED");
             if (ds.Tables[0].Rows.Count != 1)
@@ -166,7 +166,7 @@ namespace Omd_Class
         {
             try
             {
-                string SQL = "select INSU_TYPE from REG_TICKET where REG_TICKET_ID='" + EscSql(sDt_Seq) + "'";
+                string SQL = "select INSU_TYPE from REG_TICKET where REG_TICKET_ID='" + EscapeSqlLiteral(sDt_Seq) + "'";
                 DataSet ds = Share.dbAccess.ExecuteDataset(CommandType.Text, SQL, "REG_TICKET");
                 return ds.Tables[0].Rows[0]["INSU_TYPE"].ToString();
             }
@@ -193,7 +193,7 @@ namespace Omd_Class
                 string SQL = @"select Nvl(sum(QTY),0) count from FEE_LIST 
                                where (PRC_CDE='{2}' or PRC_CDE='{3}')
                                and REG_SEQ='{0}' and PS_SEQ='{1}'";
-                SQL = string.Format(SQL, EscSql(sDt_Seq), EscSql(sPs_Seq), EscSql(sPrc[0]), EscSql(sPrc[1]));
+                SQL = string.Format(SQL, EscapeSqlLiteral(sDt_Seq), EscapeSqlLiteral(sPs_Seq), EscapeSqlLiteral(sPrc[0]), EscapeSqlLiteral(sPrc[1]));
                 DataSet ds = Share.dbAccess.ExecuteDataset(CommandType.Text, SQL, "FEE_LIST");
                 return ds.Tables[0].Rows[0]["count"].ToString();
             }
@@ -221,17 +221,17 @@ namespace Omd_Class
                 {
                     if (string.IsNullOrEmpty(strPrc))
                     {
-                        strPrc = "'" + EscSql(sPrcCde[i]) + "'";
+                        strPrc = "'" + EscapeSqlLiteral(sPrcCde[i]) + "'";
                     }
                     else
-                        strPrc = strPrc + ",'" + EscSql(sPrcCde[i]) + "'";
+                        strPrc = strPrc + ",'" + EscapeSqlLiteral(sPrcCde[i]) + "'";
                 }
 
                 string SQL = @"select sum(TOT_AMT) AMT from FEE_LIST 
                                where PRC_CDE in ({2})
                                and REG_SEQ='{0}' and PS_SEQ='{1}'
                                ";
-                SQL = string.Format(SQL, EscSql(sDt_Seq), EscSql(sPs_Seq), strPrc);
+                SQL = string.Format(SQL, EscapeSqlLiteral(sDt_Seq), EscapeSqlLiteral(sPs_Seq), strPrc);
                 DataSet ds = Share.dbAccess.ExecuteDataset(CommandType.Text, SQL, "FEE_LIST");
                 return double.Parse(ds.Tables[0].Rows[0]["AMT"].ToString());
             }
@@ -253,7 +253,7 @@ namespace Omd_Class
             string SQL = @"select distinct DIG_NM from OPD_PAT_DIS 
                            where DIG_TYPE='{1}'
                            and REG_SEQ='{0}'";
-            SQL = string.Format(SQL, EscSql(sDt_Seq), EscSql(sDig_Type));
+            SQL = string.Format(SQL, EscapeSqlLiteral(sDt_Seq), EscapeSqlLiteral(sDig_Type));
             DataSet ds = Share.dbAccess.ExecuteDataset(CommandType.Text, SQL, "OPD_PAT_DIS");
             for (int i = 0; i < ds.Tables[0].Rows.Count; i++)
             {
@@ -271,7 +271,7 @@ namespace Omd_Class
         public static string GetPsDigNm(string sDt_Seq, string sPs_Seq)
         {
             string SQL = "select DIG_NM from OPD_PRESC where REG_SEQ='{0}' and PS_SEQ like '{1}' and rownum=1";
-            SQL = string.Format(SQL, EscSql(sDt_Seq), EscSql(sPs_Seq));
+            SQL = string.Format(SQL, EscapeSqlLiteral(sDt_Seq), EscapeSqlLiteral(sPs_Seq));
             DataSet ds = Share.dbAccess.ExecuteDataset(CommandType.Text, SQL, "OPD_PRESC");
             if (ds.Tables[0].Rows.Count == 0)
                 return "";
@@ -289,7 +289,7 @@ namespace Omd_Class
         {
             string SQL = @"select to_char(CLN_DT,'{2}') CLN_DT from OPD_PRESC 
                            where REG_SEQ='{0}' and PS_SEQ='{1}'";
-            SQL = string.Format(SQL, EscSql(sDt_Seq), EscSql(sPs_Seq), EscSql(sFormat));
+            SQL = string.Format(SQL, EscapeSqlLiteral(sDt_Seq), EscapeSqlLiteral(sPs_Seq), EscapeSqlLiteral(sFormat));
             DataSet ds = Share.dbAccess.ExecuteDataset(CommandType.Text, SQL, "OPD_PRESC");
             if (ds.Tables[0].Rows.Count == 0)
                 return "";
@@ -304,7 +304,7 @@ namespace Omd_Class
         public static string GetOrdDoc(string sDt_Seq, string sPs_Seq)
         {
             string sql = "select ORD_DOC_CDE from OPD_PRESC where REG_SEQ='{0}' and PS_SEQ='{1}'";
-            sql = string.Format(sql, EscSql(sDt_Seq), EscSql(sPs_Seq));
+            sql = string.Format(sql, EscapeSqlLiteral(sDt_Seq), EscapeSqlLiteral(sPs_Seq));
             DataSet ds = Share.dbAccess.ExecuteDataset(CommandType.Text, sql, "OPD_PRESC");
             if (ds.Tables[0].Rows.Count == 0)
                 return "";
@@ -315,7 +315,7 @@ namespace Omd_Class
         public static string GetOrdDiv(string sDt_Seq, string sPs_Seq)
         {
             string sql = "select ORD_DIV_CDE from OPD_PRESC where REG_SEQ='{0}' and PS_SEQ='{1}'";
-            sql = string.Format(sql, EscSql(sDt_Seq), EscSql(sPs_Seq));
+            sql = string.Format(sql, EscapeSqlLiteral(sDt_Seq), EscapeSqlLiteral(sPs_Seq));
             DataSet ds = Share.dbAccess.ExecuteDataset(CommandType.Text, sql, "OPD_PRESC");
             if (ds.Tables[0].Rows.Count == 0)
                 return "";
@@ -326,7 +326,7 @@ namespace Omd_Class
         public static string GetNote(string sDt_Seq, string sPs_Seq,string sOrd_Seq)
         {
             string sql = "select NOTE from OPD_PRESC where REG_SEQ='{0}' and PS_SEQ='{1}' and ORD_SEQ='{2}'";
-            sql = string.Format(sql, EscSql(sDt_Seq), EscSql(sPs_Seq), EscSql(sOrd_Seq));
+            sql = string.Format(sql, EscapeSqlLiteral(sDt_Seq), EscapeSqlLiteral(sPs_Seq), EscapeSqlLiteral(sOrd_Seq));
             DataSet ds = Share.dbAccess.ExecuteDataset(CommandType.Text, sql, "OPD_PRESC");
             if (ds.Tables[0].Rows.Count == 0) 
                 return "";
@@ -337,7 +337,7 @@ namespace Omd_Class
         #region 获取收费类别
         public static string GetStkPrcType(string sStk_No)
         {
-            string SQL = "select PRC_TYPE from INV_STOCK where STK_NO='" + EscSql(sStk_No) + "'";
+            string SQL = "select PRC_TYPE from INV_STOCK where STK_NO='" + EscapeSqlLiteral(sStk_No) + "'";
             DataSet ds = Share.dbAccess.ExecuteDataset(CommandType.Text, SQL, "INV_STOCK");
             if (ds.Tables[0].Rows.Count == 0)
             {
@@ -351,7 +351,7 @@ namespace Omd_Class
         #region 获取仓库类型
         public static string GetStkType(string sStk_No)
         {
-            string SQL = "select STK_TYPE from INV_INS where DEP_CDE='" + EscSql(sStk_No) + "'";
+            string SQL = "select STK_TYPE from INV_INS where DEP_CDE='" + EscapeSqlLiteral(sStk_No) + "'";
             DataSet ds = Share.dbAccess.ExecuteDataset(CommandType.Text, SQL, "INV_INS");
             if (ds.Tables[0].Rows.Count == 0)
             {
@@ -365,7 +365,7 @@ namespace Omd_Class
         #region 获取库存不扣库标志
         public static string GetStk_Flg(string sStk_No)
         {
-            string SQL = "select N_STK_FLAG from INV_STOCK where STK_NO='" + EscSql(sStk_No) + "'";
+            string SQL = "select N_STK_FLAG from INV_STOCK where STK_NO='" + EscapeSqlLiteral(sStk_No) + "'";
             DataSet ds = Share.dbAccess.ExecuteDataset(CommandType.Text, SQL, "INV_STOCK");
             if (ds.Tables[0].Rows.Count == 0)
                 return "";
@@ -380,7 +380,7 @@ namespace Omd_Class
         /// <param name="sPrc_Cde">计价代码</param>
         public static string GetPrcType(string sPrc_Cde)
         {
-            string SQL = "select PRC_TYPE from vw_mst_prc2 where PRC_CDE='" + EscSql(sPrc_Cde) + "'";
+            string SQL = "select PRC_TYPE from vw_mst_prc2 where PRC_CDE='" + EscapeSqlLiteral(sPrc_Cde) + "'";
             DataSet ds = Share.dbAccess.ExecuteDataset(CommandType.Text, SQL, "vw_mst_prc2");
             if (ds.Tables[0].Rows.Count == 0)
                 return "";
@@ -396,7 +396,7 @@ namespace Omd_Class
             {
                 string SQL = @"select N_STK_FLAG from INV_STK_QTY 
                                where PRC_CDE='{0}' and STK_NO='{1}'";
-                SQL = string.Format(SQL, EscSql(sPrc_Cde), EscSql(sStk_No));
+                SQL = string.Format(SQL, EscapeSqlLiteral(sPrc_Cde), EscapeSqlLiteral(sStk_No));
                 return Share.dbAccess.ExecuteDataset(CommandType.Text, SQL, "INV_STK_QTY").Tables[0].Rows[0]["N_STK_FLAG"].ToString();
             }
             catch 
@@ -407,7 +407,7 @@ namespace Omd_Class
 
         public static string GetPrcFileNo(string sPrc_Cde)
         {
-            string SQL = "select FILE_NO from vw_mst_prc2 where PRC_CDE='" + EscSql(sPrc_Cde) + "'";
+            string SQL = "select FILE_NO from vw_mst_prc2 where PRC_CDE='" + EscapeSqlLiteral(sPrc_Cde) + "'";
             DataSet ds = Share.dbAccess.ExecuteDataset(CommandType.Text, SQL, "vw_mst_prc2");
             if (ds.Tables[0].Rows.Count == 0)
                 return "";
@@ -443,7 +443,7 @@ namespace Omd_Class
         {
 
             string sSQL = @"select DEP_NM from INV_INS where DEP_CDE='{0}'";
-            sSQL = string.Format(sSQL, EscSql(sDepCde));
+            sSQL = string.Format(sSQL, EscapeSqlLiteral(sDepCde));
             DataSet ds = Share.dbAccess.ExecuteDataset(CommandType.Text, sSQL, "INV_INS");
             if (ds.Tables[0].Rows.Count == 0)
             {
@@ -466,7 +466,7 @@ namespace Omd_Class
         public static string GetVndrNm(string sVndr_Cde)
         {
             string sSQL = @"select VNDR_NM from INV_VENDOR where VNDR_CDE='{0}'";
-            sSQL = string.Format(sSQL, EscSql(sVndr_Cde));
+            sSQL = string.Format(sSQL, EscapeSqlLiteral(sVndr_Cde));
             DataSet ds = Share.dbAccess.ExecuteDataset(CommandType.Text, sSQL, "INV_VENDOR");
             if (ds.Tables[0].Rows.Count == 0)
             {
@@ -487,7 +487,7 @@ namespace Omd_Class
         {
             try
             {
-                string sql = "Select PAT_NM From REG_CHT_PAT Where CHT_ID='" + EscSql(sCht_Id) + "'";
+                string sql = "Select PAT_NM From REG_CHT_PAT Where CHT_ID='" + EscapeSqlLiteral(sCht_Id) + "'";
                 return Share.dbAccess.ExecuteDataset(CommandType.Text, sql, "REG_CHT_PAT").Tables[0].Rows[0]["PAT_NM"].ToString();
             }
             catch
@@ -504,7 +504,7 @@ namespace Omd_Class
             {
                 if (!System.Text.RegularExpressions.Regex.IsMatch(sColumn ?? "", "^[A-Za-z_][A-Za-z0-9_]*$"))
                     return "";
-                string sql = "Select " + sColumn + " From MST_STAF Where USR_ID = '" + EscSql(sUsr_Id) + "'";
+                string sql = "Select " + sColumn + " From MST_STAF Where USR_ID = '" + EscapeSqlLiteral(sUsr_Id) + "'";
                 DataSet ds = Share.dbAccess.ExecuteDataset(CommandType.Text, sql, "MST_STAF");
                 return ds.Tables[0].Rows[0][sColumn].ToString();
             }
@@ -520,7 +520,7 @@ namespace Omd_Class
         {
             try
             {
-                string sql = "Select PRN_FLG From MST_MOTHOD Where MTHD_CDE='" + EscSql(sMthd_Cde) + "'";
+                string sql = "Select PRN_FLG From MST_MOTHOD Where MTHD_CDE='" + EscapeSqlLiteral(sMthd_Cde) + "'";
                 DataSet ds = Share.dbAccess.ExecuteDataset(CommandType.Text, sql, "MST_MOTHOD");
                 return ds.Tables[0].Rows[0]["PRN_FLG"].ToString();
             }
@@ -536,7 +536,7 @@ namespace Omd_Class
         {
             try
             {
-                string sql = "Select CURE_FLG From MST_MOTHOD Where MTHD_CDE='" + EscSql(sMthd_Cde) + "'";
+                string sql = "Select CURE_FLG From MST_MOTHOD Where MTHD_CDE='" + EscapeSqlLiteral(sMthd_Cde) + "'";
                 DataSet ds = Share.dbAccess.ExecuteDataset(CommandType.Text, sql, "MST_MOTHOD");
                 return ds.Tables[0].Rows[0]["CURE_FLG"].ToString();
             }
@@ -552,7 +552,7 @@ namespace Omd_Class
         {
             try
             {
-                string sql = "select REC_STAFF1 from SKIN_TEST_REC where STATUS='N' and CNL_FLAG='N' and ORD_SEQ='" + EscSql(sOrd_Seq) + "' and PS_SEQ='" + EscSql(sPs_Seq) + "' and DATESEQ='" + EscSql(sDt_Seq) + "'";
+                string sql = "select REC_STAFF1 from SKIN_TEST_REC where STATUS='N' and CNL_FLAG='N' and ORD_SEQ='" + EscapeSqlLiteral(sOrd_Seq) + "' and PS_SEQ='" + EscapeSqlLiteral(sPs_Seq) + "' and DATESEQ='" + EscapeSqlLiteral(sDt_Seq) + "'";
                 return Share.dbAccess.ExecuteDataset(CommandType.Text, sql, "SKIN_TEST_REC").Tables[0].Rows[0]["REC_STAFF1"].ToString();
             }
             catch
@@ -567,7 +567,7 @@ namespace Omd_Class
         {
             try
             {
-                string sql = "Select UP_MTHD_CDE From MST_MOTHOD Where MTHD_CDE='" + EscSql(sMthd_Cde) + "'";
+                string sql = "Select UP_MTHD_CDE From MST_MOTHOD Where MTHD_CDE='" + EscapeSqlLiteral(sMthd_Cde) + "'";
                 DataSet ds = Share.dbAccess.ExecuteDataset(CommandType.Text, sql, "MST_MOTHOD");
                 return ds.Tables[0].Rows[0]["UP_MTHD_CDE"].ToString();
             }
@@ -583,7 +583,7 @@ namespace Omd_Class
         {
             try
             {
-                string sql = "Select MTHD_NM From MST_MOTHOD Where MTHD_CDE='" + EscSql(sMthd_Cde) + "'";
+                string sql = "Select MTHD_NM From MST_MOTHOD Where MTHD_CDE='" + EscapeSqlLiteral(sMthd_Cde) + "'";
                 DataSet ds = Share.dbAccess.ExecuteDataset(CommandType.Text, sql, "MST_MOTHOD");
                 return ds.Tables[0].Rows[0]["MTHD_NM"].ToString();
             }
@@ -603,7 +603,7 @@ namespace Omd_Class
             Share.frmFind csFind = new Share.frmFind();
 
             FindCode.SqlStr = "select VNDR_CDE,VNDR_NM,VNDR_ABRV,SPEL_CDE " +
-                             "  from INV_VENDOR where PRC_TYPE like '" + EscSql(sPrc_Type) + "'||'%' And DC_FLG='N' "
+                             "  from INV_VENDOR where PRC_TYPE like '" + EscapeSqlLiteral(sPrc_Type) + "'||'%' And DC_FLG='N' "
                              ;
 
             FindCode.TableName = "INV_VENDOR";
@@ -646,7 +646,7 @@ namespace Omd_Class
             Share.frmFind csFind = new Share.frmFind();
 
             FindCode.SqlStr = "select USR_ID,STAFF_CODE,STAFF_NAME,DIV_CODE,SPELL_CODE From MST_STAF " +
-                              " Where USR_ID in (Select USR_ID from INV_USR_RIGHT where STK_NO='" + EscSql(sStk_No) + "') "
+                              " Where USR_ID in (Select USR_ID from INV_USR_RIGHT where STK_NO='" + EscapeSqlLiteral(sStk_No) + "') "
                               ;
 
             FindCode.TableName = "SC_USR";
@@ -799,7 +799,7 @@ namespace Omd_Class
                             + "SPEL_CDE,FV_CDE,GEN_NM,SPEC,PROD_AREA,UNIT,QTY "
                             + "  From vw_mst_prc2 a, "
                             + "      (Select PRC_CDE,ON_HAND_QTY QTY,LOC_NO1||','||LOC_NO2||','||LOC_NO3||','||LOC_NO4 LOC_NO "
-                            + "          From INV_STK_QTY Where STK_NO='" + EscSql(sStk_No) + "') b  Where DC_FLG = 'N' And PRC_TYPE='" + EscSql(sPrc_Type) + "'" + "    And a.PRC_CDE=b.PRC_CDE ";
+                            + "          From INV_STK_QTY Where STK_NO='" + EscapeSqlLiteral(sStk_No) + "') b  Where DC_FLG = 'N' And PRC_TYPE='" + EscapeSqlLiteral(sPrc_Type) + "'" + "    And a.PRC_CDE=b.PRC_CDE ";
             FindCode.TableName = "vw_mst_prc2";
             FindCode.Fields = "PRC_NM,商品名,100,;GEN_NM,通用名,100,;SPEC,规格,50,;PROD_AREA,厂家,100,;QTY,库存量,50,;LOC_NO,仓位,50,;UNIT,单位,30,;PRICE,单价,50,;SPEL_CDE,拼音码,50,;FV_CDE,五笔码,50,;PRC_CDE,计价代码,50,;";
             FindCode.FindString = "SPEL_CDE,拼音码,100,;FV_CDE,五笔码,100,;";
@@ -841,8 +841,8 @@ namespace Omd_Class
                             + "SPEL_CDE,FV_CDE,GEN_NM,SPEC,PROD_AREA,UNIT,QTY "
                             + "  From vw_mst_prc2 a, "
                             + "      (Select PRC_CDE,ON_HAND_QTY QTY,LOC_NO1||','||LOC_NO2||','||LOC_NO3||','||LOC_NO4 LOC_NO "
-                            + "          From INV_STK_QTY Where STK_NO='" + EscSql(sStk_No) + "') b  Where DC_FLG = 'N' And PRC_TYPE='" + EscSql(sPrc_Type) + "'" 
-                            + "    And a.ITEM_CDE = '" + EscSql(sItem_Cde) + "'"
+                            + "          From INV_STK_QTY Where STK_NO='" + EscapeSqlLiteral(sStk_No) + "') b  Where DC_FLG = 'N' And PRC_TYPE='" + EscapeSqlLiteral(sPrc_Type) + "'" 
+                            + "    And a.ITEM_CDE = '" + EscapeSqlLiteral(sItem_Cde) + "'"
                             + "    And a.PRC_CDE=b.PRC_CDE ";
             FindCode.TableName = "vw_mst_prc2";
             FindCode.Fields = "PRC_NM,商品名,100,;GEN_NM,通用名,100,;SPEC,规格,50,;PROD_AREA,厂家,100,;QTY,库存量,50,;LOC_NO,仓位,50,;UNIT,单位,30,;PRICE,单价,50,;SPEL_CDE,拼音码,50,;FV_CDE,五笔码,50,;PRC_CDE,计价代码,50,;";
@@ -880,7 +880,7 @@ namespace Omd_Class
         {
             try
             {
-                string sql = "Select OTH_NM Prc_Nm From vw_mst_prc2 Where Prc_Cde='" + EscSql(sPrc_Cde) + "'";
+                string sql = "Select OTH_NM Prc_Nm From vw_mst_prc2 Where Prc_Cde='" + EscapeSqlLiteral(sPrc_Cde) + "'";
                 DataSet ds = Share.dbAccess.ExecuteDataset(CommandType.Text, sql, "vw_mst_prc2");
                 return ds.Tables[0].Rows[0]["Prc_Nm"].ToString();
             }
@@ -896,7 +896,7 @@ namespace Omd_Class
         {
             try
             {
-                string sql = "Select GEN_NM From vw_mst_prc2 Where ITEM_CDE='" + EscSql(sItem_Cde) + "' and RowNum=1";
+                string sql = "Select GEN_NM From vw_mst_prc2 Where ITEM_CDE='" + EscapeSqlLiteral(sItem_Cde) + "' and RowNum=1";
                 DataSet ds = Share.dbAccess.ExecuteDataset(CommandType.Text, sql, "INV_GEN_DICT");
                 return ds.Tables[0].Rows[0]["GEN_NM"].ToString();
             }
