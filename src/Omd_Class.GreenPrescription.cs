@@ -182,8 +182,7 @@ namespace Omd_Class
                                 + "   and STK_NO='{2}'"
                                 + " order by GM_SEQ";
 
-                string sSql = sDrug_sql;
-                sDrug_sql = string.Format(sSql, EscapeSqlLiteral(sExec_Flg), EscapeSqlLiteral(sDt_Seq), EscapeSqlLiteral(sStk_No), EscapeSqlLiteral(sPs_Seq));
+                sDrug_sql = string.Format(sDrug_sql, EscapeSqlLiteral(sExec_Flg), EscapeSqlLiteral(sDt_Seq), EscapeSqlLiteral(sStk_No), EscapeSqlLiteral(sPs_Seq));
                 DataSet dsDrug = Share.dbAccess.ExecuteDataset(CommandType.Text, sDrug_sql, "OPD_DRUG");
 
                 string sId = "1";
@@ -195,7 +194,7 @@ namespace Omd_Class
                 string sPre_GM_SEQ = "@";
                 string sPre_GM_SEQ2 = "@";
 
-                decimal decOther_Amt = (decimal)0.00;
+                decimal decOther_Amt = 0m;
 
 
                 if (PrintCF.Ped_Div.IndexOf(sOrd_Div) > -1)
@@ -203,9 +202,8 @@ namespace Omd_Class
 
                 bool blnZld = false;
                 string sMtrl_Psn_Detl = "";
-                decimal decAmt = (decimal)0.00;
-                decimal decJmsyTotAmt = (decimal)0.00;
-                blnZld = false;
+                decimal decAmt = 0m;
+                decimal decJmsyTotAmt = 0m;
                 for (int j = 0; j < dsDrug.Tables[0].Rows.Count; j++)
                 {
                     string sMthd_Cde = dsDrug.Tables[0].Rows[j]["MTHD_CDE"].ToString();
@@ -223,7 +221,7 @@ namespace Omd_Class
                         newRow["PRC_CDE"] = dsDrug.Tables[0].Rows[j]["PRC_CDE"].ToString();
                         newRow["DLVY_QTY"] = "共" + dsDrug.Tables[0].Rows[j]["DLVY_QTY"].ToString();
                         newRow["STOR_COND"] = sStor_Cond;
-                        newRow["SELF_FLG"] = (string)dsDrug.Tables[0].Rows[j]["SELF_PROV_FLG"].ToString();
+                        newRow["SELF_FLG"] = dsDrug.Tables[0].Rows[j]["SELF_PROV_FLG"].ToString();
                         MedLblDt.Rows.Add(newRow);
                     }
 
@@ -304,12 +302,12 @@ namespace Omd_Class
 
                         //治疗单是按医嘱全部
                         DataRow newRow2 = MedPayDtlDt.NewRow();
-                        newRow2["SEQ"] = (string)sId;
-                        newRow2["YAOPIN"] = (string)sId + " " + dsDrug.Tables[0].Rows[j]["YAOPIN"].ToString();
-                        newRow2["DLVY_QTY"] = (string)dsDrug.Tables[0].Rows[j]["DLVY_QTY"].ToString();
+                        newRow2["SEQ"] = sId;
+                        newRow2["YAOPIN"] = sId + " " + dsDrug.Tables[0].Rows[j]["YAOPIN"].ToString();
+                        newRow2["DLVY_QTY"] = dsDrug.Tables[0].Rows[j]["DLVY_QTY"].ToString();
                         newRow2["RTL_PRC"] = double.Parse(dsDrug.Tables[0].Rows[j]["RTL_PRC"].ToString());
                         newRow2["JINE"] = double.Parse(dsDrug.Tables[0].Rows[j]["JINE"].ToString());
-                        newRow2["PS_USE"] = (string)sCure_Use;
+                        newRow2["PS_USE"] = sCure_Use;
                         newRow2["REMARKS"] = dsDrug.Tables[0].Rows[j]["REMARKS"].ToString() + sStor_Cond;
                         newRow2["SKIN_TEST"] = dsDrug.Tables[0].Rows[j]["SKIN_TEST"].ToString();
                         decJmsyTotAmt = decJmsyTotAmt + decimal.Parse(dsDrug.Tables[0].Rows[j]["JINE"].ToString());
@@ -348,7 +346,7 @@ namespace Omd_Class
                             if (dsDrug.Tables[0].Rows[j]["GM_SEQ"].ToString() != sPre_GM_SEQ2)
                             {
                                 sMtrl_Psn_Detl = PadRight_1(bSubstring(sDrug_Nm, 44), 46, " ")
-                                    + PadLeft_1((string)dsDrug.Tables[0].Rows[j]["DOSAGE1"].ToString(), 10, " ")
+                                    + PadLeft_1(dsDrug.Tables[0].Rows[j]["DOSAGE1"].ToString(), 10, " ")
                                     + "|    " + dsDrug.Tables[0].Rows[j]["SKIN_TEST"].ToString() + " "
                                     + dsDrug.Tables[0].Rows[j]["DLVY_QTY"].ToString()
                                     + "  " + dsDrug.Tables[0].Rows[j]["REMARKS"].ToString();
@@ -358,7 +356,7 @@ namespace Omd_Class
                                         || j == dsDrug.Tables[0].Rows.Count - 1)
                                 {
                                     sMtrl_Psn_Detl = PadRight_1(bSubstring(sDrug_Nm, 34), 36, " ")
-                                        + PadLeft_1((string)dsDrug.Tables[0].Rows[j]["DOSAGE1"].ToString(), 10, " ")
+                                        + PadLeft_1(dsDrug.Tables[0].Rows[j]["DOSAGE1"].ToString(), 10, " ")
                                         + "|x" + iDays.ToString() + "  " + dsDrug.Tables[0].Rows[j]["SKIN_TEST"].ToString() + " "
                                         + dsDrug.Tables[0].Rows[j]["DLVY_QTY"].ToString()
                                         + "  " + dsDrug.Tables[0].Rows[j]["REMARKS"].ToString();
@@ -380,7 +378,7 @@ namespace Omd_Class
                                 if (j == dsDrug.Tables[0].Rows.Count - 1)//如果是最后一行
                                 {
                                     sDrug_Nm = PadRight_1(bSubstring(sDrug_Nm, 34), 36, " ")
-                                        + PadLeft_1((string)dsDrug.Tables[0].Rows[j]["DOSAGE1"].ToString(), 10, " ")
+                                        + PadLeft_1(dsDrug.Tables[0].Rows[j]["DOSAGE1"].ToString(), 10, " ")
                                         + "|x" + iDays.ToString() + "  " + dsDrug.Tables[0].Rows[j]["DLVY_QTY"].ToString()
                                         + "  " + dsDrug.Tables[0].Rows[j]["SKIN_TEST"].ToString() + " "
                                         + dsDrug.Tables[0].Rows[j]["REMARKS"].ToString();
@@ -400,7 +398,7 @@ namespace Omd_Class
                                 else if (dsDrug.Tables[0].Rows[j + 1]["GM_SEQ"].ToString() != sPre_GM_SEQ2)
                                 {
                                     sDrug_Nm = PadRight_1(bSubstring(sDrug_Nm, 34), 36, " ")
-                                        + PadLeft_1((string)dsDrug.Tables[0].Rows[j]["DOSAGE1"].ToString(), 10, " ")
+                                        + PadLeft_1(dsDrug.Tables[0].Rows[j]["DOSAGE1"].ToString(), 10, " ")
                                         + "|x" + iDays.ToString() + "  " + dsDrug.Tables[0].Rows[j]["DLVY_QTY"].ToString()
                                         + "  " + dsDrug.Tables[0].Rows[j]["SKIN_TEST"].ToString() + " "
                                         + dsDrug.Tables[0].Rows[j]["REMARKS"].ToString();
@@ -420,7 +418,7 @@ namespace Omd_Class
                                 else
                                 {
                                     sDrug_Nm = PadRight_1(bSubstring(sDrug_Nm, 34), 36, " ")
-                                        + PadLeft_1((string)dsDrug.Tables[0].Rows[j]["DOSAGE1"].ToString(), 10, " ")
+                                        + PadLeft_1(dsDrug.Tables[0].Rows[j]["DOSAGE1"].ToString(), 10, " ")
                                         + "|    " + dsDrug.Tables[0].Rows[j]["DLVY_QTY"].ToString()
                                         + "  " + dsDrug.Tables[0].Rows[j]["SKIN_TEST"].ToString() + " "
                                         + dsDrug.Tables[0].Rows[j]["REMARKS"].ToString();
@@ -434,7 +432,7 @@ namespace Omd_Class
                         else
                         {
                             sMtrl_Psn_Detl = PadRight_1(bSubstring(sDrug_Nm, 34), 36, " ")
-                                + PadLeft_1((string)dsDrug.Tables[0].Rows[j]["DOSAGE1"].ToString(), 10, " ")
+                                + PadLeft_1(dsDrug.Tables[0].Rows[j]["DOSAGE1"].ToString(), 10, " ")
                                 + "|    " + dsDrug.Tables[0].Rows[j]["DLVY_QTY"].ToString()
                                 + "  " + dsDrug.Tables[0].Rows[j]["SKIN_TEST"].ToString() + " "
                                 + dsDrug.Tables[0].Rows[j]["REMARKS"].ToString();
@@ -444,7 +442,7 @@ namespace Omd_Class
                                 || j == dsDrug.Tables[0].Rows.Count - 1)
                             {
                                 sMtrl_Psn_Detl = PadRight_1(bSubstring(sDrug_Nm, 34), 36, " ")
-                                    + PadLeft_1((string)dsDrug.Tables[0].Rows[j]["DOSAGE1"].ToString(), 10, " ")
+                                    + PadLeft_1(dsDrug.Tables[0].Rows[j]["DOSAGE1"].ToString(), 10, " ")
                                     + "|x" + iDays.ToString() + "  " + dsDrug.Tables[0].Rows[j]["DLVY_QTY"].ToString()
                                     + "  " + dsDrug.Tables[0].Rows[j]["SKIN_TEST"].ToString() + " "
                                     + dsDrug.Tables[0].Rows[j]["REMARKS"].ToString();
@@ -481,13 +479,13 @@ namespace Omd_Class
                             return -1;
                         }
                     }
-                    CLinicalItem["TOT_PRC"] = (double)(dTransPrc);
-                    CLinicalItem["JINE"] = (decimal)decOther_Amt;
+                    CLinicalItem["TOT_PRC"] = dTransPrc;
+                    CLinicalItem["JINE"] = decOther_Amt;
                     decAmt = decAmt + decOther_Amt;
                     CLinicalItem["PS_USE"] = sOther_Cond;
                     CLinicalItem["REMARKS"] = dsDrug.Tables[0].Rows[j]["SKIN_TEST"].ToString() + " " + dsDrug.Tables[0].Rows[j]["REMARKS"].ToString();
                     MedOPDDtlDt.Rows.Add(CLinicalItem);  //医生站处方明细
-                    decOther_Amt = (decimal)0.00;
+                    decOther_Amt = 0m;
                 }
 
                 //医生处方金额（保留2为小数）
@@ -502,7 +500,7 @@ namespace Omd_Class
                 }
 
                 rMedPayDt["JMSY"] = "本院输" + sInj_Wc + "次";
-                rMedPayDt["PISHI"] = (string)sCf_Id;
+                rMedPayDt["PISHI"] = sCf_Id;
 
                 if (PrintCF.sIsShowJmdzTs == "Y")
                 {
@@ -513,7 +511,7 @@ namespace Omd_Class
                 }
 
 
-                rMedPayDt["JMDZ_TS"] = (string)sDrug_Id;
+                rMedPayDt["JMDZ_TS"] = sDrug_Id;
                 MedOPDPDDt.Rows.Add(rMedOPDPDDt);   //医生站处方头档
                 MedPayPDDt.Rows.Add(rMedPayDt);   //治疗费
 
