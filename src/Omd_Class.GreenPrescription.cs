@@ -18,9 +18,9 @@ namespace Omd_Class
             {
                 string sPrn_bottled = "";
                 string sCf_Title = "普通处方笺";
-                string pvscf_pcstr = "普通\r\n处方";
-                string sCf_Id = "";
-                string sDrug_Id = "";
+                string sCf_Leibie = "普通\r\n处方";
+                string sPishi = "";
+                string sJmdz_Ts = "";
                 string msg = "";
 
                 string sSQL_Reg = " select '' MED_NO,"
@@ -101,7 +101,7 @@ namespace Omd_Class
                 MedLblDt.Columns.Add(new DataColumn("STOR_COND", Type.GetType("System.String")));
                 MedLblDt.Columns.Add(new DataColumn("SELF_FLG", Type.GetType("System.String")));
 
-                string sReg_seq = dsReg.Tables[0].Rows[0]["CHI_ID"].ToString();
+                string sCht_Id = dsReg.Tables[0].Rows[0]["CHI_ID"].ToString();
                 string sOrd_Div = GetOrdDiv(sDt_Seq, sPs_Seq);
                 string sOrd_Div_Nm = GetDepNm(sOrd_Div);
                 string sCln_Dt = GetClnDt(sDt_Seq, sPs_Seq);
@@ -116,8 +116,8 @@ namespace Omd_Class
                 rMedOPDPDDt["OEI_FLG"] = dsReg.Tables[0].Rows[0]["OEI_FLG"].ToString();
                 rMedOPDPDDt["FEE_TYPE"] = dsReg.Tables[0].Rows[0]["FEE_TYPE"].ToString();
                 rMedOPDPDDt["WEIGHT"] = dsReg.Tables[0].Rows[0]["WEIGHT"].ToString();
-                rMedOPDPDDt["PHONE"] = Imd_Class.GetPatNm(sReg_seq, "HOME_TEL");
-                rMedOPDPDDt["ADDRESS"] = Imd_Class.GetPatNm(sReg_seq, "PAT_ADDR");
+                rMedOPDPDDt["PHONE"] = Imd_Class.GetPatNm(sCht_Id, "HOME_TEL");
+                rMedOPDPDDt["ADDRESS"] = Imd_Class.GetPatNm(sCht_Id, "PAT_ADDR");
                 rMedOPDPDDt["RECEIVABLES"] = dsReg.Tables[0].Rows[0]["RECEIVABLES"].ToString();
                 rMedOPDPDDt["DIG_NM"] = GetPsDigNm(sDt_Seq, sPs_Seq);   //诊断
                 rMedOPDPDDt["CLN_DT"] = sCln_Dt;   //时间
@@ -133,7 +133,7 @@ namespace Omd_Class
                 rMedPayDt["OEI_FLG"] = dsReg.Tables[0].Rows[0]["OEI_FLG"].ToString();
                 rMedPayDt["FEE_TYPE"] = dsReg.Tables[0].Rows[0]["FEE_TYPE"].ToString();
                 rMedPayDt["WEIGHT"] = dsReg.Tables[0].Rows[0]["WEIGHT"].ToString();
-                rMedPayDt["PHONE"] = Imd_Class.GetPatNm(sReg_seq, "HOME_TEL");
+                rMedPayDt["PHONE"] = Imd_Class.GetPatNm(sCht_Id, "HOME_TEL");
                 rMedPayDt["ADDRESS"] = dsReg.Tables[0].Rows[0]["ADDR"].ToString();
                 rMedPayDt["RECEIVABLES"] = dsReg.Tables[0].Rows[0]["RECEIVABLES"].ToString();
                 rMedPayDt["CLN_DT"] = sCln_Dt;   //时间
@@ -198,7 +198,7 @@ namespace Omd_Class
 
 
                 if (PrintCF.Ped_Div.IndexOf(sOrd_Div) > -1)
-                    pvscf_pcstr = "儿科";
+                    sCf_Leibie = "儿科";
 
                 bool blnZld = false;
                 string sMtrl_Psn_Detl = "";
@@ -500,18 +500,18 @@ namespace Omd_Class
                 }
 
                 rMedPayDt["JMSY"] = "本院输" + sInj_Wc + "次";
-                rMedPayDt["PISHI"] = sCf_Id;
+                rMedPayDt["PISHI"] = sPishi;
 
                 if (PrintCF.sIsShowJmdzTs == "Y")
                 {
                     if (blnZld == true)
                     {
-                        sDrug_Id = "为了您的输液安全，输液时请不要离开输液室，防止意外！";
+                        sJmdz_Ts = "为了您的输液安全，输液时请不要离开输液室，防止意外！";
                     }
                 }
 
 
-                rMedPayDt["JMDZ_TS"] = sDrug_Id;
+                rMedPayDt["JMDZ_TS"] = sJmdz_Ts;
                 MedOPDPDDt.Rows.Add(rMedOPDPDDt);   //医生站处方头档
                 MedPayPDDt.Rows.Add(rMedPayDt);   //治疗费
 
@@ -543,30 +543,30 @@ namespace Omd_Class
                     itemcde = dsDrug.Tables[0].Rows[0]["PRC_CDE"].ToString();
                 }
 
-                string med_cde = GetSpecDrug(itemcde);
-                if (med_cde == PrintCF.smz_drug || med_cde == PrintCF.sfir_durg)
+                string sSpec_Drug = GetSpecDrug(itemcde);
+                if (sSpec_Drug == PrintCF.smz_drug || sSpec_Drug == PrintCF.sfir_durg)
                 {
-                    pvscf_pcstr = "麻醉\r\n精一";
+                    sCf_Leibie = "麻醉\r\n精一";
                     sCf_Title = "麻醉药品、第一类精神药品处方笺";
                     prntype = "2";
                 }
-                else if (med_cde == PrintCF.ssec_drug)
+                else if (sSpec_Drug == PrintCF.ssec_drug)
                 {
-                    pvscf_pcstr = "精二\r\n处方";
+                    sCf_Leibie = "精二\r\n处方";
                     sCf_Title = "第二类精神药品处方笺";
                     prntype = "3";
                 }
 
                 if (PrintCF.IsPrnXyCf == "Y")
                 {
-                    PrintCF.PrintPrescription(prntype, Imd_Class.UnitName + "\r\n" + sCf_Title, pvscf_pcstr, MedOPDPDDt, MedOPDDtlDt, msg, false, false, true);
+                    PrintCF.PrintPrescription(prntype, Imd_Class.UnitName + "\r\n" + sCf_Title, sCf_Leibie, MedOPDPDDt, MedOPDDtlDt, msg, false, false, true);
                 }
 
                 if (PrintCF.IsPrnZld == "Y")
                 {
                     if (blnZld == true)
                     {
-                        PrintCF.PrintPrescription("4", Imd_Class.UnitName + "治疗单", pvscf_pcstr, MedPayPDDt, MedPayDtlDt, msg, false, false, true);
+                        PrintCF.PrintPrescription("4", Imd_Class.UnitName + "治疗单", sCf_Leibie, MedPayPDDt, MedPayDtlDt, msg, false, false, true);
                     }
                 }
                 return 0;
