@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using CrystalDecisions.Shared;
 using CrystalDecisions.Windows.Forms;
 using Share;
-using Omd_Class;
 using System.Drawing;
 
 
@@ -51,9 +50,6 @@ namespace Omd_Class
                     string sThey_Nm = dt.Rows[0]["MTHD_NM"].ToString();
                     string sSotr_Cde = dt.Rows[0]["STOR_COND"].ToString();  //保存方法
 
-                    int iWidth = 400;
-
-                    int iHeight = 240;
                     PosPrinter mlPrinter = new PosPrinter("LPT1"
                                                         , 50
                                                         , 30
@@ -181,10 +177,6 @@ namespace Omd_Class
                     string sThey_Nm = dt.Rows[0]["MTHD_NM"].ToString();
                     string sSotr_Cde = dt.Rows[0]["STOR_COND"].ToString();  //保存方法
 
-                    int iWidth = 400;
-
-
-                    int iHeight = 200;
 
                     PosPrinter mlPrinter = new PosPrinter("LPT1"
                                                         , 50
