@@ -47,8 +47,8 @@ namespace Omd_Class
                     string sMed_No = dt.Rows[0]["MED_NO"].ToString();
                     string sBed_Cde = dt.Rows[0]["BED_CDE"].ToString();
                     string sDateTime = Share.Global.GetSysdate().ToString("yyyy/M/d");
-                    string sThey_Nm = dt.Rows[0]["MTHD_NM"].ToString();
-                    string sSotr_Cde = dt.Rows[0]["STOR_COND"].ToString();  //保存方法
+                    string sMthd_Nm = dt.Rows[0]["MTHD_NM"].ToString();
+                    string sStor_Cond = dt.Rows[0]["STOR_COND"].ToString();  //保存方法
 
                     PosPrinter mlPrinter = new PosPrinter("LPT1"
                                                         , 50
@@ -89,7 +89,7 @@ namespace Omd_Class
                                                 , new Font("宋体", 16, FontStyle.Bold)
                                                 , Brushes.Black, 216, 30);
 
-                    mlPrinter.ImageGraphics.DrawString(sSotr_Cde
+                    mlPrinter.ImageGraphics.DrawString(sStor_Cond
                                                 , new Font("宋体", 16, FontStyle.Bold)
                                                 , Brushes.Black, 15, 170);
 
@@ -105,39 +105,39 @@ namespace Omd_Class
 
                     for (int i = 0; i < iRows; i++)
                     {
-                        string str_good = dt.Rows[i]["SELF_FLG"].ToString() == "Y" ? "▲" : "";    //增项标记
+                        string str_self = dt.Rows[i]["SELF_FLG"].ToString() == "Y" ? "▲" : "";    //增项标记
                         string str_prc = dt.Rows[i]["PRC_CDE"].ToString();              //项目名称
                         string str_gen = GenNmByPrc(str_prc);                           //英文名称
                         string str_bus = GetBus_Nm(str_prc);
                         str_gen = str_gen + "(" + str_bus + ")";
-                        string str_jian = GetSpec(str_prc) + "\\" + GetProd(str_prc);   //厂家
-                        string str_jiancha = dt.Rows[i]["DLVY_QTY"].ToString();
+                        string str_spec = GetSpec(str_prc) + "\\" + GetProd(str_prc);   //厂家
+                        string str_qty = dt.Rows[i]["DLVY_QTY"].ToString();
 
 
-                        mlPrinter.ImageGraphics.DrawString(str_good + str_gen
+                        mlPrinter.ImageGraphics.DrawString(str_self + str_gen
                                                         , new Font("黑体", 19, FontStyle.Bold)
                                                         , Brushes.Black, 15, (53 + 56 * i));
 
 
 
-                        mlPrinter.ImageGraphics.DrawString(bSubstring(str_jian, 26)
+                        mlPrinter.ImageGraphics.DrawString(bSubstring(str_spec, 26)
                                                     , new Font("宋体", 16, FontStyle.Bold)
                                                     , Brushes.Black, 15, (84 + 56 * i));
 
-                        mlPrinter.ImageGraphics.DrawString(str_jiancha
+                        mlPrinter.ImageGraphics.DrawString(str_qty
                                                     , new Font("黑体", 18, FontStyle.Bold)
                                                     , Brushes.Black, 300, 84 + 56 * i);
                     }
                     //药物名称
                     int iterator = 1;
                     string s1, s2;
-                    s1 = s2 = sThey_Nm;
+                    s1 = s2 = sMthd_Nm;
                     while (s2.Length > 0)
                     {
                         if (s2.Length > 17)
                         {
-                            s1 = sThey_Nm.Substring(17 * (iterator - 1), 17);
-                            s2 = sThey_Nm.Substring(17 * iterator);
+                            s1 = sMthd_Nm.Substring(17 * (iterator - 1), 17);
+                            s2 = sMthd_Nm.Substring(17 * iterator);
                         }
                         else
                         {
@@ -174,8 +174,8 @@ namespace Omd_Class
                     string sMed_No = dt.Rows[0]["MED_NO"].ToString();
                     string sBed_Cde = dt.Rows[0]["BED_CDE"].ToString();
                     string sDateTime = Share.Global.GetSysdate().ToString("yyyy/M/d");
-                    string sThey_Nm = dt.Rows[0]["MTHD_NM"].ToString();
-                    string sSotr_Cde = dt.Rows[0]["STOR_COND"].ToString();  //保存方法
+                    string sMthd_Nm = dt.Rows[0]["MTHD_NM"].ToString();
+                    string sStor_Cond = dt.Rows[0]["STOR_COND"].ToString();  //保存方法
 
 
                     PosPrinter mlPrinter = new PosPrinter("LPT1"
@@ -218,7 +218,7 @@ namespace Omd_Class
                                                 , Brushes.Black, 216, 30);
 
 
-                    mlPrinter.ImageGraphics.DrawString(sSotr_Cde
+                    mlPrinter.ImageGraphics.DrawString(sStor_Cond
                                                 , new Font("宋体", 16, FontStyle.Bold)
                                                 , Brushes.Black, 15, 147);
 
@@ -230,13 +230,13 @@ namespace Omd_Class
 
                     for (int i = 0; i < iRows; i++)
                     {
-                        string str_good = dt.Rows[i]["SELF_FLG"].ToString() == "Y" ? "▲" : "";
+                        string str_self = dt.Rows[i]["SELF_FLG"].ToString() == "Y" ? "▲" : "";
                         string str_prc = dt.Rows[i]["PRC_CDE"].ToString();
                         string str_gen = GetPrc_Nm(str_prc);
                         string str_bus = GetBus_Nm(str_prc);                        //缩写
-                        string str_jiancha = dt.Rows[i]["DLVY_QTY"].ToString();
+                        string str_qty = dt.Rows[i]["DLVY_QTY"].ToString();
 
-                        mlPrinter.ImageGraphics.DrawString(str_good + str_gen
+                        mlPrinter.ImageGraphics.DrawString(str_self + str_gen
                                                         , new Font("宋体", 16,FontStyle.Bold)
                                                         , Brushes.Black, 15, (30 + 23 * (2 * i + 1)));
 
@@ -244,7 +244,7 @@ namespace Omd_Class
                                                     , new Font("宋体", 16, FontStyle.Bold)
                                                     , Brushes.Black, 15, (30 + 46*(i + 1)));
 
-                        mlPrinter.ImageGraphics.DrawString(str_jiancha
+                        mlPrinter.ImageGraphics.DrawString(str_qty
                                                     , new Font("宋体", 16, FontStyle.Bold)
                                                     , Brushes.Black, 300, (30 + 46*(i + 1)));
                     }
@@ -252,13 +252,13 @@ namespace Omd_Class
                     //药物名称
                     int iterator = 1;
                     string s1, s2;
-                    s1 = s2 = sThey_Nm;
+                    s1 = s2 = sMthd_Nm;
                     while (s2.Length > 0)
                     {
                         if (s2.Length > 18)
                         {
-                            s1 = sThey_Nm.Substring(18 * (iterator - 1), 18);
-                            s2 = sThey_Nm.Substring(18 * iterator);
+                            s1 = sMthd_Nm.Substring(18 * (iterator - 1), 18);
+                            s2 = sMthd_Nm.Substring(18 * iterator);
                         }
                         else
                         {
