@@ -230,12 +230,12 @@ namespace Omd_Class
                     }
                     //根据批号、进价、数量 扣减库存部分
                     //插入明细
-                    double dTot_In_Prc;
+                    double dRtl_Sum;
                     for (int i = 0; i < aBatch.Length; i++)
                     {
                         if (aBatch[i] == null)
                             break;
-                        dTot_In_Prc = dRtl_Prc * aQty[i];
+                        dRtl_Sum = dRtl_Prc * aQty[i];
                         if (UpdStk_Qty(sStk_No, sPrc_Cde, aBatch[i], aQty[i], aIn_Prc[i], aProd[i], aVld[i], "OUT") == -1)
                         {
                             sMess = GetPrc_Nm(sPrc_Cde) + "\r\n扣库存扣库存明细表失败！";
@@ -244,7 +244,7 @@ namespace Omd_Class
                         string sTxn_Id=System.Convert.ToString(Share.Global.GetMaxId("INV_TXN_DTL", "TXN_ID"));
                         //从出入库处方明细插入出入库明细表
                         //表头信息和 细（药品明细是数据库数据，其它是数组数据）
-                        if (InstTxnDtl(sTxn_Id, sStk_No, "11", sFee_Id, sDlvy_Staf, sPrc_Cde, aBatch[i], -aQty[i], sPrc_Unit, dRtl_Prc, aIn_Prc[i], -dTot_In_Prc, -aIn_Prc[i] * aQty[i],
+                        if (InstTxnDtl(sTxn_Id, sStk_No, "11", sFee_Id, sDlvy_Staf, sPrc_Cde, aBatch[i], -aQty[i], sPrc_Unit, dRtl_Prc, aIn_Prc[i], -dRtl_Sum, -aIn_Prc[i] * aQty[i],
                             sFee_Dt, "", sPs_Seq) == -1)
                         {
                             sMess = GetPrc_Nm(sPrc_Cde) + "\r\n新增出入库明细表失败！";
@@ -569,7 +569,7 @@ namespace Omd_Class
             }
             //根据批号、进价、数量 增加库存明细
             DataSet dsOpd_Dtl_Bach = GetOpd_Dtl_Bach(sStk_No, sMed_No, sPs_Seq);
-            double dTot_In_Prc;
+            double dRtl_Sum;
             string sTxn_Id;
             string sBatch;
             string sPrc_Unit,sFee_Id;
@@ -586,7 +586,7 @@ namespace Omd_Class
                 dIn_Prc = double.Parse(dr["IN_PRC"].ToString());
                 sFee_Id = dr["FEE_ID"].ToString();
                 sPrc_Unit = dr["PRC_UNIT"].ToString();
-                dTot_In_Prc = dRtl_Prc * dQty;
+                dRtl_Sum = dRtl_Prc * dQty;
 
                 if (UpdStk_Qty(sStk_No, sPrc_Cde, sBatch, -dQty, dIn_Prc, "", "", "IN") == -1)
                 {
@@ -594,7 +594,7 @@ namespace Omd_Class
                     return -1;
                 }
                 sTxn_Id = System.Convert.ToString(Share.Global.GetMaxId("INV_TXN_DTL", "TXN_ID"));
-                if (InstTxnDtl(sTxn_Id, sStk_No, "01", sFee_Id, sDlvy_Staf, sPrc_Cde, sBatch, dQty, sPrc_Unit, dRtl_Prc, dIn_Prc, dTot_In_Prc, dIn_Prc * dQty,
+                if (InstTxnDtl(sTxn_Id, sStk_No, "01", sFee_Id, sDlvy_Staf, sPrc_Cde, sBatch, dQty, sPrc_Unit, dRtl_Prc, dIn_Prc, dRtl_Sum, dIn_Prc * dQty,
                     sFee_Dt_Hist, "", sPs_Seq_Bach) == -1)
                 {
                     sMess = "新增出入库明细表失败！";
