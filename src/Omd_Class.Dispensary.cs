@@ -740,23 +740,23 @@ namespace Omd_Class
                     return -1;
                 }
             }
-            string sMed_No1 = sMed_No;
-            string sMed_No2 = sMed_No;
+            string sMed_No_New = sMed_No;
+            string sMed_No_Hist = sMed_No;
             if (sType == "0")
             {
                 string sFeeDt = dsPd.Tables[0].Rows[0]["FEE_DT"].ToString();
-                sMed_No2 = sFeeDt + sMed_No;
+                sMed_No_Hist = sFeeDt + sMed_No;
             }
             else if (sType == "1")
             {
-                sMed_No1 = sMed_No.Substring(8);
+                sMed_No_New = sMed_No.Substring(8);
             }
-            if (PrepFlg(sStk_No, sMed_No1, sPrep_Staf, "Y", "0") == -1)
+            if (PrepFlg(sStk_No, sMed_No_New, sPrep_Staf, "Y", "0") == -1)
             {
                 sMess = "修改标志，发药人员时间失败！";
                 return -1;
             }
-            if (PrepFlg(sStk_No, sMed_No2, sPrep_Staf, "Y", "1") == -1)
+            if (PrepFlg(sStk_No, sMed_No_Hist, sPrep_Staf, "Y", "1") == -1)
             {
                 sMess = "修改标志，发药人员时间失败！";
                 return -1;
