@@ -131,8 +131,7 @@ namespace Omd_Class
                         }
                         else dr["MTHD_NM"] = "";
 
-                        double weigt = double.Parse(ds1.Tables[0].Rows[i]["WEIGHT"].ToString());
-                        ss_weight = ss_weight + weigt;
+                        ss_weight = ss_weight + double.Parse(ds1.Tables[0].Rows[i]["WEIGHT"].ToString());
                         dtDetail.Rows.Add(dr);
                     }
                     ndr["DAYS"] = Convert.ToInt16(dayscf);
