@@ -683,7 +683,7 @@ namespace Omd_Class
         /// </summary>
         private static string SqlTextLiteral(string sValue)
         {
-            return "'" + (sValue ?? "").Replace("'", "''") + "'";
+            return "'" + EscapeSqlLiteral(sValue) + "'";
         }
     }
 }

@@ -58,7 +58,7 @@ namespace Omd_Class
  where SELF_FLG='N'
    and PRN_SEQ='{0}'
  order by DEPT_CDE,BED_CDE,ORD_SEQ";
-                s = string.Format(s, (sPrn_Seq ?? "").Replace("'", "''"));
+                s = string.Format(s, EscapeSqlLiteral(sPrn_Seq));
                 DataSet ds = dbAccess.ExecuteDataset(CommandType.Text,
                     s, "MDI_PRN_REC");
 
@@ -172,7 +172,7 @@ namespace Omd_Class
  where SELF_FLG='N'
    and PRN_SEQ='{0}'
  order by DEPT_CDE,BED_CDE";
-                sql = string.Format(sql, (sPrn_Seq ?? "").Replace("'", "''"));
+                sql = string.Format(sql, EscapeSqlLiteral(sPrn_Seq));
                 DataSet src = dbAccess.ExecuteDataset(CommandType.Text,
                     sql, "MDI_PRN_REC");
 
@@ -286,7 +286,7 @@ namespace Omd_Class
         Nvl(GM_SEQ,ORD_SEQ) GM_SEQ
    from MDI_PRN_REC a
   where PRN_SEQ='{0}' order by DEPT_CDE,BED_CDE,GM_SEQ";
-                s = string.Format(s, (sPrn_Seq ?? "").Replace("'", "''"));
+                s = string.Format(s, EscapeSqlLiteral(sPrn_Seq));
                 DataSet ds = dbAccess.ExecuteDataset(CommandType.Text,
                     s, "MDI_PRN_REC");
 
@@ -444,7 +444,7 @@ namespace Omd_Class
    where PRN_SEQ='{0}' 
     and a.CHT_ID = b.CHT_ID
   order by CHT_ID, BED_CDE, ORD_SEQ";
-                s = string.Format(s, (sPrn_Seq ?? "").Replace("'", "''"));
+                s = string.Format(s, EscapeSqlLiteral(sPrn_Seq));
                 DataSet ds = dbAccess.ExecuteDataset(CommandType.Text,
                     s, "MDI_PRN_REC");
 
@@ -545,7 +545,7 @@ namespace Omd_Class
        DC_DT ORD_DT
    from MDI_PRN_REC a
   where PRN_SEQ='{0}'";
-                s = string.Format(s, (sPrn_Seq ?? "").Replace("'", "''"));
+                s = string.Format(s, EscapeSqlLiteral(sPrn_Seq));
                 DataSet ds = dbAccess.ExecuteDataset(CommandType.Text,
                     s, "MDI_DLVY");
                 MDI_STSM_LIST cr = new MDI_STSM_LIST();

@@ -26,7 +26,7 @@ namespace Omd_Class
         public static string GetDeptNm(string Dept_Cde)
         {
             string strSql="select DEPT_NM from IPM_DEPT where DEPT_CDE='{0}'";
-            strSql=string.Format(strSql,EscapeSqlValue(Dept_Cde));
+            strSql=string.Format(strSql,EscapeSqlLiteral(Dept_Cde));
             DataSet dsData=dbAccess.ExecuteDataset(CommandType.Text,strSql,"IPM_DEPT");
             if (dsData.Tables[0].Rows.Count > 0)
                 return dsData.Tables[0].Rows[0]["DEPT_NM"].ToString();
@@ -42,7 +42,7 @@ namespace Omd_Class
         public static string GetAge(string Cht_Id)
         {
             string strSql="select age(BIRT_DT) age from REG_CHT_PAT where CHT_ID='{0}'";
-            strSql=string.Format(strSql,EscapeSqlValue(Cht_Id));
+            strSql=string.Format(strSql,EscapeSqlLiteral(Cht_Id));
             DataSet dsData=dbAccess.ExecuteDataset(CommandType.Text,strSql,"REG_CHT_PAT");
             return dsData.Tables[0].Rows[0]["age"].ToString();
         }
@@ -57,7 +57,7 @@ namespace Omd_Class
             try
             {
                 string strSql = "select Decode(Sex,'1','男','2','女','未知') SEX from REG_CHT_PAT where CHT_ID='{0}'";
-                strSql = string.Format(strSql, EscapeSqlValue(Cht_Id));
+                strSql = string.Format(strSql, EscapeSqlLiteral(Cht_Id));
                 DataSet dsData = dbAccess.ExecuteDataset(CommandType.Text, strSql, "REG_CHT_PAT");
                 return dsData.Tables[0].Rows[0]["SEX"].ToString();
             }
@@ -103,7 +103,7 @@ namespace Omd_Class
             {
                 sField = "LAB_UNIT_FLG";
             }
-            string sSql = "Select " + sField + " From INV_DRUG_DICT Where PRC_CDE='" + EscapeSqlValue(sPrc_Cde) + "'";
+            string sSql = "Select " + sField + " From INV_DRUG_DICT Where PRC_CDE='" + EscapeSqlLiteral(sPrc_Cde) + "'";
             try
             {
                 return dbAccess.ExecuteDataset(CommandType.Text, sSql, "INV_DRUG_DICT").Tables[0].Rows[0][sField].ToString();
@@ -141,7 +141,7 @@ namespace Omd_Class
                     sField = "";
                     break;
             }
-            string sSql = "Select " + sField + " From INV_DRUG_DICT Where PRC_CDE='" + EscapeSqlValue(sPrc_Cde) + "'";
+            string sSql = "Select " + sField + " From INV_DRUG_DICT Where PRC_CDE='" + EscapeSqlLiteral(sPrc_Cde) + "'";
             try
             {
                 return Double.Parse(dbAccess.ExecuteDataset(CommandType.Text, sSql, "INV_DRUG_DICT").Tables[0].Rows[0][sField].ToString());
@@ -159,7 +159,7 @@ namespace Omd_Class
         /// <returns>用药频次名称</returns>
         public static string GetFreq_Nm(string Freq_Cde)
         {
-            string sSql = "Select FREQ_NM From MST_FREQUENCY Where FREQ_CDE='" + EscapeSqlValue(Freq_Cde) + "'";
+            string sSql = "Select FREQ_NM From MST_FREQUENCY Where FREQ_CDE='" + EscapeSqlLiteral(Freq_Cde) + "'";
             DataSet dsTemp = dbAccess.ExecuteDataset(CommandType.Text, sSql, "MST_FREQUENCY");
             if (dsTemp.Tables[0].Rows.Count > 0)
                 return dsTemp.Tables[0].Rows[0]["FREQ_NM"].ToString();
@@ -174,7 +174,7 @@ namespace Omd_Class
         /// <returns>用药频次频数</returns>
         public static int GetFreq_Times(string Freq_Cde)
         {
-            string sSql = "Select FREQ_TIMES From MST_FREQUENCY Where FREQ_CDE='" + EscapeSqlValue(Freq_Cde) + "'";
+            string sSql = "Select FREQ_TIMES From MST_FREQUENCY Where FREQ_CDE='" + EscapeSqlLiteral(Freq_Cde) + "'";
             try
             {
                 return Convert.ToInt32(dbAccess.ExecuteDataset(CommandType.Text, sSql, "MST_FREQUENCY").Tables[0].Rows[0]["FREQ_TIMES"].ToString());
@@ -264,7 +264,7 @@ namespace Omd_Class
             {
                 string sSql1 = sSql + "Select DEPT_CDE,DEPT_NM||'('||DEPT_CDE||')'||'   '||CONTAIN_DEPT DEPT_NM, SEQ ";
                 sSql1 += "  From IPM_DEPT  Where FLAG='N'";
-                sSql1 += "    And TYPE Like '" + EscapeSqlValue(sType) + "'  And AREA_CDE like '" + EscapeSqlValue(sArea_Cde) + "') Order By SEQ";
+                sSql1 += "    And TYPE Like '" + EscapeSqlLiteral(sType) + "'  And AREA_CDE like '" + EscapeSqlLiteral(sArea_Cde) + "') Order By SEQ";
 
                 DataTable dtTemp = dbAccess.ExecuteDataTable(CommandType.Text, sSql1);
                 if (dtTemp.Rows.Count == 0)
@@ -360,7 +360,7 @@ namespace Omd_Class
             {
                 frmFind.SFindCode sfind = new frmFind.SFindCode();
                 frmFind ffind = new frmFind();
-                sfind.SqlStr = "select a.CHT_ID, b.PAT_NM,       a.BED_CDE,a.DATESEQ,IN_DEPT IN_DEPT,IN_DATE,       SPEL_CDE,       FV_CDE  From ipm_bed a, reg_cht_pat b where a.CHT_ID=b.CHT_ID and Status in('2','0') And IN_DEPT Like '" + EscapeSqlValue(sDept) + "'";
+                sfind.SqlStr = "select a.CHT_ID, b.PAT_NM,       a.BED_CDE,a.DATESEQ,IN_DEPT IN_DEPT,IN_DATE,       SPEL_CDE,       FV_CDE  From ipm_bed a, reg_cht_pat b where a.CHT_ID=b.CHT_ID and Status in('2','0') And IN_DEPT Like '" + EscapeSqlLiteral(sDept) + "'";
                 sfind.TableName = "IPM_BED";
                 sfind.Fields = "CHT_ID,病历号码,70,;PAT_NM,姓名,70,;BED_CDE,床位号,50,;DATESEQ,医院流水号,80,;IN_DEPT,病区,50,;IN_DATE,入院日期,80,;SPEL_CDE,拼音码,50,;FV_CDE,五笔码,50,;";
                 sfind.FindString = "a.CHT_ID,病历号码,70,;BED_CDE,床位号,50,;SPEL_CDE,拼音码,50,;FV_CDE,五笔码,50,;";
@@ -390,7 +390,7 @@ namespace Omd_Class
             {
                 frmFind.SFindCode sfind = new frmFind.SFindCode();
                 frmFind ffind = new frmFind();
-                sfind.SqlStr = "select a.CHT_ID, a.PAT_NM,       a.BED_CDE,a.DATESEQ,IN_DEPT,IN_DATE,       SPEL_CDE,       FV_CDE  From IPD_FIRST a, reg_cht_pat b where " + sEndStatus + " a.CHT_ID=b.CHT_ID and IN_DEPT Like '" + EscapeSqlValue(sDept) + "'";
+                sfind.SqlStr = "select a.CHT_ID, a.PAT_NM,       a.BED_CDE,a.DATESEQ,IN_DEPT,IN_DATE,       SPEL_CDE,       FV_CDE  From IPD_FIRST a, reg_cht_pat b where " + sEndStatus + " a.CHT_ID=b.CHT_ID and IN_DEPT Like '" + EscapeSqlLiteral(sDept) + "'";
                 sfind.TableName = "IPD_FIRST";
                 sfind.Fields = "CHT_ID,病历号码,70,;PAT_NM,姓名,70,;BED_CDE,床位号,50,;DATESEQ,医院流水号,80,;IN_DEPT,病区,50,;IN_DATE,入院日期,80,;SPEL_CDE,拼音码,50,;FV_CDE,五笔码,50,;";
                 sfind.FindString = "a.CHT_ID,病历号码,70,;BED_CDE,床位号,50,;SPEL_CDE,拼音码,50,;FV_CDE,五笔码,50,;";
@@ -425,7 +425,7 @@ namespace Omd_Class
         /// <returns></returns>
         public static double GetPrc(string sPrc_Cde, string sType)
         {
-            string sSql = "Select PRICE, PKG_PRC,TRAD_PRC From vw_mst_prc2 Where Prc_Cde='" + EscapeSqlValue(sPrc_Cde) + "'";
+            string sSql = "Select PRICE, PKG_PRC,TRAD_PRC From vw_mst_prc2 Where Prc_Cde='" + EscapeSqlLiteral(sPrc_Cde) + "'";
             try
             {
                 DataSet dsTemp = dbAccess.ExecuteDataset(CommandType.Text, sSql, "INV_DRUG_DICT");
@@ -455,7 +455,7 @@ namespace Omd_Class
         /// <returns>成功病人姓名 失败空</returns>
         public static string GetPatNm(string sCht_Id,string sColumn)
         {
-            string sSql = "Select PAT_NM,getPatAddr(CHT_ID) PAT_ADDR,CALL_TEL,HOME_TEL From REG_CHT_PAT Where CHT_ID='" + EscapeSqlValue(sCht_Id) + "'";
+            string sSql = "Select PAT_NM,getPatAddr(CHT_ID) PAT_ADDR,CALL_TEL,HOME_TEL From REG_CHT_PAT Where CHT_ID='" + EscapeSqlLiteral(sCht_Id) + "'";
             try
             {
                 DataSet dsTemp = dbAccess.ExecuteDataset(CommandType.Text, sSql, "REG_CHT_PAT");
@@ -478,7 +478,7 @@ namespace Omd_Class
             try
             {
                 string sSql = "Select decode(LOC_NO1,'','',LOC_NO1||',')||decode(LOC_NO2,'','',LOC_NO2||',')||";
-                sSql += "       decode(LOC_NO3,'','',LOC_NO3||',')||LOC_NO4 LOC_NO From INV_STK_QTY Where PRC_CDE='" + EscapeSqlValue(sPrc_Cde) + "' And Stk_No='" + EscapeSqlValue(sStk_No) + "'";
+                sSql += "       decode(LOC_NO3,'','',LOC_NO3||',')||LOC_NO4 LOC_NO From INV_STK_QTY Where PRC_CDE='" + EscapeSqlLiteral(sPrc_Cde) + "' And Stk_No='" + EscapeSqlLiteral(sStk_No) + "'";
                 DataSet dsTemp = dbAccess.ExecuteDataset(CommandType.Text, sSql, "INV_STK_QTY");
 
                 return dsTemp.Tables[0].Rows[0]["LOC_NO"].ToString();
@@ -503,7 +503,7 @@ namespace Omd_Class
             //获取药品信息
             string sSql;
             sSql = "Select PS_SEQ,BED_CDE,DC_FLG,DLVY_FLG,DIV_CDE,ORD_DOC_CDE,CHT_ID,DEPT_CDE,DAYS,MTHD_CDE";
-            sSql += "   From MDO_IPD_PD Where Ps_Seq='" + EscapeSqlValue(sPs_Seq) + "' And Stk_No='" + EscapeSqlValue(sStk_No) + "' And Dt_Seq='" + EscapeSqlValue(sDt_Seq) + "'";
+            sSql += "   From MDO_IPD_PD Where Ps_Seq='" + EscapeSqlLiteral(sPs_Seq) + "' And Stk_No='" + EscapeSqlLiteral(sStk_No) + "' And Dt_Seq='" + EscapeSqlLiteral(sDt_Seq) + "'";
             DataSet dsPd = dbAccess.ExecuteDataset(CommandType.Text, sSql, "MDO_IPD_PD");
             if (dsPd.Tables[0].Rows[0]["DC_FLG"].ToString() == "Y")
             {
@@ -522,7 +522,7 @@ namespace Omd_Class
             string sDays = dsPd.Tables[0].Rows[0]["DAYS"].ToString();
             string sMthd_Cde = dsPd.Tables[0].Rows[0]["MTHD_CDE"].ToString();
 
-            sSql = "Select * From MDO_IPD_DTL Where Ps_Seq='" + EscapeSqlValue(sPs_Seq) + "' And Stk_No='" + EscapeSqlValue(sStk_No) + "' And Dt_Seq='" + EscapeSqlValue(sDt_Seq) + "'";
+            sSql = "Select * From MDO_IPD_DTL Where Ps_Seq='" + EscapeSqlLiteral(sPs_Seq) + "' And Stk_No='" + EscapeSqlLiteral(sStk_No) + "' And Dt_Seq='" + EscapeSqlLiteral(sDt_Seq) + "'";
             DataSet dsDtl = dbAccess.ExecuteDataset(CommandType.Text, sSql, "MDO_IPD_DTL");
             if (dsDtl.Tables[0].Rows.Count == 0)
                 return 0;
@@ -599,7 +599,7 @@ namespace Omd_Class
                     }
                 }
 
-                string strSql = "Update Mdo_Ipd_Dtl Set Dlvy_Seq='" + EscapeSqlValue(sDlvy_Seq) + "' Where Med_Seq='" + EscapeSqlValue(sMed_Seq) + "'";
+                string strSql = "Update Mdo_Ipd_Dtl Set Dlvy_Seq='" + EscapeSqlLiteral(sDlvy_Seq) + "' Where Med_Seq='" + EscapeSqlLiteral(sMed_Seq) + "'";
                 if (dbAccess.ExecuteNonQuery(CommandType.Text, strSql) == -1)
                 {
                     sMess = "修改发药编号失败！";
@@ -616,8 +616,8 @@ namespace Omd_Class
             }
 
             // 更新处方
-            string sSql2 = "Update Mdo_Ipd_Pd Set Dlvy_Flg = 'Y', DLVY_STAF_CDE = '" + EscapeSqlValue(Global.g_UserId) + "', DLVY_DT = Sysdate, DLVY_DT_C=to_char(sysdate,'yyyymmdd') ";
-            sSql2 += "  Where Ps_Seq='" + EscapeSqlValue(sPs_Seq) + "' And Stk_No='" + EscapeSqlValue(sStk_No) + "' And Dt_Seq='" + EscapeSqlValue(sDt_Seq) + "'";
+            string sSql2 = "Update Mdo_Ipd_Pd Set Dlvy_Flg = 'Y', DLVY_STAF_CDE = '" + EscapeSqlLiteral(Global.g_UserId) + "', DLVY_DT = Sysdate, DLVY_DT_C=to_char(sysdate,'yyyymmdd') ";
+            sSql2 += "  Where Ps_Seq='" + EscapeSqlLiteral(sPs_Seq) + "' And Stk_No='" + EscapeSqlLiteral(sStk_No) + "' And Dt_Seq='" + EscapeSqlLiteral(sDt_Seq) + "'";
             if (dbAccess.ExecuteNonQuery(CommandType.Text, sSql2) == -1)
             {
                 sMess = "修改发药标志失败！";
@@ -639,7 +639,7 @@ namespace Omd_Class
             sMess = "";
             sMess = "";
             string sSql = "Select BED_CDE,DC_FLG,DLVY_FLG,CHT_ID,ORD_DOC_CDE,DIV_CDE,DEPT_CDE,DAYS,MTHD_CDE";
-            sSql += "   From MDO_IPD_PD  Where Ps_Seq='" + EscapeSqlValue(sPs_Seq) + "' And Stk_No='" + EscapeSqlValue(sStk_No) + "' And Dt_Seq='" + EscapeSqlValue(sDt_Seq) + "'";
+            sSql += "   From MDO_IPD_PD  Where Ps_Seq='" + EscapeSqlLiteral(sPs_Seq) + "' And Stk_No='" + EscapeSqlLiteral(sStk_No) + "' And Dt_Seq='" + EscapeSqlLiteral(sDt_Seq) + "'";
             DataSet dsPd = dbAccess.ExecuteDataset(CommandType.Text, sSql, "MDO_IPD_PD");
             if (dsPd.Tables[0].Rows[0]["DC_FLG"].ToString() == "Y")
             {
@@ -652,7 +652,7 @@ namespace Omd_Class
                 return -1;
             }
 
-            sSql = "Select * From MDO_IPD_DTL Where Ps_Seq='" + EscapeSqlValue(sPs_Seq) + "' And Stk_No='" + EscapeSqlValue(sStk_No) + "' And Dt_Seq='" + EscapeSqlValue(sDt_Seq) + "'";
+            sSql = "Select * From MDO_IPD_DTL Where Ps_Seq='" + EscapeSqlLiteral(sPs_Seq) + "' And Stk_No='" + EscapeSqlLiteral(sStk_No) + "' And Dt_Seq='" + EscapeSqlLiteral(sDt_Seq) + "'";
             DataSet dsDtl = dbAccess.ExecuteDataset(CommandType.Text, sSql, "MDO_IPD_DTL");
             if (dsDtl.Tables[0].Rows.Count == 0)
                 return 0;
@@ -736,7 +736,7 @@ namespace Omd_Class
             }
 
             string strSql = "Update Mdo_Ipd_Pd Set Dlvy_Flg = 'N', Prn_Flg = 'N'";
-            strSql += " Where Ps_Seq='" + EscapeSqlValue(sPs_Seq) + "' And Stk_No='" + EscapeSqlValue(sStk_No) + "' And Dt_Seq='" + EscapeSqlValue(sDt_Seq) + "'";
+            strSql += " Where Ps_Seq='" + EscapeSqlLiteral(sPs_Seq) + "' And Stk_No='" + EscapeSqlLiteral(sStk_No) + "' And Dt_Seq='" + EscapeSqlLiteral(sDt_Seq) + "'";
             if (dbAccess.ExecuteNonQuery(CommandType.Text, strSql) == -1)
             {
                 sMess = "修改发药、打印标志失败！";
@@ -755,7 +755,7 @@ namespace Omd_Class
         {
             try
             {
-                string sSql = "select BED_CDE from IPM_BED where USE_STAT='1' and BED_STAT='2' and DATESEQ='" + EscapeSqlValue(sDt_Seq) + "'";
+                string sSql = "select BED_CDE from IPM_BED where USE_STAT='1' and BED_STAT='2' and DATESEQ='" + EscapeSqlLiteral(sDt_Seq) + "'";
                 return dbAccess.ExecuteDataset(CommandType.Text, sSql, "IPM_BED").Tables[0].Rows[0]["BED_CDE"].ToString();
             }
             catch
@@ -783,7 +783,7 @@ namespace Omd_Class
         /// </summary>
         /// <param name="sValue">值</param>
         /// <returns>转义后的值</returns>
-        private static string EscapeSqlValue(string sValue)
+        private static string EscapeSqlLiteral(string sValue)
         {
             if (sValue == null)
                 return "";

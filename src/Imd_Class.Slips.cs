@@ -456,11 +456,5 @@ namespace Omd_Class
                 return -1;
             }
         }
-
-        private static string EscapeSqlLiteral(string sValue)
-        {
-            if (sValue == null) return "";
-            return sValue.Replace("'", "''");
-        }
     }
 }
