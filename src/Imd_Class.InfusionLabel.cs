@@ -84,8 +84,6 @@ namespace Omd_Class
             for (; j <= l_Page_Num; j++)
             {
                 String l_Page_Mess = "[总" + l_Page_Num + "页,当前" + j + "/" + l_Page_Num + "]";
-                int templeft = 600;
-                int templeft2 = 1200;
                 int c_up = 640;
                 PosPrinter pp = new PosPrinter("LPT1", 80, 160, Global.ReadIniData("Printer", "prnModel", "", Omd_Class.iniFilePath));
 
@@ -126,9 +124,6 @@ namespace Omd_Class
                 pp.DrawString(exec_dt, new Font("宋体", 16, FontStyle.Bold), Brushes.Black, c_up - 100, 450);
                 pp.DrawString(exec_dt, new Font("宋体", 16, FontStyle.Bold), Brushes.Black, c_up - 100, 450 + c_up);
 
-                string run_tm_1 = run_tm.Substring(5);
-                string sys_dt_1 = sys_dt.Substring(5);
-
                 pp.DrawString("启动:" + run_tm.Substring(5), new Font("宋体", 16, FontStyle.Bold), Brushes.Black, c_up - 565, 390);
                 pp.DrawString("启动:" + run_tm.Substring(5), new Font("宋体", 16, FontStyle.Bold), Brushes.Black, c_up - 565, 390 + c_up);
                 pp.DrawString("打印:" + sys_dt.Substring(5), new Font("宋体", 16, FontStyle.Bold), Brushes.Black, c_up - 595, 390);
@@ -159,7 +154,6 @@ namespace Omd_Class
                 }
 
                 string prt_bar = "*" + l_Audt_Dt + "*";
-                string prt_bar_1 = l_Audt_Dt;
                 pp.DrawString(prt_bar, PrintCF.m_fonBarcode, Brushes.Black, c_up - 565, 10);
                 pp.DrawString(prt_bar, PrintCF.m_fonBarcode, Brushes.Black, c_up - 565, 10 + c_up);
 
@@ -171,8 +165,8 @@ namespace Omd_Class
                 pp.DrawString(back_flg, new Font("黑体", 25), Brushes.Black, c_up - 495, 150);
                 pp.DrawString(back_flg, new Font("黑体", 25), Brushes.Black, c_up - 495, 150 + c_up);
 
-                pp.DrawString(prt_bar_1, new Font("宋体", 18), Brushes.Black, c_up - 533, 20);
-                pp.DrawString(prt_bar_1, new Font("宋体", 18), Brushes.Black, c_up - 533, 20 + c_up);
+                pp.DrawString(l_Audt_Dt, new Font("宋体", 18), Brushes.Black, c_up - 533, 20);
+                pp.DrawString(l_Audt_Dt, new Font("宋体", 18), Brushes.Black, c_up - 533, 20 + c_up);
 
                 for (int i = 1; i <= dtDtl.Rows.Count; i++)
                 {
@@ -207,11 +201,11 @@ namespace Omd_Class
                         l_num = l_num + double.Parse(dtDtl.Rows[i - 1]["PRC_QTY"].ToString()) * GetPrc(dtDtl.Rows[i - 1]["PRC_CDE"].ToString(), "0");
                 }
 
-                string l_freq_cde = "";
+                string l_freq_nm = "";
                 if (freq_cde == "CX")
-                    l_freq_cde = GetFreq_Nm(freq_cde);
-                pp.DrawString(l_freq_cde, new Font("宋体", 16, FontStyle.Bold), Brushes.Black, c_up - 465, 20);
-                pp.DrawString(l_freq_cde, new Font("宋体", 16, FontStyle.Bold), Brushes.Black, c_up - 465, 20 + c_up);
+                    l_freq_nm = GetFreq_Nm(freq_cde);
+                pp.DrawString(l_freq_nm, new Font("宋体", 16, FontStyle.Bold), Brushes.Black, c_up - 465, 20);
+                pp.DrawString(l_freq_nm, new Font("宋体", 16, FontStyle.Bold), Brushes.Black, c_up - 465, 20 + c_up);
 
                 pp.DrawString(med_lbl, new Font("宋体", 16, FontStyle.Bold), Brushes.Black, c_up - 465, 20);
                 pp.DrawString(med_lbl, new Font("宋体", 16, FontStyle.Bold), Brushes.Black, c_up - 460, 20 + c_up);
@@ -253,7 +247,7 @@ namespace Omd_Class
                 string addr = dtl.Rows[0]["ADDR"].ToString();
                 string phone = "联系电话：55501234-10000";
                 PosPrinter pp = new PosPrinter("LPT1", 80, 160, Global.ReadIniData("Printer", "prnModel", "", Omd_Class.iniFilePath));
-                float pen_wid = (float)0.3;
+                float pen_wid = 0.3F;
                 int c_up = 200;
                 int c_left = 60;
                 int c_up1 = 640;
