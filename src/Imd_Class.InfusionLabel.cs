@@ -14,7 +14,7 @@ namespace Omd_Class
         {
             sMess = "";
             double l_Page_Num = 0;
-            double Pres_Nnm = 0;
+            double l_Page_Share = 0;
             string l_dt_seq = dtDtl.Rows[0]["DT_SEQ"].ToString();
             string l_ord_seq = dtDtl.Rows[0]["ORD_SEQ"].ToString();
             string l_ssyy = "";
@@ -54,7 +54,7 @@ namespace Omd_Class
             if (mthd_cde == "CHEM" || mthd_cde == "TPN" || Omd_Class.GetUpMeth(mthd_cde).ToUpper() == "HL" || mthd_cde == "")
             {
                 l_Page_Num = 1;
-                Pres_Nnm = 1;
+                l_Page_Share = 1;
             }
             else
             {
@@ -69,13 +69,13 @@ namespace Omd_Class
                         double l_dosage = double.Parse(dtDtl.Rows[i]["DOSAGE"].ToString());
                         //药品数量
                         l_Page_Num = Math.Ceiling(l_dosage / l_dose_unit);
-                        Pres_Nnm = Math.Round(l_dose_unit / l_dosage, 8);
+                        l_Page_Share = Math.Round(l_dose_unit / l_dosage, 8);
                     }
                 }
-                if (l_Page_Num == 0 || Pres_Nnm == 0)
+                if (l_Page_Num == 0 || l_Page_Share == 0)
                 {
                     l_Page_Num = 1;
-                    Pres_Nnm = 1;
+                    l_Page_Share = 1;
                 }
             }
 
@@ -176,12 +176,12 @@ namespace Omd_Class
                     string prc_nm_1 = dtDtl.Rows[i - 1]["PRC_NM_1"].ToString();
                     string pres_unit = dtDtl.Rows[i - 1]["PRES_UNIT"].ToString();
                     //药品用量除以页数
-                    double dosage_1 = double.Parse(dtDtl.Rows[i - 1]["DOSAGE"].ToString());
-                    double dosage_2 = dosage_1;
+                    double dosage = double.Parse(dtDtl.Rows[i - 1]["DOSAGE"].ToString());
+                    double page_dosage = dosage;
                     //总页数不为1的情况，将药品用量除以页数
                     if (l_Page_Num > 1)
-                        dosage_2 = Math.Round(dosage_1 / l_Page_Num, 4);
-                    string d = dosage_2.ToString() + pres_unit;
+                        page_dosage = Math.Round(dosage / l_Page_Num, 4);
+                    string dosage_txt = page_dosage.ToString() + pres_unit;
 
                     String l_prc_cde = dtDtl.Rows[i - 1]["PRC_CDE"].ToString();
                     String l_stk_no = dtDtl.Rows[i - 1]["STK_NO"].ToString();
@@ -190,13 +190,13 @@ namespace Omd_Class
                         //药品折算系数 
                         double l_dose_unit = GetDrugQty(l_prc_cde, "0");
                         //药品数量
-                        if (dosage_2 < l_dose_unit)
-                            d = dosage_2 + pres_unit + '★';
+                        if (page_dosage < l_dose_unit)
+                            dosage_txt = page_dosage + pres_unit + '★';
                     }
                     pp.DrawString(self + Omd_Class.bSubstring(prc_nm_1, 37), new Font("宋体", 18, FontStyle.Bold), Brushes.Black, c_up - (110 + i * 30), 20);
                     pp.DrawString(self + Omd_Class.bSubstring(prc_nm, 37), new Font("宋体", 18, FontStyle.Bold), Brushes.Black, c_up - (110 + i * 30), 20 + c_up);
-                    pp.DrawString(d, new Font("宋体", 18, FontStyle.Bold), Brushes.Black, c_up - (110 + i * 30), 520);
-                    pp.DrawString(d, new Font("宋体", 18, FontStyle.Bold), Brushes.Black, c_up - (110 + i * 30), 520 + c_up);
+                    pp.DrawString(dosage_txt, new Font("宋体", 18, FontStyle.Bold), Brushes.Black, c_up - (110 + i * 30), 520);
+                    pp.DrawString(dosage_txt, new Font("宋体", 18, FontStyle.Bold), Brushes.Black, c_up - (110 + i * 30), 520 + c_up);
                     if (dtDtl.Rows[i - 1]["SELF_FLG"].ToString() == "N")
                         l_num = l_num + double.Parse(dtDtl.Rows[i - 1]["PRC_QTY"].ToString()) * GetPrc(dtDtl.Rows[i - 1]["PRC_CDE"].ToString(), "0");
                 }
