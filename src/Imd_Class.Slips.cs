@@ -17,9 +17,9 @@ namespace Omd_Class
             try
             {
                 sMess = "";
-                int initx, inity;
-                initx = 200;
-                inity = 60;
+                int topspace, rowspace;
+                topspace = 200;
+                rowspace = 60;
                 PosPrinter pp = new PosPrinter("LPT1", 80, 160, Share.Global.ReadIniData("Printer", "prnModel", "", Omd_Class.iniFilePath));
                 int pagespace = 640;//1页纸内容下移像素
                 int linespace = 27;//1行距离
@@ -27,42 +27,42 @@ namespace Omd_Class
                 pp.ImageGraphics.DrawString(UnitName, new Font("宋体", 24), Brushes.Black, 160F, 60F);
                 pp.ImageGraphics.DrawString("中药领用单", new Font("宋体", 24), Brushes.Black, 180F, 110F);
                 pp.ImageGraphics.DrawString("一\r\n\r\n存\r\n\r\n根", new Font("宋体", 22), Brushes.Black, 20F, 180F);
-                pp.ImageGraphics.DrawString("病历号" + sCht_Id, new Font("宋体", 22), Brushes.Black, 100F, initx);
-                pp.ImageGraphics.DrawLine(new Pen(Brushes.Black, wd), new Point(180, initx + linespace), new Point(310, initx + linespace));
-                pp.ImageGraphics.DrawString("床位 " + sBED_CDE, new Font("宋体", 23), Brushes.Black, 330F, initx);
-                pp.ImageGraphics.DrawLine(new Pen(Brushes.Black, wd), new Point(380, initx + linespace), new Point(500, initx + linespace));
-                pp.ImageGraphics.DrawString("姓名  " + sPat_Nm, new Font("宋体", 22), Brushes.Black, 100F, initx + inity);
-                pp.ImageGraphics.DrawLine(new Pen(Brushes.Black, wd), new Point(160, initx + inity + linespace), new Point(310, initx + inity + linespace));
-                pp.ImageGraphics.DrawString("贴数 " + sDECOCT_NUM, new Font("宋体", 22), Brushes.Black, 330F, initx + inity);
-                pp.ImageGraphics.DrawLine(new Pen(Brushes.Black, wd), new Point(380, initx + inity + linespace), new Point(500, initx + inity + linespace));
-                pp.ImageGraphics.DrawString("地址  " + sPat_Addr, new Font("宋体", 22), Brushes.Black, 100F, initx + 2 * inity);
-                pp.ImageGraphics.DrawLine(new Pen(Brushes.Black, wd), new Point(160, initx + 2 * inity + linespace), new Point(500, initx + 2 * inity + linespace));
-                pp.ImageGraphics.DrawString("煎药费   " + sDecoct_Prc, new Font("宋体", 22), Brushes.Black, 100, initx + 3 * inity);
-                pp.ImageGraphics.DrawLine(new Pen(Brushes.Black, wd), new Point(180, initx + 3 * inity + linespace), new Point(500, initx + 3 * inity + linespace));
-                pp.ImageGraphics.DrawString("取药时间  " + sGtm, new Font("宋体", 22), Brushes.Black, 100, initx + 4 * inity);
-                pp.ImageGraphics.DrawLine(new Pen(Brushes.Black, wd), new Point(200, initx + 4 * inity + linespace), new Point(500, initx + 4 * inity + linespace));
-                pp.ImageGraphics.DrawString(sLabHone, new Font("宋体", 22), Brushes.Black, 100, initx + 5 * inity);
-                pp.ImageGraphics.DrawLine(new Pen(Brushes.Black, wd), new Point(220, initx + 5 * inity + linespace), new Point(500, initx + 5 * inity + linespace));
+                pp.ImageGraphics.DrawString("病历号" + sCht_Id, new Font("宋体", 22), Brushes.Black, 100F, topspace);
+                pp.ImageGraphics.DrawLine(new Pen(Brushes.Black, wd), new Point(180, topspace + linespace), new Point(310, topspace + linespace));
+                pp.ImageGraphics.DrawString("床位 " + sBED_CDE, new Font("宋体", 23), Brushes.Black, 330F, topspace);
+                pp.ImageGraphics.DrawLine(new Pen(Brushes.Black, wd), new Point(380, topspace + linespace), new Point(500, topspace + linespace));
+                pp.ImageGraphics.DrawString("姓名  " + sPat_Nm, new Font("宋体", 22), Brushes.Black, 100F, topspace + rowspace);
+                pp.ImageGraphics.DrawLine(new Pen(Brushes.Black, wd), new Point(160, topspace + rowspace + linespace), new Point(310, topspace + rowspace + linespace));
+                pp.ImageGraphics.DrawString("贴数 " + sDECOCT_NUM, new Font("宋体", 22), Brushes.Black, 330F, topspace + rowspace);
+                pp.ImageGraphics.DrawLine(new Pen(Brushes.Black, wd), new Point(380, topspace + rowspace + linespace), new Point(500, topspace + rowspace + linespace));
+                pp.ImageGraphics.DrawString("地址  " + sPat_Addr, new Font("宋体", 22), Brushes.Black, 100F, topspace + 2 * rowspace);
+                pp.ImageGraphics.DrawLine(new Pen(Brushes.Black, wd), new Point(160, topspace + 2 * rowspace + linespace), new Point(500, topspace + 2 * rowspace + linespace));
+                pp.ImageGraphics.DrawString("煎药费   " + sDecoct_Prc, new Font("宋体", 22), Brushes.Black, 100, topspace + 3 * rowspace);
+                pp.ImageGraphics.DrawLine(new Pen(Brushes.Black, wd), new Point(180, topspace + 3 * rowspace + linespace), new Point(500, topspace + 3 * rowspace + linespace));
+                pp.ImageGraphics.DrawString("取药时间  " + sGtm, new Font("宋体", 22), Brushes.Black, 100, topspace + 4 * rowspace);
+                pp.ImageGraphics.DrawLine(new Pen(Brushes.Black, wd), new Point(200, topspace + 4 * rowspace + linespace), new Point(500, topspace + 4 * rowspace + linespace));
+                pp.ImageGraphics.DrawString(sLabHone, new Font("宋体", 22), Brushes.Black, 100, topspace + 5 * rowspace);
+                pp.ImageGraphics.DrawLine(new Pen(Brushes.Black, wd), new Point(220, topspace + 5 * rowspace + linespace), new Point(500, topspace + 5 * rowspace + linespace));
 				//第二联
                 pp.ImageGraphics.DrawString(UnitName, new Font("宋体", 24), Brushes.Black, 160F, 60F+ pagespace);
                 pp.ImageGraphics.DrawString("中药领用单", new Font("宋体", 24), Brushes.Black, 180F, 110F+ pagespace);
                 pp.ImageGraphics.DrawString("二\r\n\r\n顾\r\n客\r\n联", new Font("宋体", 22), Brushes.Black, 20F, 180F + pagespace);
-                pp.ImageGraphics.DrawString("病历号" + sCht_Id, new Font("宋体", 22), Brushes.Black, 100F, initx+ pagespace);
-                pp.ImageGraphics.DrawLine(new Pen(Brushes.Black, wd), new Point(180, initx + linespace+ pagespace), new Point(310, initx + linespace+ pagespace));
-                pp.ImageGraphics.DrawString("床位 " + sBED_CDE, new Font("宋体", 23), Brushes.Black, 330F, initx+ pagespace);
-                pp.ImageGraphics.DrawLine(new Pen(Brushes.Black, wd), new Point(380, initx + linespace+ pagespace), new Point(500, initx + linespace+ pagespace));
-                pp.ImageGraphics.DrawString("姓名  " + sPat_Nm, new Font("宋体", 22), Brushes.Black, 100F, initx + inity+ pagespace);
-                pp.ImageGraphics.DrawLine(new Pen(Brushes.Black, wd), new Point(160, initx + inity + linespace + pagespace), new Point(310, initx + inity + linespace+ pagespace));
-                pp.ImageGraphics.DrawString("贴数 " + sDECOCT_NUM, new Font("宋体", 22), Brushes.Black, 330F, initx + inity + pagespace);
-                pp.ImageGraphics.DrawLine(new Pen(Brushes.Black, wd), new Point(380, initx + inity + linespace+ pagespace), new Point(500, initx + inity + linespace+ pagespace));
-                pp.ImageGraphics.DrawString("地址  " + sPat_Addr, new Font("宋体", 22), Brushes.Black, 100F, initx + 2 * inity + pagespace);
-                pp.ImageGraphics.DrawLine(new Pen(Brushes.Black, wd), new Point(160, initx + 2 * inity + linespace+ pagespace), new Point(500, initx + 2 * inity + linespace+ pagespace));
-                pp.ImageGraphics.DrawString("煎药费   " + sDecoct_Prc, new Font("宋体", 22), Brushes.Black, 100, initx + 3 * inity+ pagespace);
-                pp.ImageGraphics.DrawLine(new Pen(Brushes.Black, wd), new Point(180, initx + 3 * inity + linespace+ pagespace), new Point(500, initx + 3 * inity + linespace+ pagespace));
-                pp.ImageGraphics.DrawString("取药时间  " + sGtm, new Font("宋体", 22), Brushes.Black, 100, initx + 4 * inity+ pagespace);
-                pp.ImageGraphics.DrawLine(new Pen(Brushes.Black, wd), new Point(200, initx + 4 * inity + linespace+ pagespace), new Point(500, initx + 4 * inity + linespace+ pagespace));
-                pp.ImageGraphics.DrawString(sLabHone, new Font("宋体", 22), Brushes.Black, 100, initx + 5 * inity+ pagespace);
-                pp.ImageGraphics.DrawLine(new Pen(Brushes.Black, wd), new Point(220, initx + 5 * inity + linespace+ pagespace), new Point(500, initx + 5 * inity + linespace+ pagespace));
+                pp.ImageGraphics.DrawString("病历号" + sCht_Id, new Font("宋体", 22), Brushes.Black, 100F, topspace+ pagespace);
+                pp.ImageGraphics.DrawLine(new Pen(Brushes.Black, wd), new Point(180, topspace + linespace+ pagespace), new Point(310, topspace + linespace+ pagespace));
+                pp.ImageGraphics.DrawString("床位 " + sBED_CDE, new Font("宋体", 23), Brushes.Black, 330F, topspace+ pagespace);
+                pp.ImageGraphics.DrawLine(new Pen(Brushes.Black, wd), new Point(380, topspace + linespace+ pagespace), new Point(500, topspace + linespace+ pagespace));
+                pp.ImageGraphics.DrawString("姓名  " + sPat_Nm, new Font("宋体", 22), Brushes.Black, 100F, topspace + rowspace+ pagespace);
+                pp.ImageGraphics.DrawLine(new Pen(Brushes.Black, wd), new Point(160, topspace + rowspace + linespace + pagespace), new Point(310, topspace + rowspace + linespace+ pagespace));
+                pp.ImageGraphics.DrawString("贴数 " + sDECOCT_NUM, new Font("宋体", 22), Brushes.Black, 330F, topspace + rowspace + pagespace);
+                pp.ImageGraphics.DrawLine(new Pen(Brushes.Black, wd), new Point(380, topspace + rowspace + linespace+ pagespace), new Point(500, topspace + rowspace + linespace+ pagespace));
+                pp.ImageGraphics.DrawString("地址  " + sPat_Addr, new Font("宋体", 22), Brushes.Black, 100F, topspace + 2 * rowspace + pagespace);
+                pp.ImageGraphics.DrawLine(new Pen(Brushes.Black, wd), new Point(160, topspace + 2 * rowspace + linespace+ pagespace), new Point(500, topspace + 2 * rowspace + linespace+ pagespace));
+                pp.ImageGraphics.DrawString("煎药费   " + sDecoct_Prc, new Font("宋体", 22), Brushes.Black, 100, topspace + 3 * rowspace+ pagespace);
+                pp.ImageGraphics.DrawLine(new Pen(Brushes.Black, wd), new Point(180, topspace + 3 * rowspace + linespace+ pagespace), new Point(500, topspace + 3 * rowspace + linespace+ pagespace));
+                pp.ImageGraphics.DrawString("取药时间  " + sGtm, new Font("宋体", 22), Brushes.Black, 100, topspace + 4 * rowspace+ pagespace);
+                pp.ImageGraphics.DrawLine(new Pen(Brushes.Black, wd), new Point(200, topspace + 4 * rowspace + linespace+ pagespace), new Point(500, topspace + 4 * rowspace + linespace+ pagespace));
+                pp.ImageGraphics.DrawString(sLabHone, new Font("宋体", 22), Brushes.Black, 100, topspace + 5 * rowspace+ pagespace);
+                pp.ImageGraphics.DrawLine(new Pen(Brushes.Black, wd), new Point(220, topspace + 5 * rowspace + linespace+ pagespace), new Point(500, topspace + 5 * rowspace + linespace+ pagespace));
                 if (pp.Print(out sMess) == -1) return -1;
                 return 0;
             }
@@ -94,9 +94,9 @@ namespace Omd_Class
                 string PrcNm = dt.Rows[0]["PRC_NM"].ToString();
                 string ChkDt = dt.Rows[0]["CHK_DT"].ToString();
 
-                int initX, initY;
+                int rowspace, initY;
                 initY = 335;
-                initX = 64;
+                rowspace = 64;
                 PosPrinter pp = new PosPrinter("LPT1", 80, 160, Share.Global.ReadIniData("Printer", "prnModel", "", Omd_Class.iniFilePath));
                 int pagespace = 640;//1页纸内容下移像素
                 pp.ImageGraphics.DrawString(UnitName+"皮试液清单", new Font("宋体", 20), Brushes.Black, 160F, 65F);
@@ -105,9 +105,9 @@ namespace Omd_Class
                 pp.ImageGraphics.DrawString("姓名：" + PatNm, new Font("宋体", 18), Brushes.Black, 440F, 165F);
                 pp.ImageGraphics.DrawString(PrcNm, new Font("宋体", 18), Brushes.Black, 80F, 255F);
                 pp.ImageGraphics.DrawString("提交时间：" + ChkDt, new Font("宋体", 18), Brushes.Black, 20F, initY);
-                pp.ImageGraphics.DrawString("配置者  ：", new Font("宋体", 18), Brushes.Black, 20F, initY+ initX);
-                pp.ImageGraphics.DrawString("配置时间：", new Font("宋体", 18), Brushes.Black, 20F, initY + 2* initX);
-                pp.ImageGraphics.DrawString("皮试有效期：", new Font("宋体", 18), Brushes.Black, 20F, initY + 3* initX);
+                pp.ImageGraphics.DrawString("配置者  ：", new Font("宋体", 18), Brushes.Black, 20F, initY+ rowspace);
+                pp.ImageGraphics.DrawString("配置时间：", new Font("宋体", 18), Brushes.Black, 20F, initY + 2* rowspace);
+                pp.ImageGraphics.DrawString("皮试有效期：", new Font("宋体", 18), Brushes.Black, 20F, initY + 3* rowspace);
 				//第二联
                 pp.ImageGraphics.DrawString(UnitName + "皮试液清单", new Font("宋体", 20), Brushes.Black, 160F, 65F+ pagespace);
                 pp.ImageGraphics.DrawString("床号：" + BedCde, new Font("宋体", 18), Brushes.Black, 20F, 165F+ pagespace);
@@ -115,9 +115,9 @@ namespace Omd_Class
                 pp.ImageGraphics.DrawString("姓名：" + PatNm, new Font("宋体", 18), Brushes.Black, 440F, 165F+ pagespace);
                 pp.ImageGraphics.DrawString(PrcNm, new Font("宋体", 18), Brushes.Black, 80F, 255F+ pagespace);
                 pp.ImageGraphics.DrawString("提交时间：" + ChkDt, new Font("宋体", 18), Brushes.Black, 20F, initY+ pagespace);
-                pp.ImageGraphics.DrawString("配置者  ：", new Font("宋体", 18), Brushes.Black, 20F, initY + initX+ pagespace);
-                pp.ImageGraphics.DrawString("配置时间：", new Font("宋体", 18), Brushes.Black, 20F, initY + 2 * initX+ pagespace);
-                pp.ImageGraphics.DrawString("皮试有效期：", new Font("宋体", 18), Brushes.Black, 20F, initY + 3 * initX+ pagespace);
+                pp.ImageGraphics.DrawString("配置者  ：", new Font("宋体", 18), Brushes.Black, 20F, initY + rowspace+ pagespace);
+                pp.ImageGraphics.DrawString("配置时间：", new Font("宋体", 18), Brushes.Black, 20F, initY + 2 * rowspace+ pagespace);
+                pp.ImageGraphics.DrawString("皮试有效期：", new Font("宋体", 18), Brushes.Black, 20F, initY + 3 * rowspace+ pagespace);
 
                 if (pp.Print(out sMess) == -1) return -1;
                 dt.Dispose();
