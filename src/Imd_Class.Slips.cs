@@ -225,17 +225,16 @@ namespace Omd_Class
                     rptDoc.SetParameterValue("danwei", UnitName);
                     if (bShowD)
                     {
-                        frmMed_Rep framer = new frmMed_Rep();
-                        framer.repView.ReportSource = rptDoc;
-                        framer.ShowDialog();
-                        framer.Dispose();
+                        frmMed_Rep frm = new frmMed_Rep();
+                        frm.repView.ReportSource = rptDoc;
+                        frm.ShowDialog();
+                        frm.Dispose();
                     }
                     else
                     {
                         if (sUdomListPrinterNm == "Y")
                         {
-                            string s = Share.Global.ReadIniData("Printer", "Omd_Obgsm","",Omd_Class.iniFilePath);             //按照科室打印机
-                            rptDoc.PrintOptions.PrinterName = s;
+                            rptDoc.PrintOptions.PrinterName = Share.Global.ReadIniData("Printer", "Omd_Obgsm","",Omd_Class.iniFilePath);             //按照科室打印机
                             rptDoc.PrintOptions.PaperOrientation = CrystalDecisions.Shared.PaperOrientation.Landscape;
                             rptDoc.PrintOptions.PaperSize = CrystalDecisions.Shared.PaperSize.PaperA5;
                         }
@@ -345,70 +344,70 @@ namespace Omd_Class
                     " order by GM_SEQ,ORD_SEQ";
                 str1 = string.Format(str1, EscapeSqlLiteral(sPrn_Seq));
                 DataSet ds1 = Share.dbAccess.ExecuteDataset(CommandType.Text, str1, "MDI_PRN_REC");
-                string sn = "1";
-                int semp = 1;
-                string ss = "";
-                string so = "";
+                string sSeq = "1";
+                int iSeq = 1;
+                string sPs_Use = "";
+                string sDosage = "";
 
-                string sNewGm_Seq = "@";
+                string sOld_Gm_Seq = "@";
                 for (int i = 0; i < ds1.Tables[0].Rows.Count; i++)
                 {
                     if (ds1.Tables[0].Rows[i]["GM_SEQ"].ToString() == "")    //methor
                     {
                         if (i > 0)
                         {
-                            semp++;
-                            sn = Convert.ToString(semp);
+                            iSeq++;
+                            sSeq = Convert.ToString(iSeq);
                         }
-                        ss = "  " + ds1.Tables[0].Rows[i]["METHOD"].ToString();
+                        sPs_Use = "  " + ds1.Tables[0].Rows[i]["METHOD"].ToString();
                     }
                     else
                     {
-                        so = ds1.Tables[0].Rows[i]["EXCEP_QUANTITY"].ToString();
-                        so = "  " + Omd_Class.PadRight_1(so, 10, " ") + "|";
+                        sDosage = ds1.Tables[0].Rows[i]["EXCEP_QUANTITY"].ToString();
+                        sDosage = "  " + Omd_Class.PadRight_1(sDosage, 10, " ") + "|";
                         if (i > 0)
                         {
-                            if (ds1.Tables[0].Rows[i]["GM_SEQ"].ToString() != sNewGm_Seq)
+                            if (ds1.Tables[0].Rows[i]["GM_SEQ"].ToString() != sOld_Gm_Seq)
                             {
-                                semp++;
-                                sn = Convert.ToString(semp);
-                                ss = so + "x" + ds1.Tables[0].Rows[i]["DAYS"].ToString(); ;
+                                iSeq++;
+                                sSeq = Convert.ToString(iSeq);
+                                sPs_Use = sDosage + "x" + ds1.Tables[0].Rows[i]["DAYS"].ToString();
                             }
                             else
                             {
-                                sn = "";
+                                sSeq = "";
                                 if (i == (ds1.Tables[0].Rows.Count - 1))
                                 {
-                                    ss = so + "各1," + ds1.Tables[0].Rows[i]["NOTE"].ToString();
+                                    sPs_Use = sDosage + "各1," + ds1.Tables[0].Rows[i]["NOTE"].ToString();
                                 }
                                 else
                                 {
-                                    if (ds1.Tables[0].Rows[i + 1]["GM_SEQ"].ToString() != sNewGm_Seq)
+                                    if (ds1.Tables[0].Rows[i + 1]["GM_SEQ"].ToString() != sOld_Gm_Seq)
                                     {
-                                        ss = so + "各1," + ds1.Tables[0].Rows[i]["NOTE"].ToString();
+                                        sPs_Use = sDosage + "各1," + ds1.Tables[0].Rows[i]["NOTE"].ToString();
                                     }
                                     else
                                     {
-                                        ss = so + "x" + ds1.Tables[0].Rows[i]["DAYS"].ToString();
+                                        sPs_Use = sDosage + "x" + ds1.Tables[0].Rows[i]["DAYS"].ToString();
                                     }
                                 }
                             }
                         }
                         else
                         {
-                            sn = "1";
-                            semp = 1;
-                            ss = so + "x" + ds1.Tables[0].Rows[i]["DAYS"].ToString();
+                            sSeq = "1";
+                            iSeq = 1;
+                            sPs_Use = sDosage + "x" + ds1.Tables[0].Rows[i]["DAYS"].ToString();
                         }
                     }
 
                     DataRow dr1 = dtPrn_2.NewRow();
-                    dr1["SEQ"] = sn;
+                    dr1["SEQ"] = sSeq;
                     dr1["YAOPIN"] = ds1.Tables[0].Rows[i]["YAOPIN"].ToString();
                     dr1["DLVY_QTY"] = ds1.Tables[0].Rows[i]["DLVY_QTY"].ToString();
                     dr1["RTL_PRC"] = double.Parse(ds1.Tables[0].Rows[i]["RTL_PRC"].ToString());
                     dr1["JINE"] = double.Parse(ds1.Tables[0].Rows[i]["JINE"].ToString());
-                    dr1["PS_USE"] = ss;
+                    dr1["PS_USE"] = sPs_Use;
                     dr1["REMARKS"] = "";
                     dtPrn_2.Rows.Add(dr1);
 
@@ -419,7 +418,7 @@ namespace Omd_Class
                         if (Prn_ID != "")
                             sPsUsername = Omd_Class.GetUsr_Info(Prn_ID, "STAFF_NAME");
                     
-                    sNewGm_Seq = ds1.Tables[0].Rows[i]["GM_SEQ"].ToString();
+                    sOld_Gm_Seq = ds1.Tables[0].Rows[i]["GM_SEQ"].ToString();
                 }
 
                 rptDoc = new Med_Rep.ZMED_OPD_PD.ZMED_OPD_PD();
@@ -434,8 +433,7 @@ namespace Omd_Class
                 rptDoc.SetParameterValue("pishi", sPsUsername);
                 rptDoc.SetParameterValue("jmsy", "");
 
-                string str2 = Share.Global.ReadIniData("Printer", "Omd_Obgsm", "", Omd_Class.iniFilePath);             //按照科室打印机
-                rptDoc.PrintOptions.PrinterName = str2;
+                rptDoc.PrintOptions.PrinterName = Share.Global.ReadIniData("Printer", "Omd_Obgsm", "", Omd_Class.iniFilePath);             //按照科室打印机
                 rptDoc.PrintOptions.PaperOrientation = CrystalDecisions.Shared.PaperOrientation.Landscape;
                 rptDoc.PrintOptions.PaperSize = CrystalDecisions.Shared.PaperSize.PaperA5;
                 rptDoc.PrintToPrinter(1, true, 0, 0);
