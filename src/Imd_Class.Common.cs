@@ -34,7 +34,7 @@ namespace Omd_Class
             string sRtn_Seq = ds.Tables[0].Rows[0]["RTN_SEQ"].ToString();
             string sPrc_Unit = ds.Tables[0].Rows[0]["PRC_UNIT"].ToString();
             string sBed = GetBed(sDt_Seq);
-            string sRetuenNote = ds.Tables[0].Rows[0]["RTN_NOTE"].ToString();
+            string sRtn_Note = ds.Tables[0].Rows[0]["RTN_NOTE"].ToString();
             if (Omd_Class.UpdStk_Qty(sStk_No, sPrc_Cde, "", dRtn_Qty, 0, "", "", "IN") == -1)
             {
                 sMess = " 减少库存主表库存失败！";
@@ -54,13 +54,13 @@ namespace Omd_Class
             for (int i = 0; i < dsBatch.Tables[0].Rows.Count; i++)
             {
                 DataRow dr = dsBatch.Tables[0].Rows[i];
-                string sBtaNo = dr["BATCH_NO"].ToString();
+                string sBatchNo = dr["BATCH_NO"].ToString();
                 double dTxnQty = Double.Parse(dr["TXN_QTY"].ToString());
                 double dOldPrc = Double.Parse(dr["OLD_PRC"].ToString());
                 double dInPrc = Double.Parse(dr["IN_PRC"].ToString());
                 if (dTxnQty == 0)
                     continue;
-                if (Omd_Class.UpdStk_Qty(sStk_No, sPrc_Cde, sBtaNo, dTxnQty, dInPrc, "", "", "IN") == -1)
+                if (Omd_Class.UpdStk_Qty(sStk_No, sPrc_Cde, sBatchNo, dTxnQty, dInPrc, "", "", "IN") == -1)
                 {
                     sMess = " 减少库存明细表库存失败！";
                     return -1;
@@ -68,7 +68,7 @@ namespace Omd_Class
                 if (!bFee)
                 {
                     bFee = true;
-                    string sWrackNo = ds.Tables[0].Rows[0]["DEPT_CDE"].ToString();
+                    string sDeptCde = ds.Tables[0].Rows[0]["DEPT_CDE"].ToString();
                     string sOrd_Stf = ds.Tables[0].Rows[0]["ORD_DOC_CDE"].ToString();
                     string sFreqCde = ds.Tables[0].Rows[0]["FREQ_CDE"].ToString();
                     string sMthdCde = ds.Tables[0].Rows[0]["MTHD_CDE"].ToString();
@@ -81,15 +81,15 @@ namespace Omd_Class
                     }
 
                     if (Omd_Class.InstMedRacnt(sDt_Seq, sCht_ID, "I", sPrc_Cde, "1",
-                                        Omd_Class.GetOrdDiv(sDt_Seq, sPs_Seq), sWrackNo, sOrd_Stf, sStk_No, "", dRtn_Qty, sFreqCde, sMthdCde,
-                                        "13", Global.GetSysdate().ToString("yyyyMMdd HHmmss"), Global.GetSysdate().ToString("yyyyMMdd"), sRtn_Seq, dOldPrc, sRetuenNote, sPs_Seq, sOrderType, "", "") == -1)
+                                        Omd_Class.GetOrdDiv(sDt_Seq, sPs_Seq), sDeptCde, sOrd_Stf, sStk_No, "", dRtn_Qty, sFreqCde, sMthdCde,
+                                        "13", Global.GetSysdate().ToString("yyyyMMdd HHmmss"), Global.GetSysdate().ToString("yyyyMMdd"), sRtn_Seq, dOldPrc, sRtn_Note, sPs_Seq, sOrderType, "", "") == -1)
                     {
                         sMess = "新增药房消耗失败！";
                         return -1;
                     }
                 }
                 string sTxnId = Convert.ToString(Global.GetMaxId("INV_TXN_DTL", "TXN_ID"));
-                if (Omd_Class.InstTxnDtl(sTxnId, sStk_No, "13", sRtn_Code, Global.g_UserId, sPrc_Cde, sBtaNo,
+                if (Omd_Class.InstTxnDtl(sTxnId, sStk_No, "13", sRtn_Code, Global.g_UserId, sPrc_Cde, sBatchNo,
                                   -dTxnQty, sPrc_Unit, dOldPrc, dInPrc, -dOldPrc * dTxnQty, -dInPrc * dTxnQty, "", sRtn_Seq, "1") == -1)
                 {
                     sMess = " 新增出入库明细表失败！";
