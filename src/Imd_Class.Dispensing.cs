@@ -268,14 +268,14 @@ namespace Omd_Class
             {
                 sTable_nm = dsDlvy.Tables[0].Rows[0]["TABLE_NM"].ToString();
             }
-            string dlvy_cde = dsDlvy.Tables[0].Rows[0]["DLVY_FLG"].ToString();
+            string sDlvy_Flg = dsDlvy.Tables[0].Rows[0]["DLVY_FLG"].ToString();
             String sSelf_Flg = dsDlvy.Tables[0].Rows[0]["SELF_FLG"].ToString();
             String sDlvy_Seq = dsDlvy.Tables[0].Rows[0]["Dlvy_Seq"].ToString();
             String sPre_StkNo = dsDlvy.Tables[0].Rows[0]["STK_NO"].ToString();
             String sPrc_Cde = dsDlvy.Tables[0].Rows[0]["PRC_CDE"].ToString();
             String sPrc_Unit = dsDlvy.Tables[0].Rows[0]["PRC_UNIT"].ToString();
             double sPrc_Qty = -double.Parse(dsDlvy.Tables[0].Rows[0]["PRC_QTY"].ToString());
-            if (dlvy_cde == "N")
+            if (sDlvy_Flg == "N")
             {
                 sMess = "未发药！";
                 return -1;
@@ -352,10 +352,10 @@ namespace Omd_Class
 
                 string ord_type = dsDlvy.Tables[0].Rows[0]["ORD_TYPE"].ToString();
 
-                string sDGmSeq = dsDlvy.Tables[0].Rows[0]["GM_SEQ"].ToString();
+                string sGmSeq = dsDlvy.Tables[0].Rows[0]["GM_SEQ"].ToString();
 
                 //冲减住院药房的消耗
-                if (Omd_Class.InstMedRacnt(sDt_Seq, cht_id, sOei_Flg, sPrc_Cde, "1", div_cde, sDept_Cde, doc_cde, sStk_No, days, sPrc_Qty, freq_cde, sMthd_Cde, "03", Share.Global.GetSysdate().ToString("yyyyMMdd HHmmss"), Share.Global.GetSysdate().ToString("yyyyMMdd"), sMed_Seq, dPrc, "", sSTK_NO_DRUG, Share.Global.GetSysdate().ToString("yyyyMMdd HHmmss"), Share.Global.GetSysdate().ToString("yyyyMMdd"), sOrd_Seq, ord_type, sGmFlg, sDGmSeq) == -1)
+                if (Omd_Class.InstMedRacnt(sDt_Seq, cht_id, sOei_Flg, sPrc_Cde, "1", div_cde, sDept_Cde, doc_cde, sStk_No, days, sPrc_Qty, freq_cde, sMthd_Cde, "03", Share.Global.GetSysdate().ToString("yyyyMMdd HHmmss"), Share.Global.GetSysdate().ToString("yyyyMMdd"), sMed_Seq, dPrc, "", sSTK_NO_DRUG, Share.Global.GetSysdate().ToString("yyyyMMdd HHmmss"), Share.Global.GetSysdate().ToString("yyyyMMdd"), sOrd_Seq, ord_type, sGmFlg, sGmSeq) == -1)
                 {
                     sMess = "新增药房消耗失败！";
                     return -1;
