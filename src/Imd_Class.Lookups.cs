@@ -540,7 +540,7 @@ namespace Omd_Class
                 double dPrc = GetPrc(sPrc_Cde, "0");
 
 
-                double zje = 0;
+                double dBatch_Amt = 0;
                 string[] sBatch_Nos;
                 double[] dBatch_Qtys;
                 double[] dOld_Prcs;
@@ -581,7 +581,7 @@ namespace Omd_Class
                         break;
                     }
 
-                    zje = dPrc * dBatch_Qtys[j];
+                    dBatch_Amt = dPrc * dBatch_Qtys[j];
 
                     if (Omd_Class.UpdStk_Qty(sStk_No, sPrc_Cde, sBatch_Nos[j], dBatch_Qtys[j], dOld_Prcs[j], sLoc_Nos[j], sWhole_Nos[j], "OUT") == -1)
                     {
@@ -592,7 +592,7 @@ namespace Omd_Class
                     string sTxn_Id = Convert.ToString(Global.GetMaxId("INV_TXN_DTL", "TXN_ID"));
 
                     if (Omd_Class.InstTxnDtl(sTxn_Id, sStk_No, "12", sMed_Seq, Global.g_UserId, sPrc_Cde,
-                                   sBatch_Nos[j], -dBatch_Qtys[j], sPrc_Unit, dPrc, dOld_Prcs[j], -zje, -dOld_Prcs[j] * dBatch_Qtys[j], "", sDlvy_Seq, sPs_Seq) == -1)
+                                   sBatch_Nos[j], -dBatch_Qtys[j], sPrc_Unit, dPrc, dOld_Prcs[j], -dBatch_Amt, -dOld_Prcs[j] * dBatch_Qtys[j], "", sDlvy_Seq, sPs_Seq) == -1)
                     {
                         sMess = "新增出入库明细表失败！";
                         return -1;
@@ -636,7 +636,6 @@ namespace Omd_Class
         /// <returns>成功返回0 失败返回-1</returns>
         public static int CancelInpatientDispense(string sStk_No, string sDt_Seq, string sPs_Seq, out string sMess)
         {
-            sMess = "";
             sMess = "";
             string sSql = "Select BED_CDE,DC_FLG,DLVY_FLG,CHT_ID,ORD_DOC_CDE,DIV_CDE,DEPT_CDE,DAYS,MTHD_CDE";
             sSql += "   From MDO_IPD_PD  Where Ps_Seq='" + EscapeSqlLiteral(sPs_Seq) + "' And Stk_No='" + EscapeSqlLiteral(sStk_No) + "' And Dt_Seq='" + EscapeSqlLiteral(sDt_Seq) + "'";
