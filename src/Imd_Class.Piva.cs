@@ -356,10 +356,10 @@ namespace Omd_Class
                     string sStk_No = dtDtl.Rows[i]["STK_NO"].ToString();
                     if (GetGm_Flg(sPrc_Cde, sStk_No) == "Y")
                     {
-                        double dTmp1 = GetDrugQty(sPrc_Cde, "0");
+                        double dDose_Unit = GetDrugQty(sPrc_Cde, "0");
                         double dDosage = double.Parse(dtDtl.Rows[i]["DOSAGE"].ToString());
-                        iNum = Math.Ceiling(dDosage / dTmp1);
-                        dNum = Math.Round(dTmp1 / dDosage, 8);
+                        iNum = Math.Ceiling(dDosage / dDose_Unit);
+                        dNum = Math.Round(dDose_Unit / dDosage, 8);
                     }
                 }
                 if (iNum == 0 || dNum == 0)
@@ -440,8 +440,8 @@ namespace Omd_Class
                     string sStk_No = dtDtl.Rows[k - 1]["STK_NO"].ToString();
                     if (GetCQ_Flg(sPrc_Cde, sStk_No) == "Y")
                     {
-                        double dTmp1 = GetDrugQty(sPrc_Cde, "0");
-                        if (dCurrent % dTmp1 != 0)
+                        double dDose_Unit = GetDrugQty(sPrc_Cde, "0");
+                        if (dCurrent % dDose_Unit != 0)
                             sDosage = dCurrent + sUnit + '★';
                     }
                     prn1.DrawString(sPrc_Nm, new System.Drawing.Font("宋体", 16, FontStyle.Bold), System.Drawing.Brushes.Black, iJ - (130 + k * 30), 5);
@@ -480,7 +480,7 @@ namespace Omd_Class
                     new OracleParameter("audt_id", (object)sAudt_Id ?? DBNull.Value),
                     new OracleParameter("audt_cde", (object)sAudt_Cde ?? DBNull.Value)
                 };
-                int irow = dbAccess.ExecuteNonQuery(CommandType.Text, sSql, pars);
+                dbAccess.ExecuteNonQuery(CommandType.Text, sSql, pars);
 
                 return 0;
             }
