@@ -297,26 +297,26 @@ namespace Omd_Class
                 
                 for (int i = 0; i < ds.Tables[0].Rows.Count; i++)
                 {
-                    string s1 = ds.Tables[0].Rows[i]["DEPT_CDE"].ToString();
-                    string s2 = ds.Tables[0].Rows[i]["CHT_ID"].ToString();
-                    string s3 = ds.Tables[0].Rows[i]["GM_SEQ"].ToString();
+                    string sDept_Cde = ds.Tables[0].Rows[i]["DEPT_CDE"].ToString();
+                    string sCht_Id = ds.Tables[0].Rows[i]["CHT_ID"].ToString();
+                    string sGm_Seq = ds.Tables[0].Rows[i]["GM_SEQ"].ToString();
                     DataRow dr = dt.NewRow();
-                    if ( s1 == sDept )
+                    if ( sDept_Cde == sDept )
                     {
-                        if (s2 == sCht)
+                        if (sCht_Id == sCht)
                         {
                             dr["SEQ"] = "";
                             dr["CHT_ID"] = "";
                             dr["PAT_NM"] = "";
                             dr["BED_CDE"] = "";
-                            if (s3 != "" && s3 == sSeq)
+                            if (sGm_Seq != "" && sGm_Seq == sSeq)
                             {
                                 dr["GM_SEQ"] = "";
                                 dr["ORD_DOC_NM"] = "";
                             }
                             else
                             {
-                                dr["GM_SEQ"] = s3;
+                                dr["GM_SEQ"] = sGm_Seq;
                                 dr["ORD_DOC_NM"] = ds.Tables[0].Rows[i]["ORD_DOC_NM"].ToString();
                             }
                         }
@@ -324,10 +324,10 @@ namespace Omd_Class
                         {
                             iSeq++;
                             dr["SEQ"] = iSeq.ToString();
-                            dr["CHT_ID"] = s2;
+                            dr["CHT_ID"] = sCht_Id;
                             dr["PAT_NM"] = ds.Tables[0].Rows[i]["PAT_NM"].ToString();
                             dr["BED_CDE"] = ds.Tables[0].Rows[i]["BED_CDE"].ToString();
-                            dr["GM_SEQ"] = s3;
+                            dr["GM_SEQ"] = sGm_Seq;
                             dr["ORD_DOC_NM"] = ds.Tables[0].Rows[i]["ORD_DOC_NM"].ToString();
                         }
                     }
@@ -335,10 +335,10 @@ namespace Omd_Class
                     {
                         iSeq = 1;
                         dr["SEQ"] = "1";
-                        dr["CHT_ID"] = s2;
+                        dr["CHT_ID"] = sCht_Id;
                         dr["PAT_NM"] = ds.Tables[0].Rows[i]["PAT_NM"].ToString();
                         dr["BED_CDE"] = ds.Tables[0].Rows[i]["BED_CDE"].ToString();
-                        dr["GM_SEQ"] = s3;
+                        dr["GM_SEQ"] = sGm_Seq;
                         dr["ORD_DOC_NM"] = ds.Tables[0].Rows[i]["ORD_DOC_NM"].ToString();
                     }
                     dr["DEPT_CDE"] = ds.Tables[0].Rows[i]["DEPT_CDE"].ToString();
@@ -350,9 +350,9 @@ namespace Omd_Class
                     dr["STATUS"] = ds.Tables[0].Rows[i]["STATUS"].ToString();
                     dt.Rows.Add(dr);
 
-                    sDept = s1;
-                    sCht = s2;
-                    sSeq = s3;
+                    sDept = sDept_Cde;
+                    sCht = sCht_Id;
+                    sSeq = sGm_Seq;
                 }
                 DataSet ds1 = new DataSet();
                 ds1.Tables.Add(dt);
@@ -455,8 +455,8 @@ namespace Omd_Class
                 {
                     DataRow dr = ds.Tables[0].Rows[i];
                     DataRow dr1 = dt.NewRow();
-                    string s1 = dr["CHT_ID"].ToString();
-                    if (sCht == s1)
+                    string sCht_Id = dr["CHT_ID"].ToString();
+                    if (sCht == sCht_Id)
                         dr1["SEQ"] = iSeq;
                     else
                     {
@@ -480,7 +480,7 @@ namespace Omd_Class
                     dr1["ORD_DOC_NM"] = dr["ORD_DOC_NM"].ToString();
                     dt.Rows.Add(dr1);
 
-                    sCht = s1;
+                    sCht = sCht_Id;
                     iSeq++;
                 }
                 DataSet ds1 = new DataSet();
