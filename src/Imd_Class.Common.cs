@@ -399,10 +399,10 @@ namespace Omd_Class
                 DtSeq.Direction = ParameterDirection.Input;
                 oraCom.Parameters.Add(DtSeq);
                 //参数3
-                OracleParameter sFinddys = new OracleParameter("P_Ps_Seq", OracleDbType.Int32, 12);
-                sFinddys.Value = sPs_Seq;
-                sFinddys.Direction = ParameterDirection.Input;
-                oraCom.Parameters.Add(sFinddys);
+                OracleParameter P_Ps_Seq = new OracleParameter("P_Ps_Seq", OracleDbType.Int32, 12);
+                P_Ps_Seq.Value = sPs_Seq;
+                P_Ps_Seq.Direction = ParameterDirection.Input;
+                oraCom.Parameters.Add(P_Ps_Seq);
                 //参数4
                 OracleParameter P_Acnt_Div = new OracleParameter("P_Acnt_Div", OracleDbType.Varchar2, 20);
                 P_Acnt_Div.Value = sDiv_Cde;
@@ -419,10 +419,10 @@ namespace Omd_Class
                 P_Bed_Cde.Direction = ParameterDirection.Input;
                 oraCom.Parameters.Add(P_Bed_Cde);
                 //参数7
-                OracleParameter sCode = new OracleParameter("P_Qty", OracleDbType.Double, 12);
-                sCode.Value = dQty;
-                sCode.Direction = ParameterDirection.Input;
-                oraCom.Parameters.Add(sCode);
+                OracleParameter P_Qty = new OracleParameter("P_Qty", OracleDbType.Double, 12);
+                P_Qty.Value = dQty;
+                P_Qty.Direction = ParameterDirection.Input;
+                oraCom.Parameters.Add(P_Qty);
                 //返回过程结果
                 OracleParameter pkey = new OracleParameter("P_OutPut", OracleDbType.Varchar2, 100);
                 pkey.Direction = ParameterDirection.Output;
@@ -465,10 +465,10 @@ namespace Omd_Class
                 DtSeq.Direction = ParameterDirection.Input;
                 oraCom.Parameters.Add(DtSeq);
                 //参数3
-                OracleParameter sFinddys = new OracleParameter("iReg_Seq", OracleDbType.Varchar2, 50);
-                sFinddys.Value = iReg_Seq;
-                sFinddys.Direction = ParameterDirection.Input;
-                oraCom.Parameters.Add(sFinddys);
+                OracleParameter P_Reg_Seq = new OracleParameter("iReg_Seq", OracleDbType.Varchar2, 50);
+                P_Reg_Seq.Value = iReg_Seq;
+                P_Reg_Seq.Direction = ParameterDirection.Input;
+                oraCom.Parameters.Add(P_Reg_Seq);
                 //参数4
                 OracleParameter P_Acnt_Div = new OracleParameter("iPs_Seq", OracleDbType.Varchar2, 20);
                 P_Acnt_Div.Value = iPs_Seq;
@@ -485,10 +485,10 @@ namespace Omd_Class
                 P_Bed_Cde.Direction = ParameterDirection.Input;
                 oraCom.Parameters.Add(P_Bed_Cde);
                 //参数7
-                OracleParameter sCode = new OracleParameter("iDiv_Cde", OracleDbType.Varchar2, 12);
-                sCode.Value = iDiv_Cde;
-                sCode.Direction = ParameterDirection.Input;
-                oraCom.Parameters.Add(sCode);
+                OracleParameter P_Div_Cde = new OracleParameter("iDiv_Cde", OracleDbType.Varchar2, 12);
+                P_Div_Cde.Value = iDiv_Cde;
+                P_Div_Cde.Direction = ParameterDirection.Input;
+                oraCom.Parameters.Add(P_Div_Cde);
                 //参数8
                 OracleParameter P_Staf = new OracleParameter("iStaf_Cde", OracleDbType.Varchar2, 10);
                 P_Staf.Value = iStaf_Cde;
@@ -536,10 +536,10 @@ namespace Omd_Class
                 DtSeq.Direction = ParameterDirection.Input;
                 oraCom.Parameters.Add(DtSeq);
                 //参数3
-                OracleParameter sFinddys = new OracleParameter("pps_seq", OracleDbType.Int32, 12);
-                sFinddys.Value = sPs_Seq;
-                sFinddys.Direction = ParameterDirection.Input;
-                oraCom.Parameters.Add(sFinddys);
+                OracleParameter P_Ps_Seq = new OracleParameter("pps_seq", OracleDbType.Int32, 12);
+                P_Ps_Seq.Value = sPs_Seq;
+                P_Ps_Seq.Direction = ParameterDirection.Input;
+                oraCom.Parameters.Add(P_Ps_Seq);
                 //参数4
                 OracleParameter P_Acnt_Div = new OracleParameter("pacnt_div", OracleDbType.Varchar2, 20);
                 P_Acnt_Div.Value = sDiv_Cde;
@@ -556,10 +556,10 @@ namespace Omd_Class
                 P_Bed_Cde.Direction = ParameterDirection.Input;
                 oraCom.Parameters.Add(P_Bed_Cde);
                 //参数7
-                OracleParameter sCode = new OracleParameter("pqty", OracleDbType.Varchar2, 20);
-                sCode.Value = dQty;
-                sCode.Direction = ParameterDirection.Input;
-                oraCom.Parameters.Add(sCode);
+                OracleParameter P_Qty = new OracleParameter("pqty", OracleDbType.Varchar2, 20);
+                P_Qty.Value = dQty;
+                P_Qty.Direction = ParameterDirection.Input;
+                oraCom.Parameters.Add(P_Qty);
                 //返回过程结果
                 OracleParameter pkey = new OracleParameter("p_output", OracleDbType.Varchar2, 100);
                 pkey.Direction = ParameterDirection.Output;
