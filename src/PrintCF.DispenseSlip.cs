@@ -45,7 +45,7 @@ namespace Omd_Class
    and STK_NO='{1}'
    and a.CHT_ID=b.CHT_ID";
                 #endregion
-                sqlcmd = string.Format(sqlcmd, SqlText(sMed_No), SqlText(sStk_No));
+                sqlcmd = string.Format(sqlcmd, QuoteSql(sMed_No), QuoteSql(sStk_No));
 
                 DataSet ds = Share.dbAccess.ExecuteDataset(CommandType.Text, sqlcmd, "MDO_OPD_PD");   //处方信息
 
@@ -65,7 +65,7 @@ namespace Omd_Class
                         sClinicTit = "儿科\r\n处方";
                 }
 
-                string sqlcmd1 = @"Select PS_SEQ From MDO_OPD_DTL Where Med_No='" + SqlText(sMed_No) + "' And Stk_No='" + SqlText(sStk_No) + "' Group By PS_SEQ";
+                string sqlcmd1 = @"Select PS_SEQ From MDO_OPD_DTL Where Med_No='" + QuoteSql(sMed_No) + "' And Stk_No='" + QuoteSql(sStk_No) + "' Group By PS_SEQ";
                 DataSet ds1 = Share.dbAccess.ExecuteDataset(CommandType.Text, sqlcmd1, "MDO_OPD_DTL");
                 string sClinicTit0 = sClinicTit;
 
@@ -237,7 +237,7 @@ order by GM_SEQ, ORD_SEQ";
                     }
                     #endregion
 
-                    yp = string.Format(yp, spsseq, SqlText(sMed_No), SqlText(sStk_No));
+                    yp = string.Format(yp, spsseq, QuoteSql(sMed_No), QuoteSql(sStk_No));
 
                     DataSet ds2 = Share.dbAccess.ExecuteDataset(CommandType.Text, yp, "MDO_OPD_DTL");    //处方药品信息
                     string Seq = "1";
@@ -684,11 +684,6 @@ order by GM_SEQ, ORD_SEQ";
                 MessageBox.Show(ex.Message);
                 return -1;
             }
-        }
-
-        private static string SqlText(string value)
-        {
-            return value == null ? null : value.Replace("'", "''");
         }
     }
 }
