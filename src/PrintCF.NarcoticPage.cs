@@ -7,7 +7,7 @@ namespace Omd_Class
 	public partial class PrintCF //处方打印类
 	{
 		// 打印数DataSet处理事件
-		private static void DrawPrescriptionPage2(object sender , PrintPageEventArgs ppeDraw)
+		private static void DrawNarcoticPrescriptionPage(object sender , PrintPageEventArgs ppeDraw)
 		{
 			//打印数据初始化
 

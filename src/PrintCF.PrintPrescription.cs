@@ -111,8 +111,8 @@ namespace Omd_Class
                     }
                 }
                 else if (sType == "1") m_pdoPrint.PrintPage += new PrintPageEventHandler(DrawPrescriptionPage);
-                else if (sType == "2") m_pdoPrint.PrintPage += new PrintPageEventHandler(DrawPrescriptionPage2);
-                else if (sType == "3") m_pdoPrint.PrintPage += new PrintPageEventHandler(DrawPrintPage);
+                else if (sType == "2") m_pdoPrint.PrintPage += new PrintPageEventHandler(DrawNarcoticPrescriptionPage);
+                else if (sType == "3") m_pdoPrint.PrintPage += new PrintPageEventHandler(DrawPsychotropicPrescriptionPage);
                 else if (sType == "4") m_pdoPrint.PrintPage += new PrintPageEventHandler(PrintDraw_Zl);
                 if (sType == "4")
                 {

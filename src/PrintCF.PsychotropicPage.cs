@@ -12,7 +12,7 @@ namespace Omd_Class
     {
         #region " PrintCF "
 
-        private static void DrawPrintPage(object sender, PrintPageEventArgs ppeDraw)
+        private static void DrawPsychotropicPrescriptionPage(object sender, PrintPageEventArgs ppeDraw)
         {
             m_intLavePage = m_intDataRowCount - m_intCompleteRecord;
             if (m_intLavePage > 0)

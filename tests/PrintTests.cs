@@ -272,7 +272,7 @@ namespace Omd_Class.Tests
                 ClearPdf();
                 Assert.Equal(0, PrintCF.PrintPrescription(sType, "示例人民医院\r\n处方笺", "普通\r\n处方", dtHead, dtBody, "", false, false, sType == "1"));
                 Assert.Equal(1, Pages(Pdfs(1)));
-                Assert.Equal(new[] { "DrawPrescriptionPage", "DrawPrescriptionPage2", "DrawPrintPage", "PrintDraw_Zl" }[int.Parse(sType) - 1], Handler());
+                Assert.Equal(new[] { "DrawPrescriptionPage", "DrawNarcoticPrescriptionPage", "DrawPsychotropicPrescriptionPage", "PrintDraw_Zl" }[int.Parse(sType) - 1], Handler());
             }
             //Is_Xy_Glzgs只管西药处方显不显示关联组个数，治疗单的版式不随它变
             string sZl = Picture(), sGlzgs = PrintCF.Is_Xy_Glzgs;
