@@ -55,10 +55,10 @@ namespace Omd_Class
                 if (gGreen == true)
                 {
                     strShowDrawStr = "绿色通道";
-                    intShowDrawStrLength = (int)Math.Ceiling((double)(ppeDraw.Graphics.MeasureString(strShowDrawStr, m_fonHead).Width));
+                    intShowDrawStrLength = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(strShowDrawStr, m_fonHead).Width);
                     drawFormat.Alignment = StringAlignment.Near;
                     drawBounds.Width = intShowDrawStrLength;
-                    m_intHeadHeight = (int)Math.Ceiling((double)(m_fonHead.GetHeight(ppeDraw.Graphics)));
+                    m_intHeadHeight = (int)Math.Ceiling(m_fonHead.GetHeight(ppeDraw.Graphics));
                     drawBounds.Height = m_intHeadHeight;
                     drawBounds.X = (int)Math.Ceiling(m_douPrintLeft);
                     drawBounds.Y = (int)Math.Ceiling(m_douPrintTop);
@@ -86,10 +86,10 @@ namespace Omd_Class
                     drawBounds.Y = drawBounds.Y + m_intHeadHeight;   //画在绿色通道字样下面
                 ppeDraw.Graphics.DrawString(m_dtHead.Rows[0]["MED_NO"].ToString(), m_fonTitle, m_sbrDraw, drawBounds, drawFormat);
                 strShowDrawStr = "姓名";
-                intShowDrawStrLength = (int)Math.Ceiling((double)(ppeDraw.Graphics.MeasureString(strShowDrawStr, m_fonHead).Width));
+                intShowDrawStrLength = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(strShowDrawStr, m_fonHead).Width);
                 drawFormat.Alignment = StringAlignment.Near;
                 drawBounds.Width = intShowDrawStrLength;
-                m_intHeadHeight = (int)Math.Ceiling((double)(m_fonHead.GetHeight(ppeDraw.Graphics)));
+                m_intHeadHeight = (int)Math.Ceiling(m_fonHead.GetHeight(ppeDraw.Graphics));
                 drawBounds.Height = m_intHeadHeight;
                 drawBounds.X = (int)Math.Ceiling(m_douPrintLeft);
                 drawBounds.Y = (int)Math.Ceiling(m_douPrintTop + intPatternW);
@@ -98,10 +98,10 @@ namespace Omd_Class
 
                 //绘制姓名                
                 strShowDrawStr = " " + m_dtHead.Rows[0]["PAT_NM"].ToString();
-                intShowDrawStrLength = (int)Math.Ceiling((double)(ppeDraw.Graphics.MeasureString(strShowDrawStr, m_fonHead).Width));
+                intShowDrawStrLength = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(strShowDrawStr, m_fonHead).Width);
                 drawFormat.Alignment = StringAlignment.Near;
                 drawBounds.Width = intShowDrawStrLength;
-                m_intHeadHeight = (int)Math.Ceiling((double)(m_fonHead.GetHeight(ppeDraw.Graphics)));
+                m_intHeadHeight = (int)Math.Ceiling(m_fonHead.GetHeight(ppeDraw.Graphics));
                 drawBounds.Height = m_intHeadHeight;
                 drawBounds.X = intCurrentPos;
                 ppeDraw.Graphics.DrawString(strShowDrawStr, m_fonHead, m_sbrDraw, drawBounds, drawFormat);
@@ -111,10 +111,10 @@ namespace Omd_Class
 
                 //绘制性别
                 strShowDrawStr = "性别";
-                intShowDrawStrLength = (int)Math.Ceiling((double)(ppeDraw.Graphics.MeasureString(strShowDrawStr, m_fonHead).Width));
+                intShowDrawStrLength = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(strShowDrawStr, m_fonHead).Width);
                 drawFormat.Alignment = StringAlignment.Near;
                 drawBounds.Width = intShowDrawStrLength;
-                m_intHeadHeight = (int)Math.Ceiling((double)(m_fonHead.GetHeight(ppeDraw.Graphics)));
+                m_intHeadHeight = (int)Math.Ceiling(m_fonHead.GetHeight(ppeDraw.Graphics));
                 drawBounds.Height = m_intHeadHeight;
                 drawBounds.X = intCurrentPos;
                 drawBounds.Y = (int)Math.Ceiling(m_douPrintTop + intPatternW);
@@ -122,10 +122,10 @@ namespace Omd_Class
                 intCurrentPos = drawBounds.X + intShowDrawStrLength;
 
                 strShowDrawStr = " " + m_dtHead.Rows[0]["SEX"].ToString();
-                intShowDrawStrLength = (int)Math.Ceiling((double)(ppeDraw.Graphics.MeasureString(strShowDrawStr, m_fonHead).Width));
+                intShowDrawStrLength = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(strShowDrawStr, m_fonHead).Width);
                 drawFormat.Alignment = StringAlignment.Near;
                 drawBounds.Width = intShowDrawStrLength;
-                m_intHeadHeight = (int)Math.Ceiling((double)(m_fonHead.GetHeight(ppeDraw.Graphics)));
+                m_intHeadHeight = (int)Math.Ceiling(m_fonHead.GetHeight(ppeDraw.Graphics));
                 drawBounds.Height = m_intHeadHeight;
                 drawBounds.X = intCurrentPos;
                 ppeDraw.Graphics.DrawString(strShowDrawStr, m_fonHead, m_sbrDraw, drawBounds, drawFormat);
@@ -135,10 +135,10 @@ namespace Omd_Class
 
                 //绘制年龄
                 strShowDrawStr = "年龄";
-                intShowDrawStrLength = (int)Math.Ceiling((double)(ppeDraw.Graphics.MeasureString(strShowDrawStr, m_fonHead).Width));
+                intShowDrawStrLength = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(strShowDrawStr, m_fonHead).Width);
                 drawFormat.Alignment = StringAlignment.Near;
                 drawBounds.Width = intShowDrawStrLength;
-                m_intHeadHeight = (int)Math.Ceiling((double)(m_fonHead.GetHeight(ppeDraw.Graphics)));
+                m_intHeadHeight = (int)Math.Ceiling(m_fonHead.GetHeight(ppeDraw.Graphics));
                 drawBounds.Height = m_intHeadHeight;
                 drawBounds.X = intCurrentPos;
                 drawBounds.Y = (int)Math.Ceiling(m_douPrintTop + intPatternW);
@@ -147,10 +147,10 @@ namespace Omd_Class
 
 
                 strShowDrawStr = " " + m_dtHead.Rows[0]["AGE"].ToString();
-                intShowDrawStrLength = (int)Math.Ceiling((double)(ppeDraw.Graphics.MeasureString(strShowDrawStr, m_fonHead).Width));
+                intShowDrawStrLength = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(strShowDrawStr, m_fonHead).Width);
                 drawFormat.Alignment = StringAlignment.Near;
                 drawBounds.Width = intShowDrawStrLength;
-                m_intHeadHeight = (int)Math.Ceiling((double)(m_fonHead.GetHeight(ppeDraw.Graphics)));
+                m_intHeadHeight = (int)Math.Ceiling(m_fonHead.GetHeight(ppeDraw.Graphics));
                 drawBounds.Height = m_intHeadHeight;
                 drawBounds.X = intCurrentPos;
                 ppeDraw.Graphics.DrawString(strShowDrawStr, m_fonHead, m_sbrDraw, drawBounds, drawFormat);
@@ -159,10 +159,10 @@ namespace Omd_Class
                 intCurrentPos = intCurrentPos + 3 + 25;
                 //绘制费别
                 strShowDrawStr = "费别";
-                intShowDrawStrLength = (int)Math.Ceiling((double)(ppeDraw.Graphics.MeasureString(strShowDrawStr, m_fonHead).Width));
+                intShowDrawStrLength = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(strShowDrawStr, m_fonHead).Width);
                 drawFormat.Alignment = StringAlignment.Near;
                 drawBounds.Width = intShowDrawStrLength;
-                m_intHeadHeight = (int)Math.Ceiling((double)(m_fonHead.GetHeight(ppeDraw.Graphics)));
+                m_intHeadHeight = (int)Math.Ceiling(m_fonHead.GetHeight(ppeDraw.Graphics));
                 drawBounds.Height = m_intHeadHeight;
                 drawBounds.X = intCurrentPos;
                 drawBounds.Y = (int)Math.Ceiling(m_douPrintTop + intPatternW);
@@ -170,10 +170,10 @@ namespace Omd_Class
                 intCurrentPos = drawBounds.X + intShowDrawStrLength;
 
                 strShowDrawStr = " " + m_dtHead.Rows[0]["FEE_TYPE"].ToString();
-                intShowDrawStrLength = (int)Math.Ceiling((double)(ppeDraw.Graphics.MeasureString(strShowDrawStr, m_fonHead).Width));
+                intShowDrawStrLength = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(strShowDrawStr, m_fonHead).Width);
                 drawFormat.Alignment = StringAlignment.Near;
                 drawBounds.Width = intShowDrawStrLength;
-                m_intHeadHeight = (int)Math.Ceiling((double)(m_fonHead.GetHeight(ppeDraw.Graphics)));
+                m_intHeadHeight = (int)Math.Ceiling(m_fonHead.GetHeight(ppeDraw.Graphics));
                 drawBounds.Height = m_intHeadHeight;
                 drawBounds.X = intCurrentPos;
                 ppeDraw.Graphics.DrawString(strShowDrawStr, m_fonHead, m_sbrDraw, drawBounds, drawFormat);
@@ -182,10 +182,10 @@ namespace Omd_Class
 
                 //绘制科别
                 strShowDrawStr = "科别";
-                intShowDrawStrLength = (int)Math.Ceiling((double)(ppeDraw.Graphics.MeasureString(strShowDrawStr, m_fonHead).Width));
+                intShowDrawStrLength = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(strShowDrawStr, m_fonHead).Width);
                 drawFormat.Alignment = StringAlignment.Near;
                 drawBounds.Width = intShowDrawStrLength;
-                m_intHeadHeight = (int)Math.Ceiling((double)(m_fonHead.GetHeight(ppeDraw.Graphics)));
+                m_intHeadHeight = (int)Math.Ceiling(m_fonHead.GetHeight(ppeDraw.Graphics));
                 drawBounds.Height = m_intHeadHeight;
                 drawBounds.X = (int)Math.Ceiling(m_douPrintLeft);
                 drawBounds.Y = (int)Math.Ceiling(m_douPrintTop + intPatternW + m_intHeadHeight + intBodySpace);
@@ -193,10 +193,10 @@ namespace Omd_Class
                 intCurrentPos = drawBounds.X + intShowDrawStrLength;
 
                 strShowDrawStr = " " + m_dtHead.Rows[0]["DIV_NM"].ToString();
-                intShowDrawStrLength = (int)Math.Ceiling((double)(ppeDraw.Graphics.MeasureString(strShowDrawStr, m_fonHead).Width));
+                intShowDrawStrLength = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(strShowDrawStr, m_fonHead).Width);
                 drawFormat.Alignment = StringAlignment.Near;
                 drawBounds.Width = intShowDrawStrLength;
-                m_intHeadHeight = (int)Math.Ceiling((double)(m_fonHead.GetHeight(ppeDraw.Graphics)));
+                m_intHeadHeight = (int)Math.Ceiling(m_fonHead.GetHeight(ppeDraw.Graphics));
                 drawBounds.Height = m_intHeadHeight;
                 drawBounds.X = intCurrentPos;
                 ppeDraw.Graphics.DrawString(strShowDrawStr, m_fonHead, m_sbrDraw, drawBounds, drawFormat);
@@ -206,10 +206,10 @@ namespace Omd_Class
 
                 //绘制病历号
                 strShowDrawStr = "病历号";
-                intShowDrawStrLength = (int)Math.Ceiling((double)(ppeDraw.Graphics.MeasureString(strShowDrawStr, m_fonHead).Width));
+                intShowDrawStrLength = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(strShowDrawStr, m_fonHead).Width);
                 drawFormat.Alignment = StringAlignment.Near;
                 drawBounds.Width = intShowDrawStrLength;
-                m_intHeadHeight = (int)Math.Ceiling((double)(m_fonHead.GetHeight(ppeDraw.Graphics)));
+                m_intHeadHeight = (int)Math.Ceiling(m_fonHead.GetHeight(ppeDraw.Graphics));
                 drawBounds.Height = m_intHeadHeight;
                 drawBounds.X = intCurrentPos;
                 drawBounds.Y = (int)Math.Ceiling(m_douPrintTop + intPatternW + m_intHeadHeight + intBodySpace);
@@ -217,10 +217,10 @@ namespace Omd_Class
                 intCurrentPos = drawBounds.X + intShowDrawStrLength;
 
                 strShowDrawStr = " " + m_dtHead.Rows[0]["CHT_ID"].ToString();
-                intShowDrawStrLength = (int)Math.Ceiling((double)(ppeDraw.Graphics.MeasureString(strShowDrawStr, m_fonHead).Width));
+                intShowDrawStrLength = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(strShowDrawStr, m_fonHead).Width);
                 drawFormat.Alignment = StringAlignment.Near;
                 drawBounds.Width = intShowDrawStrLength;
-                m_intHeadHeight = (int)Math.Ceiling((double)(m_fonHead.GetHeight(ppeDraw.Graphics)));
+                m_intHeadHeight = (int)Math.Ceiling(m_fonHead.GetHeight(ppeDraw.Graphics));
                 drawBounds.Height = m_intHeadHeight;
                 drawBounds.X = intCurrentPos;
                 ppeDraw.Graphics.DrawString(strShowDrawStr, m_fonHead, m_sbrDraw, drawBounds, drawFormat);
@@ -231,10 +231,10 @@ namespace Omd_Class
 
                 //绘制付费日期
                 strShowDrawStr = "付费日期";
-                intShowDrawStrLength = (int)Math.Ceiling((double)(ppeDraw.Graphics.MeasureString(strShowDrawStr, m_fonHead).Width));
+                intShowDrawStrLength = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(strShowDrawStr, m_fonHead).Width);
                 drawFormat.Alignment = StringAlignment.Near;
                 drawBounds.Width = intShowDrawStrLength;
-                m_intHeadHeight = (int)Math.Ceiling((double)(m_fonHead.GetHeight(ppeDraw.Graphics)));
+                m_intHeadHeight = (int)Math.Ceiling(m_fonHead.GetHeight(ppeDraw.Graphics));
                 drawBounds.Height = m_intHeadHeight;
                 drawBounds.X = intCurrentPos;
                 drawBounds.Y = (int)Math.Ceiling(m_douPrintTop + intPatternW + m_intHeadHeight + intBodySpace);
@@ -242,10 +242,10 @@ namespace Omd_Class
                 intCurrentPos = drawBounds.X + intShowDrawStrLength;
 
                 strShowDrawStr = " " + m_dtHead.Rows[0]["FEE_DT"].ToString();
-                intShowDrawStrLength = (int)Math.Ceiling((double)(ppeDraw.Graphics.MeasureString(strShowDrawStr, m_fonHead).Width));
+                intShowDrawStrLength = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(strShowDrawStr, m_fonHead).Width);
                 drawFormat.Alignment = StringAlignment.Near;
                 drawBounds.Width = intShowDrawStrLength;
-                m_intHeadHeight = (int)Math.Ceiling((double)(m_fonHead.GetHeight(ppeDraw.Graphics)));
+                m_intHeadHeight = (int)Math.Ceiling(m_fonHead.GetHeight(ppeDraw.Graphics));
                 drawBounds.Height = m_intHeadHeight;
                 drawBounds.X = intCurrentPos;
                 ppeDraw.Graphics.DrawString(strShowDrawStr, m_fonHead, m_sbrDraw, drawBounds, drawFormat);
@@ -256,10 +256,10 @@ namespace Omd_Class
                 //绘制地址
 
                 strShowDrawStr = "地址";
-                intShowDrawStrLength = (int)Math.Ceiling((double)(ppeDraw.Graphics.MeasureString(strShowDrawStr, m_fonHead).Width));
+                intShowDrawStrLength = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(strShowDrawStr, m_fonHead).Width);
                 drawFormat.Alignment = StringAlignment.Near;
                 drawBounds.Width = intShowDrawStrLength;
-                m_intHeadHeight = (int)Math.Ceiling((double)(m_fonHead.GetHeight(ppeDraw.Graphics)));
+                m_intHeadHeight = (int)Math.Ceiling(m_fonHead.GetHeight(ppeDraw.Graphics));
                 drawBounds.Height = m_intHeadHeight;
                 drawBounds.X = (int)Math.Ceiling(m_douPrintLeft);
                 drawBounds.Y = (int)Math.Ceiling(m_douPrintTop + intPatternW + 2 * (m_intHeadHeight + intBodySpace));
@@ -267,10 +267,10 @@ namespace Omd_Class
                 intCurrentPos = drawBounds.X + intShowDrawStrLength;
 
                 strShowDrawStr = " " + m_dtHead.Rows[0]["ADDRESS"].ToString();
-                intShowDrawStrLength = (int)Math.Ceiling((double)(ppeDraw.Graphics.MeasureString(strShowDrawStr, m_fonHead).Width));
+                intShowDrawStrLength = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(strShowDrawStr, m_fonHead).Width);
                 drawFormat.Alignment = StringAlignment.Near;
                 drawBounds.Width = intShowDrawStrLength;
-                m_intHeadHeight = (int)Math.Ceiling((double)(m_fonHead.GetHeight(ppeDraw.Graphics)));
+                m_intHeadHeight = (int)Math.Ceiling(m_fonHead.GetHeight(ppeDraw.Graphics));
                 drawBounds.Height = m_intHeadHeight;
                 drawBounds.X = intCurrentPos;
                 ppeDraw.Graphics.DrawString(strShowDrawStr, m_fonHead, m_sbrDraw, drawBounds, drawFormat);
@@ -281,10 +281,10 @@ namespace Omd_Class
 
                 //绘制电话
                 strShowDrawStr = "电话";
-                intShowDrawStrLength = (int)Math.Ceiling((double)(ppeDraw.Graphics.MeasureString(strShowDrawStr, m_fonHead).Width));
+                intShowDrawStrLength = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(strShowDrawStr, m_fonHead).Width);
                 drawFormat.Alignment = StringAlignment.Near;
                 drawBounds.Width = intShowDrawStrLength;
-                m_intHeadHeight = (int)Math.Ceiling((double)(m_fonHead.GetHeight(ppeDraw.Graphics)));
+                m_intHeadHeight = (int)Math.Ceiling(m_fonHead.GetHeight(ppeDraw.Graphics));
                 drawBounds.Height = m_intHeadHeight;
                 drawBounds.X = intCurrentPos;
                 drawBounds.Y = (int)Math.Ceiling(m_douPrintTop + intPatternW + 2 * (m_intHeadHeight + intBodySpace));
@@ -292,10 +292,10 @@ namespace Omd_Class
                 intCurrentPos = drawBounds.X + intShowDrawStrLength;
 
                 strShowDrawStr = " " + m_dtHead.Rows[0]["PHONE"].ToString();
-                intShowDrawStrLength = (int)Math.Ceiling((double)(ppeDraw.Graphics.MeasureString(strShowDrawStr, m_fonHead).Width));
+                intShowDrawStrLength = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(strShowDrawStr, m_fonHead).Width);
                 drawFormat.Alignment = StringAlignment.Near;
                 drawBounds.Width = intShowDrawStrLength;
-                m_intHeadHeight = (int)Math.Ceiling((double)(m_fonHead.GetHeight(ppeDraw.Graphics)));
+                m_intHeadHeight = (int)Math.Ceiling(m_fonHead.GetHeight(ppeDraw.Graphics));
                 drawBounds.Height = m_intHeadHeight;
                 drawBounds.X = intCurrentPos;
                 ppeDraw.Graphics.DrawString(strShowDrawStr, m_fonHead, m_sbrDraw, drawBounds, drawFormat);
@@ -304,10 +304,10 @@ namespace Omd_Class
 
                 //临床初步诊断
                 strShowDrawStr = "临床(初步)诊断";
-                intShowDrawStrLength = (int)Math.Ceiling((double)(ppeDraw.Graphics.MeasureString(strShowDrawStr, m_fonHead).Width));
+                intShowDrawStrLength = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(strShowDrawStr, m_fonHead).Width);
                 drawFormat.Alignment = StringAlignment.Near;
                 drawBounds.Width = intShowDrawStrLength;
-                m_intHeadHeight = (int)Math.Ceiling((double)(m_fonHead.GetHeight(ppeDraw.Graphics)));
+                m_intHeadHeight = (int)Math.Ceiling(m_fonHead.GetHeight(ppeDraw.Graphics));
                 drawBounds.Height = m_intHeadHeight;
                 drawBounds.X = (int)Math.Ceiling(m_douPrintLeft);
                 drawBounds.Y = (int)Math.Ceiling(m_douPrintTop + intPatternW + 3 * (m_intHeadHeight + intBodySpace));
@@ -315,10 +315,10 @@ namespace Omd_Class
                 intCurrentPos = drawBounds.X + intShowDrawStrLength;
 
                 strShowDrawStr = " " + m_dtHead.Rows[0]["DIG_NM"].ToString();
-                intShowDrawStrLength = (int)Math.Ceiling((double)(ppeDraw.Graphics.MeasureString(strShowDrawStr, m_fonHead).Width));
+                intShowDrawStrLength = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(strShowDrawStr, m_fonHead).Width);
                 drawFormat.Alignment = StringAlignment.Near;
                 drawBounds.Width = intShowDrawStrLength;
-                m_intHeadHeight = (int)Math.Ceiling((double)(m_fonHead.GetHeight(ppeDraw.Graphics)));
+                m_intHeadHeight = (int)Math.Ceiling(m_fonHead.GetHeight(ppeDraw.Graphics));
                 drawBounds.Height = m_intHeadHeight;
                 drawBounds.X = intCurrentPos;
                 ppeDraw.Graphics.DrawString(strShowDrawStr, m_fonHead, m_sbrDraw, drawBounds, drawFormat);
@@ -329,10 +329,10 @@ namespace Omd_Class
                 //绘制付数
 
                 strShowDrawStr = "每贴：  " + (decimal.Parse(m_dtHead.Rows[0]["AMT"].ToString()) / short.Parse(m_dtHead.Rows[0]["DAYS"].ToString())).ToString("0.0000") + "  元   共   ";
-                intShowDrawStrLength = (int)Math.Ceiling((double)(ppeDraw.Graphics.MeasureString(strShowDrawStr, m_fonHead).Width));
+                intShowDrawStrLength = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(strShowDrawStr, m_fonHead).Width);
                 drawFormat.Alignment = StringAlignment.Near;
                 drawBounds.Width = intShowDrawStrLength;
-                m_intHeadHeight = (int)Math.Ceiling((double)(m_fonHead.GetHeight(ppeDraw.Graphics)));
+                m_intHeadHeight = (int)Math.Ceiling(m_fonHead.GetHeight(ppeDraw.Graphics));
                 drawBounds.Height = m_intHeadHeight;
                 drawBounds.X = (int)Math.Ceiling(m_douPrintLeft);
                 drawBounds.Y = (int)Math.Ceiling(m_douPrintHeight - intFootHeight);
@@ -340,10 +340,10 @@ namespace Omd_Class
                 intCurrentPos = drawBounds.X + intShowDrawStrLength;
 
                 strShowDrawStr = m_dtHead.Rows[0]["DAYS"].ToString();
-                intShowDrawStrLength = (int)Math.Ceiling((double)(ppeDraw.Graphics.MeasureString(strShowDrawStr, m_fonTitle).Width));
+                intShowDrawStrLength = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(strShowDrawStr, m_fonTitle).Width);
                 drawFormat.Alignment = StringAlignment.Near;
                 drawBounds.Width = intShowDrawStrLength;
-                m_intHeadHeight = (int)Math.Ceiling((double)(m_fonTitle.GetHeight(ppeDraw.Graphics)));
+                m_intHeadHeight = (int)Math.Ceiling(m_fonTitle.GetHeight(ppeDraw.Graphics));
                 drawBounds.Height = m_intHeadHeight;
                 drawBounds.X = intCurrentPos;
                 drawBounds.Y = ((int)Math.Ceiling(m_douPrintHeight - intFootHeight)) - 2;
@@ -351,10 +351,10 @@ namespace Omd_Class
                 intCurrentPos = drawBounds.X + intShowDrawStrLength;
 
                 strShowDrawStr = "  贴   金额： " + decimal.Parse(m_dtHead.Rows[0]["AMT"].ToString()) + "  元   煎药费： " + m_dtHead.Rows[0]["DECOCT_AMT"].ToString() + " 元";
-                intShowDrawStrLength = (int)Math.Ceiling((double)(ppeDraw.Graphics.MeasureString(strShowDrawStr, m_fonHead).Width));
+                intShowDrawStrLength = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(strShowDrawStr, m_fonHead).Width);
                 drawFormat.Alignment = StringAlignment.Near;
                 drawBounds.Width = intShowDrawStrLength;
-                m_intHeadHeight = (int)Math.Ceiling((double)(m_fonHead.GetHeight(ppeDraw.Graphics)));
+                m_intHeadHeight = (int)Math.Ceiling(m_fonHead.GetHeight(ppeDraw.Graphics));
                 drawBounds.Height = m_intHeadHeight;
                 drawBounds.X = intCurrentPos;
                 drawBounds.Y = (int)Math.Ceiling(m_douPrintHeight - intFootHeight);
@@ -370,10 +370,10 @@ namespace Omd_Class
                     strShowDrawStr = "用法：  " + m_dtHead.Rows[0]["MTHD_NM"].ToString() + "     医生： " + m_dtHead.Rows[0]["ORD_DOC_NM"].ToString() + "       " + m_dtHead.Rows[0]["WEIGHT"].ToString();
                 }
 
-                intShowDrawStrLength = (int)Math.Ceiling((double)(ppeDraw.Graphics.MeasureString(strShowDrawStr, m_fonHead).Width));
+                intShowDrawStrLength = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(strShowDrawStr, m_fonHead).Width);
                 drawFormat.Alignment = StringAlignment.Near;
                 drawBounds.Width = intShowDrawStrLength;
-                m_intHeadHeight = (int)Math.Ceiling((double)(m_fonHead.GetHeight(ppeDraw.Graphics)));
+                m_intHeadHeight = (int)Math.Ceiling(m_fonHead.GetHeight(ppeDraw.Graphics));
                 drawBounds.Height = m_intHeadHeight;
                 drawBounds.X = (int)Math.Ceiling(m_douPrintLeft);
                 drawBounds.Y = drawBounds.Y + m_intHeadHeight + intBodySpace;
@@ -384,10 +384,10 @@ namespace Omd_Class
                 //配方
 
                 strShowDrawStr = "配方：                    核对：                      发药：";
-                intShowDrawStrLength = (int)Math.Ceiling((double)(ppeDraw.Graphics.MeasureString(strShowDrawStr, m_fonHead).Width));
+                intShowDrawStrLength = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(strShowDrawStr, m_fonHead).Width);
                 drawFormat.Alignment = StringAlignment.Near;
                 drawBounds.Width = intShowDrawStrLength;
-                m_intHeadHeight = (int)Math.Ceiling((double)(m_fonHead.GetHeight(ppeDraw.Graphics)));
+                m_intHeadHeight = (int)Math.Ceiling(m_fonHead.GetHeight(ppeDraw.Graphics));
                 drawBounds.Height = m_intHeadHeight;
                 drawBounds.X = (int)Math.Ceiling(m_douPrintLeft);
                 drawBounds.Y = drawBounds.Y + m_intHeadHeight + 5;
@@ -404,20 +404,20 @@ namespace Omd_Class
                 //绘制处方信息行
                 #region "Rp行"
                 strShowDrawStr = "Rp";//记录字段长度
-                intShowDrawStrLength = (int)Math.Ceiling((double)(ppeDraw.Graphics.MeasureString(strShowDrawStr, m_fonTitle).Width));
+                intShowDrawStrLength = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(strShowDrawStr, m_fonTitle).Width);
                 drawFormat.Alignment = StringAlignment.Near;
                 drawBounds.Width = intShowDrawStrLength;
-                m_intHeadHeight = (int)Math.Ceiling((double)(m_fonTitle.GetHeight(ppeDraw.Graphics)));
+                m_intHeadHeight = (int)Math.Ceiling(m_fonTitle.GetHeight(ppeDraw.Graphics));
                 drawBounds.Height = m_intHeadHeight;
                 drawBounds.X = (int)Math.Ceiling(m_douPrintLeft);
                 drawBounds.Y = (int)Math.Ceiling(m_douPrintTop + intPatternW + 3 * (m_intHeadHeight + intBodySpace));
                 ppeDraw.Graphics.DrawString(strShowDrawStr, m_fonTitle, m_sbrDraw, drawBounds, drawFormat);
 
                 strShowDrawStr = "药品名";//记录字段长度
-                intShowDrawStrLength = (int)Math.Ceiling((double)(ppeDraw.Graphics.MeasureString(strShowDrawStr, m_fonHead).Width));
+                intShowDrawStrLength = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(strShowDrawStr, m_fonHead).Width);
                 drawFormat.Alignment = StringAlignment.Near;
                 drawBounds.Width = intShowDrawStrLength;
-                m_intHeadHeight = (int)Math.Ceiling((double)(m_fonHead.GetHeight(ppeDraw.Graphics)));
+                m_intHeadHeight = (int)Math.Ceiling(m_fonHead.GetHeight(ppeDraw.Graphics));
                 drawBounds.Height = m_intHeadHeight;
                 drawBounds.Y = (int)Math.Ceiling(m_douPrintTop + intPatternW + 5 * ((double)m_intHeadHeight + intBodySpace));
                 drawBounds.X = (int)Math.Ceiling(m_douPrintLeft);
@@ -428,10 +428,10 @@ namespace Omd_Class
                 ppeDraw.Graphics.DrawString(strShowDrawStr, m_fonHead, m_sbrDraw, drawBounds, drawFormat);
 
                 strShowDrawStr = "数量";//记录字段长度
-                intShowDrawStrLength = (int)Math.Ceiling((double)(ppeDraw.Graphics.MeasureString(strShowDrawStr, m_fonHead).Width));
+                intShowDrawStrLength = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(strShowDrawStr, m_fonHead).Width);
                 drawFormat.Alignment = StringAlignment.Far;
                 drawBounds.Width = intShowDrawStrLength;
-                m_intHeadHeight = (int)Math.Ceiling((double)(m_fonHead.GetHeight(ppeDraw.Graphics)));
+                m_intHeadHeight = (int)Math.Ceiling(m_fonHead.GetHeight(ppeDraw.Graphics));
                 drawBounds.Height = m_intHeadHeight;
                 drawBounds.Y = (int)Math.Ceiling(m_douPrintTop + intPatternW + 5 * ((double)m_intHeadHeight + intBodySpace));
                 drawBounds.X = (int)Math.Ceiling(m_douPrintLeft + m_douPrintWidth / 9 * 1 + 2);

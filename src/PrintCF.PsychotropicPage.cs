@@ -73,7 +73,7 @@ namespace Omd_Class
                     intStringWidth = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(strCellInformation, m_fonHead).Width);
                     sfmLeftFormat.Alignment = StringAlignment.Near;
                     rectLeftPosition.Width = intStringWidth;
-                    m_intHeadHeight = (int)Math.Ceiling((float)m_fonHead.GetHeight(ppeDraw.Graphics));
+                    m_intHeadHeight = (int)Math.Ceiling(m_fonHead.GetHeight(ppeDraw.Graphics));
                     rectLeftPosition.Height = m_intHeadHeight;
                     rectLeftPosition.X = (int)Math.Ceiling(m_douPrintLeft);
                     rectLeftPosition.Y = (int)Math.Ceiling(m_douPrintTop);
@@ -114,7 +114,7 @@ namespace Omd_Class
                 intStringWidth = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(strCellInformation, m_fonHead).Width);
                 sfmLeftFormat.Alignment = StringAlignment.Near;
                 rectLeftPosition.Width = intStringWidth; 
-                m_intHeadHeight = (int)Math.Ceiling((float)m_fonHead.GetHeight(ppeDraw.Graphics));
+                m_intHeadHeight = (int)Math.Ceiling(m_fonHead.GetHeight(ppeDraw.Graphics));
                 rectLeftPosition.Height = m_intHeadHeight;
                 rectLeftPosition.X = (int)Math.Ceiling(m_douPrintLeft);
                 rectLeftPosition.Y = (int)Math.Ceiling(m_douPrintTop + intTopPosition);
@@ -125,7 +125,7 @@ namespace Omd_Class
                 intStringWidth = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(strCellInformation, m_fonHead).Width);
                 sfmLeftFormat.Alignment = StringAlignment.Near;
                 rectLeftPosition.Width = intStringWidth;
-                m_intHeadHeight = (int)Math.Ceiling((float)m_fonHead.GetHeight(ppeDraw.Graphics));
+                m_intHeadHeight = (int)Math.Ceiling(m_fonHead.GetHeight(ppeDraw.Graphics));
                 rectLeftPosition.Height = m_intHeadHeight;
                 rectLeftPosition.X = intX;                
                 ppeDraw.Graphics.DrawString(strCellInformation, m_fonHead, m_sbrDraw, rectLeftPosition, sfmLeftFormat);
@@ -142,7 +142,7 @@ namespace Omd_Class
                 intStringWidth = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(strCellInformation, m_fonHead).Width);
                 sfmLeftFormat.Alignment = StringAlignment.Near;
                 rectLeftPosition.Width = intStringWidth;
-                m_intHeadHeight = (int)Math.Ceiling((float)m_fonHead.GetHeight(ppeDraw.Graphics));
+                m_intHeadHeight = (int)Math.Ceiling(m_fonHead.GetHeight(ppeDraw.Graphics));
                 rectLeftPosition.Height = m_intHeadHeight;
                 rectLeftPosition.X = (int)Math.Ceiling(m_douPrintLeft);
                 rectLeftPosition.Y = rectLeftPosition.Y + m_intHeadHeight + intIncrement;
@@ -153,7 +153,7 @@ namespace Omd_Class
                 intStringWidth = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(strCellInformation, m_fonHead).Width);
                 sfmLeftFormat.Alignment = StringAlignment.Near;
                 rectLeftPosition.Width = intStringWidth;
-                m_intHeadHeight = (int)Math.Ceiling((float)m_fonHead.GetHeight(ppeDraw.Graphics));
+                m_intHeadHeight = (int)Math.Ceiling(m_fonHead.GetHeight(ppeDraw.Graphics));
                 rectLeftPosition.Height = m_intHeadHeight;
                 rectLeftPosition.X = intX;               
                 ppeDraw.Graphics.DrawString(strCellInformation, m_fonHead, m_sbrDraw, rectLeftPosition, sfmLeftFormat);
@@ -167,7 +167,7 @@ namespace Omd_Class
                 intStringWidth = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(strCellInformation, m_fonHead).Width);
                 sfmLeftFormat.Alignment = StringAlignment.Near;
                 rectLeftPosition.Width = intStringWidth;
-                m_intHeadHeight = (int)Math.Ceiling((float)m_fonHead.GetHeight(ppeDraw.Graphics));
+                m_intHeadHeight = (int)Math.Ceiling(m_fonHead.GetHeight(ppeDraw.Graphics));
                 rectLeftPosition.Height = m_intHeadHeight;
                 rectLeftPosition.X = intX;               
                 ppeDraw.Graphics.DrawString(strCellInformation, m_fonHead, m_sbrDraw, rectLeftPosition, sfmLeftFormat);
@@ -177,7 +177,7 @@ namespace Omd_Class
                 intStringWidth = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(strCellInformation, m_fonHead).Width);
                 sfmLeftFormat.Alignment = StringAlignment.Near;
                 rectLeftPosition.Width = intStringWidth;
-                m_intHeadHeight = (int)Math.Ceiling((float)m_fonHead.GetHeight(ppeDraw.Graphics));
+                m_intHeadHeight = (int)Math.Ceiling(m_fonHead.GetHeight(ppeDraw.Graphics));
                 rectLeftPosition.Height = m_intHeadHeight;
                 rectLeftPosition.X = intX;               
                 ppeDraw.Graphics.DrawString(strCellInformation, m_fonHead, m_sbrDraw, rectLeftPosition, sfmLeftFormat);
@@ -191,7 +191,7 @@ namespace Omd_Class
                 intStringWidth = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(strCellInformation, m_fonHead).Width);
                 sfmLeftFormat.Alignment = StringAlignment.Near;
                 rectLeftPosition.Width = intStringWidth;
-                m_intHeadHeight = (int)Math.Ceiling((float)m_fonHead.GetHeight(ppeDraw.Graphics));
+                m_intHeadHeight = (int)Math.Ceiling(m_fonHead.GetHeight(ppeDraw.Graphics));
                 rectLeftPosition.Height = m_intHeadHeight;
                 rectLeftPosition.X = intX;               
                 ppeDraw.Graphics.DrawString(strCellInformation, m_fonHead, m_sbrDraw, rectLeftPosition, sfmLeftFormat);
@@ -201,7 +201,7 @@ namespace Omd_Class
                 intStringWidth = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(strCellInformation, m_fonHead).Width);
                 sfmLeftFormat.Alignment = StringAlignment.Near;
                 rectLeftPosition.Width = intStringWidth;
-                m_intHeadHeight = (int)Math.Ceiling((float)m_fonHead.GetHeight(ppeDraw.Graphics));
+                m_intHeadHeight = (int)Math.Ceiling(m_fonHead.GetHeight(ppeDraw.Graphics));
                 rectLeftPosition.Height = m_intHeadHeight;
                 rectLeftPosition.X = intX;               
                 ppeDraw.Graphics.DrawString(strCellInformation, m_fonHead, m_sbrDraw, rectLeftPosition, sfmLeftFormat);
@@ -215,7 +215,7 @@ namespace Omd_Class
                 intStringWidth = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(strCellInformation, m_fonHead).Width);
                 sfmLeftFormat.Alignment = StringAlignment.Near;
                 rectLeftPosition.Width = intStringWidth;
-                m_intHeadHeight = (int)Math.Ceiling((float)m_fonHead.GetHeight(ppeDraw.Graphics));
+                m_intHeadHeight = (int)Math.Ceiling(m_fonHead.GetHeight(ppeDraw.Graphics));
                 rectLeftPosition.Height = m_intHeadHeight;
                 rectLeftPosition.X = intX;
                 ppeDraw.Graphics.DrawString(strCellInformation, m_fonHead, m_sbrDraw, rectLeftPosition, sfmLeftFormat);
@@ -225,7 +225,7 @@ namespace Omd_Class
                 intStringWidth = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(strCellInformation, m_fonHead).Width);
                 sfmLeftFormat.Alignment = StringAlignment.Near;
                 rectLeftPosition.Width = intStringWidth;
-                m_intHeadHeight = (int)Math.Ceiling((float)m_fonHead.GetHeight(ppeDraw.Graphics));
+                m_intHeadHeight = (int)Math.Ceiling(m_fonHead.GetHeight(ppeDraw.Graphics));
                 rectLeftPosition.Height = m_intHeadHeight;
                 rectLeftPosition.X = intX;              
                 ppeDraw.Graphics.DrawString(strCellInformation, m_fonHead, m_sbrDraw, rectLeftPosition, sfmLeftFormat);
@@ -242,7 +242,7 @@ namespace Omd_Class
                 intStringWidth = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(strCellInformation, m_fonHead).Width);
                 sfmLeftFormat.Alignment = StringAlignment.Near;
                 rectLeftPosition.Width = intStringWidth;
-                m_intHeadHeight = (int)Math.Ceiling((float)m_fonHead.GetHeight(ppeDraw.Graphics));
+                m_intHeadHeight = (int)Math.Ceiling(m_fonHead.GetHeight(ppeDraw.Graphics));
                 rectLeftPosition.Height = m_intHeadHeight;
                 rectLeftPosition.X = (int)Math.Ceiling(m_douPrintLeft);
                 rectLeftPosition.Y = rectLeftPosition.Y + m_intHeadHeight + intIncrement;
@@ -253,7 +253,7 @@ namespace Omd_Class
                 intStringWidth = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(strCellInformation, m_fonHead).Width);
                 sfmLeftFormat.Alignment = StringAlignment.Near;
                 rectLeftPosition.Width = intStringWidth;
-                m_intHeadHeight = (int)Math.Ceiling((float)m_fonHead.GetHeight(ppeDraw.Graphics));
+                m_intHeadHeight = (int)Math.Ceiling(m_fonHead.GetHeight(ppeDraw.Graphics));
                 rectLeftPosition.Height = m_intHeadHeight;
                 rectLeftPosition.X = intX;               
                 ppeDraw.Graphics.DrawString(strCellInformation, m_fonHead, m_sbrDraw, rectLeftPosition, sfmLeftFormat);
@@ -267,7 +267,7 @@ namespace Omd_Class
                 intStringWidth = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(strCellInformation, m_fonHead).Width);
                 sfmLeftFormat.Alignment = StringAlignment.Near;
                 rectLeftPosition.Width = intStringWidth;
-                m_intHeadHeight = (int)Math.Ceiling((float)m_fonHead.GetHeight(ppeDraw.Graphics));
+                m_intHeadHeight = (int)Math.Ceiling(m_fonHead.GetHeight(ppeDraw.Graphics));
                 rectLeftPosition.Height = m_intHeadHeight;
                 rectLeftPosition.X = intX;               
                 ppeDraw.Graphics.DrawString(strCellInformation, m_fonHead, m_sbrDraw, rectLeftPosition, sfmLeftFormat);
@@ -278,7 +278,7 @@ namespace Omd_Class
                 sfmLeftFormat.Alignment = StringAlignment.Near;
                 rectLeftPosition.Width = intStringWidth;
                 
-                m_intHeadHeight = (int)Math.Ceiling((float)m_fonHead.GetHeight(ppeDraw.Graphics));
+                m_intHeadHeight = (int)Math.Ceiling(m_fonHead.GetHeight(ppeDraw.Graphics));
                 rectLeftPosition.Height = m_intHeadHeight;
                 rectLeftPosition.X = intX;               
                 ppeDraw.Graphics.DrawString(strCellInformation, m_fonHead, m_sbrDraw, rectLeftPosition, sfmLeftFormat);
@@ -295,7 +295,7 @@ namespace Omd_Class
                 intStringWidth = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(strCellInformation, m_fonHead).Width);
                 sfmLeftFormat.Alignment = StringAlignment.Near;
                 rectLeftPosition.Width = intStringWidth;
-                m_intHeadHeight = (int)Math.Ceiling((float)m_fonHead.GetHeight(ppeDraw.Graphics));
+                m_intHeadHeight = (int)Math.Ceiling(m_fonHead.GetHeight(ppeDraw.Graphics));
                 rectLeftPosition.Height = m_intHeadHeight;
                 rectLeftPosition.X = (int)Math.Ceiling(m_douPrintLeft);
                 rectLeftPosition.Y = rectLeftPosition.Y + m_intHeadHeight + intIncrement;
@@ -306,7 +306,7 @@ namespace Omd_Class
                 intStringWidth = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(strCellInformation, m_fonHead).Width);
                 sfmLeftFormat.Alignment = StringAlignment.Near;
                 rectLeftPosition.Width = intStringWidth;
-                m_intHeadHeight = (int)Math.Ceiling((float)m_fonHead.GetHeight(ppeDraw.Graphics));
+                m_intHeadHeight = (int)Math.Ceiling(m_fonHead.GetHeight(ppeDraw.Graphics));
                 rectLeftPosition.Height = m_intHeadHeight;
                 rectLeftPosition.X = intX;               
                 ppeDraw.Graphics.DrawString(strCellInformation, m_fonHead, m_sbrDraw, rectLeftPosition, sfmLeftFormat);
@@ -320,7 +320,7 @@ namespace Omd_Class
                 intStringWidth = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(strCellInformation, m_fonHead).Width);
                 sfmLeftFormat.Alignment = StringAlignment.Near;
                 rectLeftPosition.Width = intStringWidth;
-                m_intHeadHeight = (int)Math.Ceiling((float)m_fonHead.GetHeight(ppeDraw.Graphics));
+                m_intHeadHeight = (int)Math.Ceiling(m_fonHead.GetHeight(ppeDraw.Graphics));
                 rectLeftPosition.Height = m_intHeadHeight;
                 rectLeftPosition.X = intX;               
                 ppeDraw.Graphics.DrawString(strCellInformation, m_fonHead, m_sbrDraw, rectLeftPosition, sfmLeftFormat);
@@ -330,7 +330,7 @@ namespace Omd_Class
                 intStringWidth = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(strCellInformation, m_fonHead).Width);
                 sfmLeftFormat.Alignment = StringAlignment.Near;
                 rectLeftPosition.Width = intStringWidth;
-                m_intHeadHeight = (int)Math.Ceiling((float)m_fonHead.GetHeight(ppeDraw.Graphics));
+                m_intHeadHeight = (int)Math.Ceiling(m_fonHead.GetHeight(ppeDraw.Graphics));
                 rectLeftPosition.Height = m_intHeadHeight;
                 rectLeftPosition.X = intX;              
                 ppeDraw.Graphics.DrawString(strCellInformation, m_fonHead, m_sbrDraw, rectLeftPosition, sfmLeftFormat);
@@ -347,7 +347,7 @@ namespace Omd_Class
                 intStringWidth = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(strCellInformation, m_fonHead).Width);
                 sfmLeftFormat.Alignment = StringAlignment.Near;
                 rectLeftPosition.Width = intStringWidth;
-                m_intHeadHeight = (int)Math.Ceiling((float)m_fonHead.GetHeight(ppeDraw.Graphics));
+                m_intHeadHeight = (int)Math.Ceiling(m_fonHead.GetHeight(ppeDraw.Graphics));
                 rectLeftPosition.Height = m_intHeadHeight;
                 rectLeftPosition.X = (int)m_douPrintLeft + 50;
                 rectLeftPosition.Y = rectLeftPosition.Y + m_intHeadHeight + intIncrement;
@@ -358,7 +358,7 @@ namespace Omd_Class
                 intStringWidth = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(strCellInformation, m_fonHead).Width);
                 sfmLeftFormat.Alignment = StringAlignment.Near;
                 rectLeftPosition.Width = intStringWidth;
-                m_intHeadHeight = (int)Math.Ceiling((float)m_fonHead.GetHeight(ppeDraw.Graphics));
+                m_intHeadHeight = (int)Math.Ceiling(m_fonHead.GetHeight(ppeDraw.Graphics));
                 rectLeftPosition.Height = m_intHeadHeight;
                 rectLeftPosition.X = intX;               
                 ppeDraw.Graphics.DrawString(strCellInformation, m_fonHead, m_sbrDraw, rectLeftPosition, sfmLeftFormat);
@@ -375,7 +375,7 @@ namespace Omd_Class
                 intStringWidth = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(strCellInformation, m_fonHead).Width);
                 sfmLeftFormat.Alignment = StringAlignment.Near;
                 rectLeftPosition.Width = intStringWidth;
-                m_intHeadHeight = (int)Math.Ceiling((float)m_fonHead.GetHeight(ppeDraw.Graphics));
+                m_intHeadHeight = (int)Math.Ceiling(m_fonHead.GetHeight(ppeDraw.Graphics));
                 rectLeftPosition.Height = m_intHeadHeight;
                 rectLeftPosition.X = (int)Math.Ceiling(m_douPrintLeft);
                 rectLeftPosition.Y = rectLeftPosition.Y + m_intHeadHeight + intIncrement;
@@ -386,7 +386,7 @@ namespace Omd_Class
                 intStringWidth = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(strCellInformation, m_fonHead).Width);
                 sfmLeftFormat.Alignment = StringAlignment.Near;
                 rectLeftPosition.Width = intStringWidth;
-                m_intHeadHeight = (int)Math.Ceiling((float)m_fonHead.GetHeight(ppeDraw.Graphics));
+                m_intHeadHeight = (int)Math.Ceiling(m_fonHead.GetHeight(ppeDraw.Graphics));
                 rectLeftPosition.Height = m_intHeadHeight;
                 rectLeftPosition.X = intX;               
                 ppeDraw.Graphics.DrawString(strCellInformation, m_fonHead, m_sbrDraw, rectLeftPosition, sfmLeftFormat);
@@ -403,7 +403,7 @@ namespace Omd_Class
                 intStringWidth = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(strCellInformation, m_fonTitle).Width);
                 sfmLeftFormat.Alignment = StringAlignment.Near;
                 rectLeftPosition.Width = intStringWidth;
-                m_intHeadHeight = (int)Math.Ceiling((float)m_fonTitle.GetHeight(ppeDraw.Graphics));
+                m_intHeadHeight = (int)Math.Ceiling(m_fonTitle.GetHeight(ppeDraw.Graphics));
                 rectLeftPosition.Height = m_intHeadHeight;
                 rectLeftPosition.X = (int)Math.Ceiling(m_douPrintLeft);
                 rectLeftPosition.Y = rectLeftPosition.Y + m_intHeadHeight;
@@ -420,7 +420,7 @@ namespace Omd_Class
                 intStringWidth = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(strCellInformation, m_fonHead).Width);
                 sfmLeftFormat.Alignment = StringAlignment.Near;
                 rectLeftPosition.Width = intStringWidth;
-                m_intHeadHeight = (int)Math.Ceiling((float)m_fonHead.GetHeight(ppeDraw.Graphics));
+                m_intHeadHeight = (int)Math.Ceiling(m_fonHead.GetHeight(ppeDraw.Graphics));
                 rectLeftPosition.Height = m_intHeadHeight;
                 rectLeftPosition.X = (int)Math.Ceiling(m_douPrintLeft) + 80;                
                 ppeDraw.Graphics.DrawString(strCellInformation, m_fonHead, m_sbrDraw, rectLeftPosition, sfmLeftFormat);
@@ -430,7 +430,7 @@ namespace Omd_Class
                 intStringWidth = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(strCellInformation, m_fonHead).Width);
                 sfmLeftFormat.Alignment = StringAlignment.Near;
                 rectLeftPosition.Width = intStringWidth;
-                m_intHeadHeight = (int)Math.Ceiling((float)m_fonHead.GetHeight(ppeDraw.Graphics));
+                m_intHeadHeight = (int)Math.Ceiling(m_fonHead.GetHeight(ppeDraw.Graphics));
                 rectLeftPosition.Height = m_intHeadHeight;
                 rectLeftPosition.X = intX;               
                 ppeDraw.Graphics.DrawString(strCellInformation, m_fonHead, m_sbrDraw, rectLeftPosition, sfmLeftFormat);
@@ -443,7 +443,7 @@ namespace Omd_Class
                 intStringWidth = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(strCellInformation, m_fonHead).Width);
                 sfmLeftFormat.Alignment = StringAlignment.Near;
                 rectLeftPosition.Width = intStringWidth;
-                m_intHeadHeight = (int)Math.Ceiling((float)m_fonHead.GetHeight(ppeDraw.Graphics));
+                m_intHeadHeight = (int)Math.Ceiling(m_fonHead.GetHeight(ppeDraw.Graphics));
                 rectLeftPosition.Height = m_intHeadHeight;
                 rectLeftPosition.X = (int)Math.Ceiling(m_douPrintLeft) + 3;               
                 ppeDraw.Graphics.DrawString(strCellInformation, m_fonHead, m_sbrDraw, rectLeftPosition, sfmLeftFormat);
@@ -453,7 +453,7 @@ namespace Omd_Class
                 intStringWidth = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(strCellInformation, m_fonHead).Width);
                 sfmLeftFormat.Alignment = StringAlignment.Near;
                 rectLeftPosition.Width = intStringWidth;
-                m_intHeadHeight = (int)Math.Ceiling((float)m_fonHead.GetHeight(ppeDraw.Graphics));
+                m_intHeadHeight = (int)Math.Ceiling(m_fonHead.GetHeight(ppeDraw.Graphics));
                 rectLeftPosition.Height = m_intHeadHeight;
                 rectLeftPosition.X = intX;                
                 ppeDraw.Graphics.DrawString(strCellInformation, m_fonHead, m_sbrDraw, rectLeftPosition, sfmLeftFormat);
@@ -465,7 +465,7 @@ namespace Omd_Class
                 intStringWidth = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(strCellInformation, m_fonHead).Width);
                 sfmLeftFormat.Alignment = StringAlignment.Near;
                 rectLeftPosition.Width = intStringWidth;
-                m_intHeadHeight = (int)Math.Ceiling((float)m_fonHead.GetHeight(ppeDraw.Graphics));
+                m_intHeadHeight = (int)Math.Ceiling(m_fonHead.GetHeight(ppeDraw.Graphics));
                 rectLeftPosition.Height = m_intHeadHeight;
                 rectLeftPosition.X = (int)Math.Ceiling(m_douPrintLeft) + 55;                
                 ppeDraw.Graphics.DrawString(strCellInformation, m_fonHead, m_sbrDraw, rectLeftPosition, sfmLeftFormat);
@@ -474,7 +474,7 @@ namespace Omd_Class
                 intStringWidth = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(strCellInformation, m_fonHead).Width);
                 sfmLeftFormat.Alignment = StringAlignment.Near;
                 rectLeftPosition.Width = intStringWidth;
-                m_intHeadHeight = (int)Math.Ceiling((float)m_fonHead.GetHeight(ppeDraw.Graphics));
+                m_intHeadHeight = (int)Math.Ceiling(m_fonHead.GetHeight(ppeDraw.Graphics));
                 rectLeftPosition.Height = m_intHeadHeight;
                 rectLeftPosition.X = (int)Math.Ceiling(m_douPrintLeft) + 3;
                 rectLeftPosition.Y = rectLeftPosition.Y + 7;
@@ -487,7 +487,7 @@ namespace Omd_Class
                 intStringWidth = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(strCellInformation, m_fonHead).Width);
                 sfmLeftFormat.Alignment = StringAlignment.Near;
                 rectLeftPosition.Width = intStringWidth;
-                m_intHeadHeight = (int)Math.Ceiling((float)m_fonHead.GetHeight(ppeDraw.Graphics));
+                m_intHeadHeight = (int)Math.Ceiling(m_fonHead.GetHeight(ppeDraw.Graphics));
                 rectLeftPosition.Height = m_intHeadHeight;
                 rectLeftPosition.X = (int)Math.Ceiling(m_douPrintLeft) + 55;                
                 ppeDraw.Graphics.DrawString(strCellInformation, m_fonHead, m_sbrDraw, rectLeftPosition, sfmLeftFormat);
@@ -497,7 +497,7 @@ namespace Omd_Class
                 intStringWidth = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(strCellInformation, m_fonHead).Width);
                 sfmLeftFormat.Alignment = StringAlignment.Near;
                 rectLeftPosition.Width = intStringWidth;
-                m_intHeadHeight = (int)Math.Ceiling((float)m_fonHead.GetHeight(ppeDraw.Graphics));
+                m_intHeadHeight = (int)Math.Ceiling(m_fonHead.GetHeight(ppeDraw.Graphics));
                 rectLeftPosition.Height = m_intHeadHeight;
                 rectLeftPosition.X = (int)Math.Ceiling(m_douPrintLeft) + 80;                
                 ppeDraw.Graphics.DrawString(strCellInformation, m_fonHead, m_sbrDraw, rectLeftPosition, sfmLeftFormat);
@@ -510,7 +510,7 @@ namespace Omd_Class
                 intStringWidth = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(strCellInformation, m_fonHead).Width);
                 sfmLeftFormat.Alignment = StringAlignment.Near;
                 rectLeftPosition.Width = intStringWidth;
-                m_intHeadHeight = (int)Math.Ceiling((float)m_fonHead.GetHeight(ppeDraw.Graphics));
+                m_intHeadHeight = (int)Math.Ceiling(m_fonHead.GetHeight(ppeDraw.Graphics));
                 rectLeftPosition.Height = m_intHeadHeight;
                 rectLeftPosition.X = (int)Math.Ceiling(m_douPrintLeft) + 80;
                 rectLeftPosition.Y += 7;
@@ -523,7 +523,7 @@ namespace Omd_Class
                 intStringWidth = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(strCellInformation, m_fonHead).Width);
                 sfmLeftFormat.Alignment = StringAlignment.Near;
                 rectLeftPosition.Width = intStringWidth;
-                m_intHeadHeight = (int)Math.Ceiling((float)ppeDraw.Graphics.MeasureString(strCellInformation, m_fonHead).Height);
+                m_intHeadHeight = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(strCellInformation, m_fonHead).Height);
                 rectLeftPosition.Height = m_intHeadHeight;
                 rectLeftPosition.X = (int)Math.Ceiling(m_douPrintLeft);
                 rectLeftPosition.Y += 10;
@@ -533,7 +533,7 @@ namespace Omd_Class
                 intStringWidth = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(strCellInformation, m_fonTitle).Width);
                 sfmLeftFormat.Alignment = StringAlignment.Near;
                 rectLeftPosition.Width = intStringWidth;                
-                m_intHeadHeight = (int)Math.Ceiling((float)m_fonTitle.GetHeight(ppeDraw.Graphics));
+                m_intHeadHeight = (int)Math.Ceiling(m_fonTitle.GetHeight(ppeDraw.Graphics));
                 rectLeftPosition.Height = m_intHeadHeight;
                 rectLeftPosition.X = (int)Math.Ceiling(m_douPrintLeft);
                 rectLeftPosition.Y += 5;
@@ -550,7 +550,7 @@ namespace Omd_Class
                     rectLeftPosition.Y = (int)Math.Ceiling(intBodyTopPosition + dblRowOffset + i * piPrintBodyRightMargcode);
                     strCellInformation = (i + 1).ToString() + ".";
                     rectLeftPosition.Width = 8;
-                    rectLeftPosition.Height = (int)Math.Ceiling((float)m_fonHead.GetHeight(ppeDraw.Graphics));
+                    rectLeftPosition.Height = (int)Math.Ceiling(m_fonHead.GetHeight(ppeDraw.Graphics));
                     sfmLeftFormat.Alignment = StringAlignment.Near;
                     ppeDraw.Graphics.DrawString(strCellInformation, m_fonHead, m_sbrDraw, rectLeftPosition, sfmLeftFormat);
                     rectLeftPosition.X = rectLeftPosition.X + 4;
