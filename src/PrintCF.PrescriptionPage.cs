@@ -52,11 +52,11 @@ namespace Omd_Class
             while (m_intCurrentPage <= m_intPrintPage)
             {
                
-                int varTop = Convert.ToInt32(20);//No地方开始
-                int varForeY = Convert.ToInt32(65);//Rp开始
-                int varDonw = Convert.ToInt32(50);//footer
-                int headHSpace = Convert.ToInt32(2);//标题横向间隔
-                int headVSpace = Convert.ToInt32(1);//标题纵向间隔
+                int varTop = 20;//No地方开始
+                int varForeY = 65;//Rp开始
+                int varDonw = 50;//footer
+                int headHSpace = 2;//标题横向间隔
+                int headVSpace = 1;//标题纵向间隔
 
                 ppeDraw.Graphics.PageUnit = GraphicsUnit.Millimeter;//设置打印单元
                 
@@ -107,7 +107,7 @@ namespace Omd_Class
 
                 ppeDraw.Graphics.DrawString(m_strTitleName, m_fonTitle_1, m_sbrDraw, rect, sfFmtDraw);
 
-                ppeDraw.Graphics.DrawRectangle(m_penHead, (float)(m_douPrintLeft + 115), (float)(m_douPrintTop), (float)(17), (float)(17));
+                ppeDraw.Graphics.DrawRectangle(m_penHead, (float)(m_douPrintLeft + 115), (float)m_douPrintTop, 17, 17);
 
                 sfFmtDraw.Alignment = StringAlignment.Near;
                 m_douTitleWidth = ppeDraw.Graphics.MeasureString(m_strLeibie, m_fonLeibie).Width;
@@ -379,7 +379,7 @@ namespace Omd_Class
                 varForeY = rect.Y + 10;//当天处方记录开始打印的地方
 
 
-                ppeDraw.Graphics.DrawRectangle(m_penHead, (float)m_douPrintLeft, (float)(m_douPrintHeight) - varDonw, (float)(40), (float)(25));
+                ppeDraw.Graphics.DrawRectangle(m_penHead, (float)m_douPrintLeft, (float)m_douPrintHeight - varDonw, 40, 25);
 
 
 
