@@ -15,13 +15,13 @@ namespace Omd_Class
             IntPtr hdc = g.GetHdc();
 
             int HorzSize = GetDeviceCaps(hdc, 4); // 横向
-            int PhysicalWidth = GetDeviceCaps(hdc, 8);
+            int HorzRes = GetDeviceCaps(hdc, 8);
 
             g.ReleaseHdc(hdc);
             g.Dispose();
             pl.Dispose();
 
-            return (double)PhysicalWidth / (double)HorzSize * (double)length;
+            return (double)HorzRes / HorzSize * length;
         }
 
         private static string QuoteSql(string value)
