@@ -40,7 +40,7 @@ namespace Omd_Class
             drawFormat.FormatFlags = StringFormatFlags.LineLimit;
             Rectangle drawBounds = new Rectangle();
             using (drawFormat)
-            for (; m_intCurrentPage <= m_intPrintPage; )
+            while (m_intCurrentPage <= m_intPrintPage)
             {
                 int intPatternW = 15;
                 int intFootWidth = 38;
@@ -457,7 +457,7 @@ namespace Omd_Class
                 {
                     intForRowCount = (m_intCurrentPageRecord / 3) + 1;
                 }
-                for (; intPrintRow < intForRowCount;)
+                while (intPrintRow < intForRowCount)
                 {
                     drawBounds.X = (int)Math.Ceiling(m_douPrintLeft);
                     drawBounds.Y = ((int)Math.Ceiling((intCurrentPos + (intPrintRow + 1) * m_fonBody.GetHeight(ppeDraw.Graphics) + intPrintRow * intBodyRowSpace)));
