@@ -632,14 +632,14 @@ namespace Omd_Class
 				//打印内容
 				int intCountRow  = 0 ;
 				int intRowNumber = m_intCurrentPageRecord ;
-				double strItemHeight = 0.0 ;
+				double dblItemHeight = 0.0 ;
 
 				while (intCountRow < intRowNumber)
 				{
 
 					//序号
 					rectPrintArea.X       = (int)Math.Ceiling(m_douPrintLeft + 4) ;
-					rectPrintArea.Y       = (int)Math.Ceiling(intRowInterval + strItemHeight + intCountRow * intItemInterval );
+					rectPrintArea.Y       = (int)Math.Ceiling(intRowInterval + dblItemHeight + intCountRow * intItemInterval );
 					strSingleHead = (intCountRow + 1) + "."  ;
 					rectPrintArea.Width   = 8;
 					rectPrintArea.Height  = (int)Math.Ceiling(m_fonHead.GetHeight(ppeDraw.Graphics)) ;
@@ -653,7 +653,7 @@ namespace Omd_Class
 					rectPrintArea.Height  = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(strSingleHead , m_fonHead).Height) ;
 					sfStrFormat.Alignment = StringAlignment.Near ;
 					ppeDraw.Graphics.DrawString(strSingleHead , m_fonHead , m_sbrDraw , rectPrintArea , sfStrFormat) ;
-					strItemHeight = strItemHeight + ppeDraw.Graphics.MeasureString(strSingleHead , m_fonHead).Height ;
+					dblItemHeight = dblItemHeight + ppeDraw.Graphics.MeasureString(strSingleHead , m_fonHead).Height ;
     
 					// 记录的打印索引
 					intCountRow ++ ;

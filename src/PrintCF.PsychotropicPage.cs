@@ -50,9 +50,9 @@ namespace Omd_Class
             String strCellInformation;
             int intTopPosition = 20;
             int intBodyTopPosition = 65;
-            int intGet = 50;
+            int intFootHeight = 50;
             int intIncrement = 2;
-            int piPrintBodyRightMargcode = 1;
+            int intBodyRowSpace = 1;
             int intStringWidth;
             int intX;
             double dblRowOffset;
@@ -414,8 +414,8 @@ namespace Omd_Class
 
                 #region {医生收费药剂-配药-复核-注意事项}
 
-                ppeDraw.Graphics.DrawRectangle(m_penHead, (float)m_douPrintLeft, (float)m_douPrintHeight - intGet, 40, 25);
-                rectLeftPosition.Y = (int)Math.Ceiling(m_douPrintHeight) - intGet;
+                ppeDraw.Graphics.DrawRectangle(m_penHead, (float)m_douPrintLeft, (float)m_douPrintHeight - intFootHeight, 40, 25);
+                rectLeftPosition.Y = (int)Math.Ceiling(m_douPrintHeight) - intFootHeight;
                 strCellInformation = "医    师：";
                 intStringWidth = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(strCellInformation, m_fonHead).Width);
                 sfmLeftFormat.Alignment = StringAlignment.Near;
@@ -438,7 +438,7 @@ namespace Omd_Class
                 intStringWidth = intX;
                 ppeDraw.Graphics.DrawLine(m_penHead, intStringWidth, rectLeftPosition.Y + m_intHeadHeight, (int)Math.Ceiling(m_douPrintWidth), (rectLeftPosition.Y + m_intHeadHeight));
 
-                rectLeftPosition.Y = (int)Math.Ceiling(m_douPrintHeight) - intGet + 5;
+                rectLeftPosition.Y = (int)Math.Ceiling(m_douPrintHeight) - intFootHeight + 5;
                 strCellInformation = "药  费：";
                 intStringWidth = (int)Math.Ceiling(ppeDraw.Graphics.MeasureString(strCellInformation, m_fonHead).Width);
                 sfmLeftFormat.Alignment = StringAlignment.Near;
@@ -547,7 +547,7 @@ namespace Omd_Class
                 for (int i = 0; i < m_intCurrentPageRecord; i++)
                 {
                     rectLeftPosition.X = (int)Math.Ceiling(m_douPrintLeft) + 4;
-                    rectLeftPosition.Y = (int)Math.Ceiling(intBodyTopPosition + dblRowOffset + i * piPrintBodyRightMargcode);
+                    rectLeftPosition.Y = (int)Math.Ceiling(intBodyTopPosition + dblRowOffset + i * intBodyRowSpace);
                     strCellInformation = (i + 1).ToString() + ".";
                     rectLeftPosition.Width = 8;
                     rectLeftPosition.Height = (int)Math.Ceiling(m_fonHead.GetHeight(ppeDraw.Graphics));
