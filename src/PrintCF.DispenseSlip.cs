@@ -16,17 +16,17 @@ namespace Omd_Class
             {
                 string sCFBillNm = "普通处方笺";
                 string sClinicTit = "普通\r\n处方";
-                string szJiZhenTiShi = "";
+                string sCanNote = "";
                 string sPiShi = "";   //皮试主任
-                string sVisitStatus;
-                string sJiZhenTiShi = "";
+                string sPrn_Flg;
+                string sJmdzTs = "";
 
                 if (sCan_Flg == "Y")
                 {
-                    szJiZhenTiShi = "此处方已作废，请药剂人员处置";
-                    sVisitStatus = "R";
+                    sCanNote = "此处方已作废，请药剂人员处置";
+                    sPrn_Flg = "R";
                 }
-                else sVisitStatus = "Y";
+                else sPrn_Flg = "Y";
 
                 #region 处方信息查询
                 string sqlcmd = @"select DT_SEQ, MED_NO,a.CHT_ID CHI_ID, a.PAT_NM PAI_NM, 
@@ -60,8 +60,8 @@ namespace Omd_Class
                 ped_ps = Share.Global.GetSysParm("Ped_Ps");
                 if (ped_ps == "1")
                 {
-                    int parentAge = Convert.ToInt32(ds.Tables[0].Rows[0]["DAYS_SPAN"].ToString());
-                    if (parentAge < 5475)
+                    int iAgeDays = Convert.ToInt32(ds.Tables[0].Rows[0]["DAYS_SPAN"].ToString());
+                    if (iAgeDays < 5475)
                         sClinicTit = "儿科\r\n处方";
                 }
 
@@ -254,9 +254,9 @@ order by GM_SEQ, ORD_SEQ";
                         if (Ped_Div.IndexOf(ord_div) > -1)
                             sClinicTit = "儿科\r\n处方";
                     }
-                    bool sIsShowJmdz = false;
-                    decimal sTmpAmt = 0;       //静脉输液
-                    decimal sTmpAmt1 = 0;      //其他药品
+                    bool bIsShowJmdz = false;
+                    decimal decCureAmt = 0;    //静脉输液
+                    decimal decCfAmt = 0;      //处方药品
                     //处方主表信息
                     for (int j = 0; j < ds2.Tables[0].Rows.Count; j++)
                     {
@@ -268,7 +268,7 @@ order by GM_SEQ, ORD_SEQ";
                         string sStorCond = Omd_Class.GetStorCond(ds2.Tables[0].Rows[j]["PRC_CDE"].ToString());
                         string sMthdCode = ds2.Tables[0].Rows[j]["MTHD_CDE"].ToString(); //用法
                         if (Omd_Class.GetCureFlg(sMthdCode) == "Y")
-                            sIsShowJmdz = true;
+                            bIsShowJmdz = true;
                         if (Omd_Class.GetMthdPrnFlg(sMthdCode) == "Y")  //设定的是否要打印标签
                         {
                             DataRow dr3;
@@ -374,7 +374,7 @@ order by GM_SEQ, ORD_SEQ";
                             dr1["PS_USE"] = out1;
                             dr1["REMARKS"] = ds2.Tables[0].Rows[j]["REMARKS"].ToString() + sStorCond;
                             dr1["SKIN_TEST"] = ds2.Tables[0].Rows[j]["SKIN_TEST"].ToString();
-                            sTmpAmt = sTmpAmt + decimal.Parse(ds2.Tables[0].Rows[j]["JINE"].ToString());
+                            decCureAmt = decCureAmt + decimal.Parse(ds2.Tables[0].Rows[j]["JINE"].ToString());
                             tab21.Rows.Add(dr1);
                             #endregion
                         }
@@ -546,29 +546,29 @@ order by GM_SEQ, ORD_SEQ";
                         _drTmp["DLVY_QTY"] = ds2.Tables[0].Rows[j]["DLVY_QTY"].ToString();
                         string prc_cde = ds2.Tables[0].Rows[j]["PRC_CDE"].ToString();
                         double curRtlPrc = double.Parse(ds2.Tables[0].Rows[j]["RTL_PRC"].ToString());
-                        double their_Rtlprc = curRtlPrc;
+                        double dTransRtlPrc = curRtlPrc;
 
                         string XnFlag = Imd_Class.GetDrugExec("O", prc_cde, "0");
                         //零售价走药品转换，转换之后的零售价作为单价显示
                         if (XnFlag == "N")
                         {
-                            if (Omd_Class.CalcTrans(prc_cde, "1", "3", curRtlPrc, out their_Rtlprc) == -1)
+                            if (Omd_Class.CalcTrans(prc_cde, "1", "3", curRtlPrc, out dTransRtlPrc) == -1)
                             {
                                 MessageBox.Show(Omd_Class.GetPrc_Nm(prc_cde) + ",转换包装零售价失败！");
                                 return -1;
                             }
                         }
-                        _drTmp["TOT_PRC"] = their_Rtlprc;
+                        _drTmp["TOT_PRC"] = dTransRtlPrc;
                         _drTmp["JINE"] = jine1;
-                        sTmpAmt1 += jine1;
+                        decCfAmt += jine1;
                         _drTmp["PS_USE"] = out1;
                         _drTmp["REMARKS"] = ds2.Tables[0].Rows[j]["SKIN_TEST"].ToString() + " " + ds2.Tables[0].Rows[j]["REMARKS"].ToString();
                         tabl1.Rows.Add(_drTmp);
                         jine1 = 0;
                     } //处方明细信息
                     ds1.Dispose();
-                    r["AMT"] = Math.Round(sTmpAmt1, 2);
-                    r1["AMT"] = Math.Round(sTmpAmt, 2);
+                    r["AMT"] = Math.Round(decCfAmt, 2);
+                    r1["AMT"] = Math.Round(decCureAmt, 2);
                     string strCfCounter = "0"; //静脉输液的次数
                     if (Omd_Class.GetJmsy(s_ord_dt, spsseq) != "")
                     {
@@ -579,13 +579,13 @@ order by GM_SEQ, ORD_SEQ";
                     r1["PISHI"] = sPiShi;
                     if (sIsShowJmdzTs == "Y")
                     {
-                        if (sIsShowJmdz)
+                        if (bIsShowJmdz)
                         {
-                            sJiZhenTiShi = "为了您的输液安全，输液时请不要离开输液室，防止意外！";
+                            sJmdzTs = "为了您的输液安全，输液时请不要离开输液室，防止意外！";
                         }
                     }
 
-                    r1["JMDZ_TS"] = sJiZhenTiShi;
+                    r1["JMDZ_TS"] = sJmdzTs;
 
                     tabl.Rows.Add(r);
                     tab2.Rows.Add(r1);
@@ -600,10 +600,10 @@ order by GM_SEQ, ORD_SEQ";
                             if (MessageBox.Show("Omd.ini未设置对应打印机,是否继续?", "提示", MessageBoxButtons.OKCancel, MessageBoxIcon.Information) != DialogResult.OK)
                                 return -1;
                         }
-                        string ret_flg = "";
-                        if (!string.IsNullOrEmpty(crfn_prt) && !Share.Global.SearchPrinter(crfn_prt, ref ret_flg))
+                        string sPrnErr = "";
+                        if (!string.IsNullOrEmpty(crfn_prt) && !Share.Global.SearchPrinter(crfn_prt, ref sPrnErr))
                         {
-                            if (MessageBox.Show(ret_flg + ",是否继续?", "提示", MessageBoxButtons.OKCancel, MessageBoxIcon.Information) != DialogResult.OK)
+                            if (MessageBox.Show(sPrnErr + ",是否继续?", "提示", MessageBoxButtons.OKCancel, MessageBoxIcon.Information) != DialogResult.OK)
                                 return -1;
                             crfn_prt = "";
                         }
@@ -627,7 +627,7 @@ order by GM_SEQ, ORD_SEQ";
                             sCFBillNm = "普通处方笺";
                             sCfFlg = "1";
                         }
-                        PrintPrescription(sCfFlg, Imd_Class.UnitName + "\r\n" + sCFBillNm, sClinicTit, tabl, tabl1, szJiZhenTiShi, false, false, false);
+                        PrintPrescription(sCfFlg, Imd_Class.UnitName + "\r\n" + sCFBillNm, sClinicTit, tabl, tabl1, sCanNote, false, false, false);
                     }
 
                     if (sType == "P" || (IsPrnZld == "Y" && sType != "L"))
@@ -638,10 +638,10 @@ order by GM_SEQ, ORD_SEQ";
                             if (MessageBox.Show("Omd.ini未设置对应打印机,是否继续?", "提示", MessageBoxButtons.OKCancel, MessageBoxIcon.Information) != DialogResult.OK)
                                 return -1;
                         }
-                        string ret_flg = "";
-                        if (!string.IsNullOrEmpty(crfn_prt) && !Share.Global.SearchPrinter(crfn_prt, ref ret_flg))
+                        string sPrnErr = "";
+                        if (!string.IsNullOrEmpty(crfn_prt) && !Share.Global.SearchPrinter(crfn_prt, ref sPrnErr))
                         {
-                            if (MessageBox.Show(ret_flg + ",是否继续?", "提示", MessageBoxButtons.OKCancel, MessageBoxIcon.Information) != DialogResult.OK)
+                            if (MessageBox.Show(sPrnErr + ",是否继续?", "提示", MessageBoxButtons.OKCancel, MessageBoxIcon.Information) != DialogResult.OK)
                                 return -1;
                             crfn_prt = "";
                         }
@@ -666,15 +666,15 @@ order by GM_SEQ, ORD_SEQ";
                             sCFBillNm = "普通处方笺";
                             sCfFlg = "1";
                         }
-                        if (sIsShowJmdz && sCan_Flg == "N")
+                        if (bIsShowJmdz && sCan_Flg == "N")
                         {
-                            PrintPrescription("4", Imd_Class.UnitName + "门诊注射单", sClinicTit, tab2, tab21, szJiZhenTiShi, false, false, false);
+                            PrintPrescription("4", Imd_Class.UnitName + "门诊注射单", sClinicTit, tab2, tab21, sCanNote, false, false, false);
                         }
                     }
                     #endregion
                 }
 
-                if (Omd_Class.Print(sStk_No, sMed_No, sVisitStatus, "0") == -1)
+                if (Omd_Class.Print(sStk_No, sMed_No, sPrn_Flg, "0") == -1)
                     return -1;
 
                 return 0;
