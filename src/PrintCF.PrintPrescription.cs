@@ -86,10 +86,10 @@ namespace Omd_Class
                 }
 
                 //验证打印机名称 
-                string printerValidName = "";
+                string sPrnErr = "";
                 if (!string.IsNullOrEmpty(strInputPrinterName))
                 {
-                    if (Global.SearchPrinter(strInputPrinterName, ref printerValidName) == false)
+                    if (Global.SearchPrinter(strInputPrinterName, ref sPrnErr) == false)
                     {
                         strInputPrinterName = "";
                     }
