@@ -35,10 +35,10 @@ namespace Omd_Class
             try
             {
                 string sOP = "";
-                string s1 = "";
+                string sCanNote = "";
                 if (sCan_Flg == "Y")
                 {
-                    s1 = "此处方已作废，请药剂人员处置";
+                    sCanNote = "此处方已作废，请药剂人员处置";
                     sOP = "R";
                 }
                 else
@@ -212,7 +212,7 @@ namespace Omd_Class
                         dataset2.Dispose();
 
 
-                        if (PrintPrescription("0", Imd_Class.UnitName + "中药处方", "", dt1, dt2, s1, false, false, false) == -1)
+                        if (PrintPrescription("0", Imd_Class.UnitName + "中药处方", "", dt1, dt2, sCanNote, false, false, false) == -1)
                         {
                             return -1;
                         }
@@ -235,10 +235,10 @@ namespace Omd_Class
             try
             {
                 string sOP = "";
-                string s1 = "";
+                string sCanNote = "";
                 if (sCan_Flg == "Y")
                 {
-                    s1 = "此处方已作废，请药剂人员处置";
+                    sCanNote = "此处方已作废，请药剂人员处置";
                     sOP = "R";
                 }
                 else
@@ -416,7 +416,7 @@ namespace Omd_Class
 
                         if (HerbalPrintFlag == "Y")
                         {
-                            if (PrintPrescription("0", Imd_Class.UnitName + "中药处方", "", dt1, dt2, s1, false, false, false) == -1)
+                            if (PrintPrescription("0", Imd_Class.UnitName + "中药处方", "", dt1, dt2, sCanNote, false, false, false) == -1)
                             {
                                 return -1;
                             }
