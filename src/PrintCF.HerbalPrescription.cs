@@ -378,10 +378,8 @@ namespace Omd_Class
                             {
                                 dr2["MTHD_NM"] = "";
                             }
-                            decimal weight = decimal.Parse(dataset4.Tables[0].Rows[i]["WEIGHT"].ToString());
-                            decimal weight1 = decimal.Parse(dataset4.Tables[0].Rows[i]["WEIGHT1"].ToString());
-                            decWeight += weight;
-                            decWeight1 += weight1;
+                            decWeight += decimal.Parse(dataset4.Tables[0].Rows[i]["WEIGHT"].ToString());
+                            decWeight1 += decimal.Parse(dataset4.Tables[0].Rows[i]["WEIGHT1"].ToString());
                             decAmt += decimal.Parse(dataset4.Tables[0].Rows[i]["AMT"].ToString());
                             dt2.Rows.Add(dr2);
                         }
