@@ -543,19 +543,19 @@ namespace Omd_Class
                         sNotes = "";
                         drNew["DLVY_QTY"] = dsPdPs.Tables[0].Rows[sj]["DLVY_QTY"].ToString();//发药数量
                         string strPrcCde = dsPdPs.Tables[0].Rows[sj]["PRC_CDE"].ToString();
-                        double iRtlPrc = double.Parse(dsPdPs.Tables[0].Rows[sj]["RTL_PRC"].ToString());
-                        double iTot_Prc = iRtlPrc;
+                        double dRtlPrc = double.Parse(dsPdPs.Tables[0].Rows[sj]["RTL_PRC"].ToString());
+                        double dTot_Prc = dRtlPrc;
                         string sDrugExec = Imd_Class.GetDrugExec("O", strPrcCde, "0");
                         if (sDrugExec == "N")
                         {
-                            if (Omd_Class.CalcTrans(strPrcCde, "1", "3", iRtlPrc, out iTot_Prc) == -1)
+                            if (Omd_Class.CalcTrans(strPrcCde, "1", "3", dRtlPrc, out dTot_Prc) == -1)
                             {
                                 MessageBox.Show(Omd_Class.GetPrc_Nm(strPrcCde) + ",转换包装零售价失败！");
                                 return -1;
                             }
 
                         }
-                        drNew["TOT_PRC"] = iTot_Prc;       //零售价
+                        drNew["TOT_PRC"] = dTot_Prc;       //零售价
                         drNew["JINE"] = dJiner;           //金额
 
                         dTo_Jiner = dTo_Jiner + dJiner;
