@@ -277,11 +277,11 @@ namespace Omd_Class
                         if (Omd_Class.GetMthdPrnFlg(strMthdCde) == "Y")
                         {
                             DataRow drNewLbl = dtLbl.NewRow();
-                            drNewLbl["PAT_NM"] = Omd_Class.GetPatNm(dsPdPs.Tables[0].Rows[sj]["CHT_ID"].ToString()); ;
+                            drNewLbl["PAT_NM"] = Omd_Class.GetPatNm(dsPdPs.Tables[0].Rows[sj]["CHT_ID"].ToString());
                             drNewLbl["BED_CDE"] = "";
                             drNewLbl["MED_NO"] = sMed_No.Substring(8);
                             drNewLbl["MTHD_NM"] = "用法：每次" + dsPdPs.Tables[0].Rows[sj]["EXCEP_QUANTITY"].ToString() + "," + dsPdPs.Tables[0].Rows[sj]["MTHD_NM"].ToString() + "," + dsPdPs.Tables[0].Rows[sj]["FREQ_NM"].ToString() + " " + Omd_Class.GetNote(sDt_Seq, sPs_Seq, sOrd_Seq);
-                            drNewLbl["PRC_CDE"] = dsPdPs.Tables[0].Rows[sj]["PRC_CDE"].ToString(); ;
+                            drNewLbl["PRC_CDE"] = dsPdPs.Tables[0].Rows[sj]["PRC_CDE"].ToString();
                             drNewLbl["DLVY_QTY"] = "共" + dsPdPs.Tables[0].Rows[sj]["DLVY_QTY"].ToString();
                             drNewLbl["STOR_COND"] = sStorCond;
                             drNewLbl["SELF_FLG"] = dsPdPs.Tables[0].Rows[sj]["SELF_FLG"].ToString();
