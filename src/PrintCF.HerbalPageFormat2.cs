@@ -129,7 +129,7 @@ namespace Omd_Class
                 m_intHeadHeight = (int)Math.Ceiling(m_fonHead.GetHeight(ppeDraw.Graphics));
                 recTitle.Height = m_intHeadHeight;
                 recTitle.X = intLeft;
-                recTitle.Y = (int)Math.Ceiling(m_douPrintTop + iHead); ;
+                recTitle.Y = (int)Math.Ceiling(m_douPrintTop + iHead);
                 ppeDraw.Graphics.DrawString(strDraw, m_fonHead, m_sbrDraw, recTitle, sfDraw);
                 intLeft = recTitle.X + intWidth;
 
@@ -152,7 +152,7 @@ namespace Omd_Class
                 m_intHeadHeight = (int)Math.Ceiling(m_fonHead.GetHeight(ppeDraw.Graphics));
                 recTitle.Height = m_intHeadHeight;
                 recTitle.X = intLeft;
-                recTitle.Y = (int)Math.Ceiling(m_douPrintTop + iHead); ;
+                recTitle.Y = (int)Math.Ceiling(m_douPrintTop + iHead);
                 ppeDraw.Graphics.DrawString(strDraw, m_fonHead, m_sbrDraw, recTitle, sfDraw);
                 intLeft = recTitle.X + intWidth;
 
@@ -175,7 +175,7 @@ namespace Omd_Class
                 m_intHeadHeight = (int)Math.Ceiling(m_fonHead.GetHeight(ppeDraw.Graphics));
                 recTitle.Height = m_intHeadHeight;
                 recTitle.X = intLeft;
-                recTitle.Y = (int)Math.Ceiling(m_douPrintTop + iHead); ;
+                recTitle.Y = (int)Math.Ceiling(m_douPrintTop + iHead);
                 ppeDraw.Graphics.DrawString(strDraw, m_fonHead, m_sbrDraw, recTitle, sfDraw);
                 intLeft = recTitle.X + intWidth;
 
@@ -221,7 +221,7 @@ namespace Omd_Class
                 m_intHeadHeight = (int)Math.Ceiling(m_fonHead.GetHeight(ppeDraw.Graphics));
                 recTitle.Height = m_intHeadHeight;
                 recTitle.X = intLeft;
-                recTitle.Y = (int)Math.Ceiling(m_douPrintTop + iHead + m_intHeadHeight + iHeadGap); ;
+                recTitle.Y = (int)Math.Ceiling(m_douPrintTop + iHead + m_intHeadHeight + iHeadGap);
                 ppeDraw.Graphics.DrawString(strDraw, m_fonHead, m_sbrDraw, recTitle, sfDraw);
                 intLeft = recTitle.X + intWidth;
 
@@ -244,7 +244,7 @@ namespace Omd_Class
                 m_intHeadHeight = (int)Math.Ceiling(m_fonHead.GetHeight(ppeDraw.Graphics));
                 recTitle.Height = m_intHeadHeight;
                 recTitle.X = intLeft;
-                recTitle.Y = (int)Math.Ceiling(m_douPrintTop + iHead + m_intHeadHeight + iHeadGap); ;
+                recTitle.Y = (int)Math.Ceiling(m_douPrintTop + iHead + m_intHeadHeight + iHeadGap);
                 ppeDraw.Graphics.DrawString(strDraw, m_fonHead, m_sbrDraw, recTitle, sfDraw);
                 intLeft = recTitle.X + intWidth;
 
@@ -375,7 +375,7 @@ namespace Omd_Class
                 recTitle.Width = intWidth;
                 m_intHeadHeight = (int)Math.Ceiling(m_fonHead.GetHeight(ppeDraw.Graphics));
                 recTitle.Height = m_intHeadHeight;
-                recTitle.X = (int)Math.Ceiling(m_douPrintLeft); ;
+                recTitle.X = (int)Math.Ceiling(m_douPrintLeft);
                 recTitle.Y += (m_intHeadHeight + iHeadGap);
                 ppeDraw.Graphics.DrawString(strDraw, m_fonHead, m_sbrDraw, recTitle, sfDraw);
                 intLeft = recTitle.X + intWidth;
