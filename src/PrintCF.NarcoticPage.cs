@@ -121,7 +121,6 @@ namespace Omd_Class
 				rectPrintArea.Height  = m_intHeadHeight ;
 				rectPrintArea.X       = intCurrentWidth ;
 				ppeDraw.Graphics.DrawString(strSingleHead , m_fonHead , m_sbrDraw , rectPrintArea , sfStrFormat);
-				intCurrentWidth = intCurrentWidth  ;
 				//下划线
 				ppeDraw.Graphics.DrawLine(m_penHead , intCurrentWidth , rectPrintArea.Y + m_intHeadHeight , intCurrentWidth + 30 , rectPrintArea.Y + m_intHeadHeight);
 
@@ -148,7 +147,6 @@ namespace Omd_Class
 				rectPrintArea.Height  = m_intHeadHeight ;
 				rectPrintArea.X       = intCurrentWidth ;
 				ppeDraw.Graphics.DrawString(strSingleHead , m_fonHead , m_sbrDraw , rectPrintArea , sfStrFormat);
-				intCurrentWidth = intCurrentWidth  ;
 				//下划线
 				ppeDraw.Graphics.DrawLine(m_penHead , intCurrentWidth , rectPrintArea.Y + m_intHeadHeight , intCurrentWidth + 25 , rectPrintArea.Y + m_intHeadHeight);
 				intCurrentWidth = intCurrentWidth +3 +25;
@@ -175,7 +173,6 @@ namespace Omd_Class
 				rectPrintArea.Height  = m_intHeadHeight ;
 				rectPrintArea.X       = intCurrentWidth ;
 				ppeDraw.Graphics.DrawString(strSingleHead , m_fonHead, m_sbrDraw , rectPrintArea , sfStrFormat);
-				intCurrentWidth = intCurrentWidth  ;
 				//下划线
 				ppeDraw.Graphics.DrawLine(m_penHead , intCurrentWidth , rectPrintArea.Y + m_intHeadHeight , intCurrentWidth + 15 , rectPrintArea.Y + m_intHeadHeight);
 				intCurrentWidth = intCurrentWidth +3 +15;
@@ -202,7 +199,6 @@ namespace Omd_Class
 				rectPrintArea.Height  = m_intHeadHeight ;
 				rectPrintArea.X       = intCurrentWidth ;
 				ppeDraw.Graphics.DrawString(strSingleHead , m_fonHead, m_sbrDraw , rectPrintArea , sfStrFormat);
-				intCurrentWidth = intCurrentWidth  ;
 				//下划线
 				ppeDraw.Graphics.DrawLine(m_penHead , intCurrentWidth , rectPrintArea.Y + m_intHeadHeight , intCurrentWidth + 15 , rectPrintArea.Y + m_intHeadHeight);
 				intCurrentWidth = intCurrentWidth +3 +15;
@@ -229,7 +225,6 @@ namespace Omd_Class
 				rectPrintArea.Height  = m_intHeadHeight ;
 				rectPrintArea.X       = intCurrentWidth ;
 				ppeDraw.Graphics.DrawString(strSingleHead , m_fonHead, m_sbrDraw , rectPrintArea , sfStrFormat);
-				intCurrentWidth = intCurrentWidth  ;
 				//下划线
 				ppeDraw.Graphics.DrawLine(m_penHead , intCurrentWidth , rectPrintArea.Y + m_intHeadHeight , (int)Math.Ceiling(m_douPrintWidth) , rectPrintArea.Y + m_intHeadHeight);
 
@@ -256,7 +251,6 @@ namespace Omd_Class
 				rectPrintArea.Height  = m_intHeadHeight ;
 				rectPrintArea.X       = intCurrentWidth ;
 				ppeDraw.Graphics.DrawString(strSingleHead , m_fonHead, m_sbrDraw , rectPrintArea , sfStrFormat);
-				intCurrentWidth = intCurrentWidth  ;
 				//下划线
 				ppeDraw.Graphics.DrawLine(m_penHead , intCurrentWidth , rectPrintArea.Y + m_intHeadHeight , intCurrentWidth + 40 , rectPrintArea.Y + m_intHeadHeight);
 				intCurrentWidth = intCurrentWidth +3 +40;
@@ -283,7 +277,6 @@ namespace Omd_Class
 				rectPrintArea.Height  = m_intHeadHeight ;
 				rectPrintArea.X       = intCurrentWidth ;
 				ppeDraw.Graphics.DrawString(strSingleHead , m_fonHead, m_sbrDraw , rectPrintArea , sfStrFormat);
-				intCurrentWidth = intCurrentWidth  ;
 				//下划线
 				ppeDraw.Graphics.DrawLine(m_penHead , intCurrentWidth , rectPrintArea.Y + m_intHeadHeight , (int)Math.Ceiling(m_douPrintWidth) , rectPrintArea.Y + m_intHeadHeight);
 
@@ -310,7 +303,6 @@ namespace Omd_Class
 				rectPrintArea.Height  = m_intHeadHeight ;
 				rectPrintArea.X       = intCurrentWidth ;
 				ppeDraw.Graphics.DrawString(strSingleHead , m_fonHead, m_sbrDraw , rectPrintArea , sfStrFormat);
-				intCurrentWidth = intCurrentWidth  ;
 				//下划线
 				ppeDraw.Graphics.DrawLine(m_penHead , intCurrentWidth , rectPrintArea.Y + m_intHeadHeight , intCurrentWidth + 67 , rectPrintArea.Y + m_intHeadHeight);
 				intCurrentWidth = intCurrentWidth +3 +67;
@@ -337,7 +329,6 @@ namespace Omd_Class
 				rectPrintArea.Height  = m_intHeadHeight ;
 				rectPrintArea.X       = intCurrentWidth ;
 				ppeDraw.Graphics.DrawString(strSingleHead , m_fonHead, m_sbrDraw , rectPrintArea , sfStrFormat);
-				intCurrentWidth = intCurrentWidth  ;
 				//下划线
 				ppeDraw.Graphics.DrawLine(m_penHead , intCurrentWidth , rectPrintArea.Y + m_intHeadHeight , (int)Math.Ceiling(m_douPrintWidth) , rectPrintArea.Y + m_intHeadHeight);
 
@@ -354,7 +345,6 @@ namespace Omd_Class
 				
 				//代办人姓名
 				intCurrentWidth = rectPrintArea.X + intSingleHeadWidth ;				
-				intCurrentWidth = intCurrentWidth  ;
 				//下划线
 				ppeDraw.Graphics.DrawLine(m_penHead , intCurrentWidth , rectPrintArea.Y + m_intHeadHeight , intCurrentWidth + 40 , rectPrintArea.Y + m_intHeadHeight);
 				intCurrentWidth = intCurrentWidth +3 +40;
@@ -371,7 +361,6 @@ namespace Omd_Class
 
 				//病人性别
 				intCurrentWidth = rectPrintArea.X + intSingleHeadWidth ;				
-				intCurrentWidth = intCurrentWidth  ;
 				//下划线
 				ppeDraw.Graphics.DrawLine(m_penHead , intCurrentWidth , rectPrintArea.Y + m_intHeadHeight , intCurrentWidth + 14 , rectPrintArea.Y + m_intHeadHeight);
 				intCurrentWidth = intCurrentWidth +3 +14;
@@ -388,7 +377,6 @@ namespace Omd_Class
 
 				//病人年龄
 				intCurrentWidth = rectPrintArea.X + intSingleHeadWidth ;				
-				intCurrentWidth = intCurrentWidth  ;
 				//下划线
 				ppeDraw.Graphics.DrawLine(m_penHead , intCurrentWidth , rectPrintArea.Y + m_intHeadHeight , (int)Math.Ceiling(m_douPrintWidth) , rectPrintArea.Y + m_intHeadHeight);
 
@@ -404,7 +392,6 @@ namespace Omd_Class
 				rectPrintArea.Y= rectPrintArea.Y + m_intHeadHeight + intLineInterval;
 				ppeDraw.Graphics.DrawString(strSingleHead , m_fonHead , m_sbrDraw , rectPrintArea , sfStrFormat);
 				intCurrentWidth = rectPrintArea.X + intSingleHeadWidth ;				
-				intCurrentWidth = intCurrentWidth  ;
 				//下划线
 				ppeDraw.Graphics.DrawLine(m_penHead , intCurrentWidth , rectPrintArea.Y + m_intHeadHeight , (int)Math.Ceiling(m_douPrintWidth) , rectPrintArea.Y + m_intHeadHeight);
 
@@ -431,7 +418,6 @@ namespace Omd_Class
 				rectPrintArea.Height  = m_intHeadHeight ;
 				rectPrintArea.X       = intCurrentWidth ;
 				ppeDraw.Graphics.DrawString(strSingleHead , m_fonHead, m_sbrDraw , rectPrintArea , sfStrFormat);
-				intCurrentWidth = intCurrentWidth  ;
 				//下划线
 				ppeDraw.Graphics.DrawLine(m_penHead , intCurrentWidth , rectPrintArea.Y + m_intHeadHeight , (int)Math.Ceiling(m_douPrintWidth) , rectPrintArea.Y + m_intHeadHeight);
 				
@@ -458,7 +444,6 @@ namespace Omd_Class
 				rectPrintArea.Height  = m_intHeadHeight ;
 				rectPrintArea.X       = intCurrentWidth ;
 				ppeDraw.Graphics.DrawString(strSingleHead , m_fonHead, m_sbrDraw , rectPrintArea , sfStrFormat);
-				intCurrentWidth = intCurrentWidth  ;
 				//下划线
 				ppeDraw.Graphics.DrawLine(m_penHead , intCurrentWidth , rectPrintArea.Y + m_intHeadHeight , (int)Math.Ceiling(m_douPrintWidth) , rectPrintArea.Y + m_intHeadHeight);
 				
@@ -502,7 +487,6 @@ namespace Omd_Class
 				rectPrintArea.Height  = m_intHeadHeight ;
 				rectPrintArea.X       = intCurrentWidth ;
 				ppeDraw.Graphics.DrawString(strSingleHead , m_fonHead, m_sbrDraw , rectPrintArea , sfStrFormat);
-				intCurrentWidth = intCurrentWidth  ;
 
 				//下划线
 				ppeDraw.Graphics.DrawLine(m_penHead , intCurrentWidth , rectPrintArea.Y + m_intHeadHeight , (int)Math.Ceiling(m_douPrintWidth) , rectPrintArea.Y + m_intHeadHeight);
@@ -531,7 +515,6 @@ namespace Omd_Class
 				rectPrintArea.Height  = m_intHeadHeight ;
 				rectPrintArea.X       = intCurrentWidth ;
 				ppeDraw.Graphics.DrawString(strSingleHead , m_fonHead, m_sbrDraw , rectPrintArea , sfStrFormat);
-				intCurrentWidth = intCurrentWidth  ;
 				//下划线
 				ppeDraw.Graphics.DrawLine(m_penHead , intCurrentWidth , rectPrintArea.Y + m_intHeadHeight , intCurrentWidth +18 , rectPrintArea.Y + m_intHeadHeight);
 				//收费
@@ -557,7 +540,6 @@ namespace Omd_Class
 
 				//注射费
 				intCurrentWidth = rectPrintArea.X + intSingleHeadWidth ;				
-				intCurrentWidth = intCurrentWidth  ;
 				//下划线
 				ppeDraw.Graphics.DrawLine(m_penHead , intCurrentWidth , rectPrintArea.Y + m_intHeadHeight , intCurrentWidth +18 , rectPrintArea.Y + m_intHeadHeight);
 				//盖章
@@ -584,7 +566,6 @@ namespace Omd_Class
 
 				//配药药师
 				intCurrentWidth = rectPrintArea.X + intSingleHeadWidth ;				
-				intCurrentWidth = intCurrentWidth  ;
 				//下划线
 				ppeDraw.Graphics.DrawLine(m_penHead , intCurrentWidth , rectPrintArea.Y + m_intHeadHeight , (int)Math.Ceiling(m_douPrintWidth) , rectPrintArea.Y + m_intHeadHeight);
 
@@ -603,7 +584,6 @@ namespace Omd_Class
 
 				//复核药师
 				intCurrentWidth = rectPrintArea.X + intSingleHeadWidth ;				
-				intCurrentWidth = intCurrentWidth  ;
 				//下划线
 				ppeDraw.Graphics.DrawLine(m_penHead , intCurrentWidth , rectPrintArea.Y + m_intHeadHeight , (int)Math.Ceiling(m_douPrintWidth) , rectPrintArea.Y + m_intHeadHeight);
 
