@@ -518,9 +518,6 @@ namespace Omd_Class
         [System.Runtime.InteropServices.DllImport("kernel32.dll", EntryPoint = "CloseHandle")]
         private static extern bool CloseHandle(int hObject);
 
-        [System.Runtime.InteropServices.DllImport("kernel32.dll")]
-        internal static extern int GetLastError();
-
         private FileStream fs;
         private int iOffset;
         private int _labelWidth, _labelHeight;
